@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class COMBAT_ZONE : MonoBehaviour
+{
+    protected Transform  PlayerRespawnPoint;
+
+    public virtual void PlayerDied()
+    {
+    }
+}

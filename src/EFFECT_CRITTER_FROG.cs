@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class EFFECT_CRITTER_FROG : EFFECT_CRITTER
+{
+	#region MonoBehaviour
+
+	private void OnTriggerEnter(Collider other)
+	{
+		Flee(other, true);
+	}
+	private void OnTriggerStay(Collider other)
+	{
+		Flee(other, false);
+	}
+	#endregion
+}

@@ -1,0 +1,70 @@
+using UnityEngine;
+
+public class EFFECT_TRUNK : EFFECT_BASE
+{
+		Animation Animation;
+		ParticleSystem Particles;
+		
+		MeshRenderer[] ChildRenderer;
+		
+		public float DyingTime = 1.0f;
+		float DyingTimer;
+		bool ItIsDying = false;
+		
+		public override void Die(bool after_reload)
+		{
+			ItIsDying = true;
+			
+			Particles.Play();
+			Animation.Play("a_destructible3", PlayMode.StopAll);
+			
+			
+			Camera.main.GetComponent<Camera_Shaking>().CameraShake(0.15f, 0.25f);
+		}
+		
+		void Awake()
+		{
+			DyingTimer = 0.0f;
+			ItIsDying = false;
+			
+			Particles = GetComponentInChildren<ParticleSystem>();
+			Animation = GetComponentInChildren<Animation>();
+			ChildRenderer = GetComponentsInChildren<MeshRenderer>();
+		}
+		
+		void ChangeAlpha(float current_alpha)
+		{
+			for (int i = 0; i < ChildRenderer.Length; ++i)
+			{
+				if (ChildRenderer[i] != null)
+				{
+					ChildRenderer[i].material.SetFloat("_2sidedpaper_alpha", current_alpha);
+				}
+			}
+		}
+		
+		void Update()
+		{
+			if (GAMEOBJECT_MANAGER.GameController != null && GAMEOBJECT_MANAGER.GameController.GameIsPaused)
+				return;
+			
+			if (ItIsDying)
+			{
+				DyingTimer += Time.deltaTime;
+				
+				if (DyingTimer > 0.5f)
+				{
+					ChangeAlpha( Mathf.Lerp( 1.0f, 0.0f, (DyingTimer-0.5f) / DyingTime ) );
+					
+					if (DyingTimer - 0.5f >= DyingTime)
+					{
+						Particles.transform.SetParent( GAMEOBJECT_MANAGER.RootObject.transform );
+						Destroy(Particles, 1.0f);
+						
+						Destroy(gameObject);
+					}
+				}
+			}
+		}
+
+}

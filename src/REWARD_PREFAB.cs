@@ -1,0 +1,50 @@
+using UnityEngine;
+
+public class REWARD_PREFAB : REWARD 
+{
+	public string PrefabPath;
+	public string PrefabName;
+	
+	public Vector3 PrefabPosition;
+	public Vector3 PrefabRotation;
+	
+	private GameObject SpawnedPrefab;
+	
+//-----------------------------------------------------------------------------
+	public void DestroyPrefab()
+	{
+		Destroy(SpawnedPrefab);
+	}
+//-----------------------------------------------------------------------------
+	protected override void ActivateAfterDelay(bool it_is_after_reload)
+	{
+		Object obj = Resources.Load(PrefabPath + PrefabName);
+		
+		if(obj != null)
+		{
+			SpawnedPrefab = (GameObject) Instantiate(obj, PrefabPosition, Quaternion.Euler(PrefabRotation));
+			SpawnedPrefab.transform.SetParent(transform.parent);
+			SpawnedPrefab.GetComponentInChildren<INTERACTABLE_OBJECT>().ObjectSpawnerIdentifier = SpawnerIdentifier;
+		}
+		
+		else
+		{
+			Debug.LogError(PrefabPath + PrefabName + " does not exist");
+		}
+	}
+
+//-----------------------------------------------------------------------------
+	void Start()
+	{
+		if(!PrefabPath.EndsWith("/"))
+		{
+			PrefabPath = PrefabPath + "/";
+		}
+		
+		if(PrefabPosition == Vector3.zero)
+		{
+			PrefabPosition = this.transform.position;
+		}
+	}
+	
+}
