@@ -1,0 +1,190 @@
+// Stand-in for the FMOD Studio Unity integration: inert events that keep what the scripts set (no audio output).
+using System.Collections.Generic;
+using UnityEngine;
+using FMOD.Studio;
+
+namespace FMOD
+{
+	public enum RESULT
+	{
+		OK,
+		ERR_INVALID_PARAM
+	}
+
+	public struct VECTOR
+	{
+		public float x;
+		public float y;
+		public float z;
+	}
+}
+
+namespace FMOD.Studio
+{
+	public enum STOP_MODE
+	{
+		ALLOWFADEOUT,
+		IMMEDIATE
+	}
+
+	public struct ATTRIBUTES_3D
+	{
+		public VECTOR position;
+	}
+
+	public class ParameterInstance
+	{
+		public string Name { get; private set; }
+		public float Value { get; private set; }
+
+		public ParameterInstance(string name)
+		{
+			Name = name;
+		}
+
+		public RESULT setValue(float value)
+		{
+			Value = value;
+			return RESULT.OK;
+		}
+
+		public RESULT getValue(out float value)
+		{
+			value = Value;
+			return RESULT.OK;
+		}
+	}
+
+	public class EventInstance
+	{
+		readonly Dictionary<string, ParameterInstance> _parameters = new Dictionary<string, ParameterInstance>();
+
+		public string Path { get; private set; }
+		public bool Started { get; private set; }
+		public bool Stopped { get; private set; }
+		public STOP_MODE StopMode { get; private set; }
+		public bool Paused { get; private set; }
+		public bool Released { get; private set; }
+		public float Volume { get; private set; } = 1f;
+		public ATTRIBUTES_3D Attributes { get; private set; }
+		public IReadOnlyDictionary<string, ParameterInstance> Parameters { get { return _parameters; } }
+
+		public EventInstance(string path)
+		{
+			Path = path;
+		}
+
+		public RESULT start()
+		{
+			Started = true;
+			Stopped = false;
+			return RESULT.OK;
+		}
+
+		public RESULT stop(STOP_MODE mode)
+		{
+			Stopped = true;
+			StopMode = mode;
+			return RESULT.OK;
+		}
+
+		public RESULT setPaused(bool paused)
+		{
+			Paused = paused;
+			return RESULT.OK;
+		}
+
+		public RESULT release()
+		{
+			Released = true;
+			return RESULT.OK;
+		}
+
+		public RESULT setVolume(float volume)
+		{
+			Volume = volume;
+			return RESULT.OK;
+		}
+
+		public RESULT set3DAttributes(ATTRIBUTES_3D attributes)
+		{
+			Attributes = attributes;
+			return RESULT.OK;
+		}
+
+		public RESULT getParameter(string name, out ParameterInstance instance)
+		{
+			if (name == null)
+			{
+				instance = null;
+				return RESULT.ERR_INVALID_PARAM;
+			}
+			if (!_parameters.TryGetValue(name, out instance))
+			{
+				instance = new ParameterInstance(name);
+				_parameters.Add(name, instance);
+			}
+			return RESULT.OK;
+		}
+	}
+}
+
+public class FMOD_StudioSystem : MonoBehaviour
+{
+	public struct OneShot
+	{
+		public string path;
+		public Vector3 position;
+		public float volume;
+
+		public OneShot(string path, Vector3 position, float volume)
+		{
+			this.path = path;
+			this.position = position;
+			this.volume = volume;
+		}
+	}
+
+	static FMOD_StudioSystem _instance;
+
+	public List<EventInstance> Events { get; } = new List<EventInstance>();
+	public List<OneShot> OneShots { get; } = new List<OneShot>();
+
+	public static FMOD_StudioSystem instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				GameObject holder = new GameObject("FMOD_StudioSystem");
+				_instance = holder.AddComponent<FMOD_StudioSystem>();
+				Object.DontDestroyOnLoad(holder);
+			}
+			return _instance;
+		}
+	}
+
+	public EventInstance GetEvent(string path)
+	{
+		EventInstance created = new EventInstance(path);
+		Events.Add(created);
+		return created;
+	}
+
+	public void PlayOneShot(string path, Vector3 position, float volume)
+	{
+		OneShots.Add(new OneShot(path, position, volume));
+	}
+}
+
+public class FMOD_StudioEventEmitter : MonoBehaviour
+{
+	public string path;
+
+	public bool Stopped { get; private set; }
+
+	public void Stop()
+	{
+		Stopped = true;
+	}
+}
