@@ -26,6 +26,22 @@ public class COMBAT_ARENA : INTERACTABLE_OBJECT, IEnemySpawner
 	public void EndPlayerDying()
 	{
 	}
+
+	public int GetSpawnedEnemyCount()
+	{
+		return SpawnedEnemy != null ? 1 : 0;
+	}
+
+	public void KillEnemies()
+	{
+		PlayerWillRespawn();
+	}
+
+	public void SpawnEnemy(string enemy_archetype)
+	{
+		EnemyArchetype = enemy_archetype;
+		Spawn();
+	}
 	#endregion
 
 	public string EnemyArchetype;

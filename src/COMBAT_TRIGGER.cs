@@ -7,6 +7,7 @@ public interface ICombatSequencer
 {
     void Activate();
     void Deactivate();
+    void PlayerDied();
 }
 
 public class COMBAT_TRIGGER : INTERACTABLE_OBJECT, ICombatSequencer
@@ -171,7 +172,7 @@ public class COMBAT_TRIGGER : INTERACTABLE_OBJECT, ICombatSequencer
         Deactivate();
         if (SpecialEffect != null)
         {
-            SpecialEffect.Die(plays_audio: false); 
+            SpecialEffect.Die(false); 
         }
         if(OnPlayerDeath != null)
         {

@@ -63,6 +63,13 @@ public class COMBAT_TRIGGER_INFINITE : INTERACTABLE_OBJECT, ICombatSequencer
 
     }
 
+    public void Deactivate()
+    {
+        ItIsActive = false;
+        GAMEOBJECT_MANAGER.TypingManager.ToggleCombatMode(false);
+        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().StopCombat();
+    }
+
     public int GetCurrentEnemyCount()
     {
         int enemy_count = 0;
@@ -79,7 +86,7 @@ public class COMBAT_TRIGGER_INFINITE : INTERACTABLE_OBJECT, ICombatSequencer
         {
             if(SpecialEffect != null)
             {
-                SpecialEffect.Die(plays_audio: false);
+                SpecialEffect.Die(false);
             }
             GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().Kill(PlayerRespawnPoint.position);
 

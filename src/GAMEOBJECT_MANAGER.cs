@@ -3,6 +3,7 @@ using UnityEngine;
 public class GAMEOBJECT_MANAGER : MonoBehaviour
 {
 	#region public static fields
+	public static AUDIO_MANAGER AudioManager;
 	public static COLLECTIBLE_MANAGER CollectibleManager;
 	public static SCORE_COMBO_MANAGER ComboManager;
 	public static DIFFICULTY_MANAGER DifficultyManager;
@@ -93,6 +94,7 @@ public class GAMEOBJECT_MANAGER : MonoBehaviour
 			DifficultyManager = game_controller.GetComponent<DIFFICULTY_MANAGER>();
 			VoiceOverManager = game_controller.GetComponent<VOICEOVER_MANAGER>();
 			StatisticsManager = game_controller.GetComponent<STATISTICS_MANAGER>();
+			AudioManager = game_controller.GetComponent<AUDIO_MANAGER>();
 		}
 		
 		if (GameObject.FindGameObjectWithTag("ProfileManager"))

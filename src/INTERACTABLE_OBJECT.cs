@@ -194,7 +194,7 @@ public abstract class INTERACTABLE_OBJECT : MonoBehaviour
     /// <summary>
     /// Changes the interaction mode, processes it and notifies the listeners
     /// </summary>
-    public void SetMode(INTERACTION_MODE new_mode, bool it_is_after_reload)
+    public void SetMode(INTERACTION_MODE new_mode, bool it_is_after_reload = false)
     {
         if (CurrentMode == new_mode) 
             return;

@@ -53,7 +53,7 @@ public class Map : MonoBehaviour, ISaveable
 
             if (!ParameterInstanceArray.TryGetValue(parameter_name, out parameter))
             {
-                EventInstance.getParameter(parameter_name, ref parameter);
+                EventInstance.getParameter(parameter_name, out parameter);
 
                 if (parameter != null)
                 {
@@ -126,7 +126,7 @@ public class Map : MonoBehaviour, ISaveable
                 ParameterInstance current_parameter = default(ParameterInstance);
                 foreach (var value in ParameterValueArray)
                 {
-                    EventInstance.getParameter(value.Key, ref current_parameter);
+                    EventInstance.getParameter(value.Key, out current_parameter);
                     current_parameter.setValue(value.Value);
                 }
 

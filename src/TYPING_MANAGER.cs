@@ -296,7 +296,7 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
 
         foreach (var trigger in ActiveTextArray)
         {
-            if (trigger.MagicType != MAGIC_TYPE.NONE && trigger.MagicType != GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic)
+            if (trigger.MagicType != MAGIC_TYPE.None && trigger.MagicType != GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic)
             {
                 continue;
             }
@@ -315,7 +315,7 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
 
         for (int i = 0; i < InterfaceTextArray.Count; i++)
         {
-            if (InterfaceTextArray[i].MagicType != MAGIC_TYPE.NONE && InterfaceTextArray[i].MagicType != GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic)
+            if (InterfaceTextArray[i].MagicType != MAGIC_TYPE.None && InterfaceTextArray[i].MagicType != GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic)
             {
                 continue;
             }
@@ -339,7 +339,7 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
     {
         foreach (var trigger in ActiveTextArray)
         {
-            if (trigger.MagicType != MAGIC_TYPE.NONE && trigger.MagicType != GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic)
+            if (trigger.MagicType != MAGIC_TYPE.None && trigger.MagicType != GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic)
             {
                 continue;
             }
@@ -352,7 +352,7 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
 
         foreach (var trigger in InterfaceTextArray)
         {
-            if (trigger.MagicType != MAGIC_TYPE.NONE && trigger.MagicType != GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic)
+            if (trigger.MagicType != MAGIC_TYPE.None && trigger.MagicType != GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic)
             {
                 continue;
             }

@@ -1,0 +1,6 @@
+public enum DIFFICULTY_PRESET
+{
+	Easy,
+	Medium,
+	Hard
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Properties of a loaded .tmx map (none are read by the scripts).
+/// </summary>
+[System.Serializable]
+public class MapProperties
+{
+}
