@@ -111,7 +111,7 @@ namespace UnityEngine
 
 		internal static void Report(string condition, string stack_trace, LogType type)
 		{
-			Console.WriteLine((type == LogType.Log ? "" : type + ": ") + condition);
+			Console.WriteLine((type == LogType.Log ? "" : type + ": ") + condition + (type == LogType.Exception ? "\n" + stack_trace : ""));
 			Application.RaiseLog(condition, stack_trace, type);
 		}
 	}

@@ -80,6 +80,19 @@ namespace UnityEngine
 			Resources.Register(path, asset);
 		}
 
+		// Activates these roots as a scene load does: all of them are active before the first Awake runs, in the order given.
+		public static void Activate(params GameObject[] roots)
+		{
+			foreach (GameObject root in roots)
+			{
+				root.ActiveSelf = true;
+			}
+			foreach (GameObject root in roots)
+			{
+				Activate(root);
+			}
+		}
+
 		// A prefab: taken out of the scene, never awake, only copied by Instantiate.
 		public static void MakeAsset(GameObject prefab)
 		{

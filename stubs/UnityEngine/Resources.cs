@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset: text assets are the files of src/Resources copied next to the program;
-// any other asset is what the host registered under its path, else (when a type is asked for) a blank placeholder of that type.
+// any other asset is what the host registered under its path, else (when an asset type is asked for) a blank placeholder of that
+// type; a missing prefab (a component type) is null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,7 +54,11 @@ namespace UnityEngine
 			{
 				return asset;
 			}
-			if (systemTypeInstance == typeof(TextAsset))
+			if (asset is GameObject && typeof(Component).IsAssignableFrom(systemTypeInstance))
+			{
+				return ((GameObject)asset).GetComponent(systemTypeInstance);
+			}
+			if (systemTypeInstance == typeof(TextAsset) || typeof(Component).IsAssignableFrom(systemTypeInstance))
 			{
 				return null;
 			}
