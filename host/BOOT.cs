@@ -19,6 +19,7 @@ public static class BOOT
 		Application.persistentDataPath = save_folder;
 		System.IO.Directory.CreateDirectory(save_folder);
 		Engine.SceneBuilder = BuildLevel;
+		Engine.RegisterResource("Prefabs/TileAnimationTemplate", TileAnimationTemplate());
 
 		GameObject profile_manager = Node(null, "ProfileManager", typeof(PLAYER_PROFILE_MANAGER));
 		profile_manager.tag = "ProfileManager";
@@ -28,6 +29,7 @@ public static class BOOT
 			typeof(REWARD_MANAGER), typeof(SCORE_MANAGER), typeof(SCORE_COMBO_MANAGER), typeof(SKILL_MANAGER), typeof(COLLECTIBLE_MANAGER), typeof(DIFFICULTY_MANAGER),
 			typeof(VOICEOVER_MANAGER), typeof(STATISTICS_MANAGER), typeof(AUDIO_MANAGER));
 		game_controller.GetComponent<GAME_CONTROLLER>().HeroLevelInformationFile = HeroLevelInformationFile;
+		game_controller.GetComponent<GAME_CONTROLLER>().DefaultScene = "Scene_main_menu";
 		game_controller.GetComponent<COLLECTIBLE_MANAGER>().SceneNameList = new string[0];
 
 		GameObject main_parent = Node(null, "main_parent");
@@ -55,13 +57,36 @@ public static class BOOT
 	// Every scene is a blank level: what the code needs of a level scene.
 	public static void BuildLevel(string scene_name)
 	{
+		BuildLevel(scene_name, null);
+	}
+
+	// A blank level, with what fill_content adds under its CONTENT before the level wakes.
+	public static void BuildLevel(string scene_name, Action<GameObject> fill_content)
+	{
 		GameObject content = Node(null, "CONTENT", typeof(Map));
 		Node(Node(content, "Items"), "Zone_Start");
 		GameObject spawn_point = Node(content, "SpawnPoint");
 		content.GetComponent<Map>().SpawnPoint = spawn_point;
 		GameObject tile_manager = Node(null, "TileManager", typeof(TILE_ORGANIZER));
 		tile_manager.tag = "AllTile";
+		if (fill_content != null)
+		{
+			fill_content(content);
+		}
 		Engine.Activate(content, tile_manager);
+	}
+
+	// The prefab TILE_ORGANIZER copies for each tile that appears: the paper unfolding under it.
+	static GameObject TileAnimationTemplate()
+	{
+		GameObject template = Node(null, "TileAnimationTemplate", typeof(NavMeshObstacle));
+		Node(Node(template, "paper_holder"), "tiles_creation_anim_paper", typeof(Animation), typeof(MeshRenderer));
+		TILE_APPEARING_ANIMATOR animator = template.AddComponent<TILE_APPEARING_ANIMATOR>();
+		animator.TileAnimation = new AnimationClip();
+		animator.TileAnimation.name = "tile_appear";
+		animator.ObjectAnimation = new AnimationClip();
+		animator.ObjectAnimation.name = "object_appear";
+		return template;
 	}
 
 	// An inactive object (woken later by Engine.Activate or SetActive) with its components.

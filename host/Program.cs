@@ -13,8 +13,9 @@ public static class Program
 
 		PLAYER_PREFERENCE profile = GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile();
 		Console.WriteLine("Profile " + profile.ProfileName + ": " + profile.Language + ", " + profile.KeyboardLayout);
-		GAMEOBJECT_MANAGER.GameController.OnSceneWillLoad += delegate (string scene_name) { Console.WriteLine("Loading " + scene_name); };
-		GAMEOBJECT_MANAGER.GameController.OnGameStart += delegate { Console.WriteLine("Scene started: " + GAMEOBJECT_MANAGER.GameController.LatestSceneLoaded); };
+		string loading_scene = null;
+		GAMEOBJECT_MANAGER.GameController.OnSceneWillLoad += delegate (string scene_name) { loading_scene = scene_name; Console.WriteLine("Loading " + scene_name); };
+		GAMEOBJECT_MANAGER.GameController.OnGameStart += delegate { Console.WriteLine("Scene started: " + loading_scene); };
 		GAMEOBJECT_MANAGER.TypingManager.OnWritingModeChanged += delegate (bool it_can_write) { Console.WriteLine(it_can_write ? "Typing mode" : "Moving mode"); };
 		GAMEOBJECT_MANAGER.TypingManager.OnWrittenWordChanged += delegate (string typed, int previous_length, INTERACTABLE_TEXT target) { Console.WriteLine("Typed: " + typed); };
 		GAMEOBJECT_MANAGER.TypingManager.OnMisType += delegate { Console.WriteLine("Mistyped"); };

@@ -159,7 +159,7 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
     /// <param name="text">Text that will be registered.</param>
     public void RegisterInterfaceText(INTERACTABLE_TEXT text)
     {
-        if (InterfaceTextArray != null)
+        if (InterfaceTextArray != null && !InterfaceTextArray.Contains(text))
         {
             InterfaceTextArray.Add(text);
         }
