@@ -34,6 +34,7 @@ public static class BOOT
 
 		GameObject main_parent = Node(null, "main_parent");
 		BuildHud(Node(main_parent, "HUDManager", typeof(HUD_MANAGER)));
+		Node(main_parent, "DEBUG_ERROR");
 
 		GameObject player = BuildPlayer();
 
