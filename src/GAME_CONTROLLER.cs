@@ -290,6 +290,7 @@ public class GAME_CONTROLLER : MonoBehaviour, ISaveable
     {
         DirectoryInfo BackupDir = new DirectoryInfo(Application.persistentDataPath);
         DirectoryInfo[] backupFilesArray = BackupDir.GetDirectories();
+        Array.Sort(backupFilesArray, (a, b) => string.CompareOrdinal(a.Name, b.Name));
         for (int i = 0; i < backupFilesArray.Length - 5; i++)
         {
             backupFilesArray[i].Delete(true);

@@ -138,6 +138,7 @@ public class PLAYER_PROFILE_MANAGER : MonoBehaviour, ISaveable
     {
         DirectoryInfo BackupDir = new DirectoryInfo(Application.persistentDataPath);
         DirectoryInfo[] backupFilesArray = BackupDir.GetDirectories();
+        System.Array.Sort(backupFilesArray, (a, b) => string.CompareOrdinal(a.Name, b.Name));
         FileInfo[] filesArray;
 
         if(backupFilesArray.Length > 0)
@@ -145,7 +146,7 @@ public class PLAYER_PROFILE_MANAGER : MonoBehaviour, ISaveable
             filesArray = backupFilesArray[backupFilesArray.Length - 1].GetFiles();
             for (int i = 0; i < filesArray.Length; i++)
             {
-                filesArray[i].CopyTo(Application.persistentDataPath + "/" + filesArray[i]);
+                filesArray[i].CopyTo(Application.persistentDataPath + "/" + filesArray[i].Name, true);
             }
         }
     }
