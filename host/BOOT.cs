@@ -20,6 +20,7 @@ public static class BOOT
 		System.IO.Directory.CreateDirectory(save_folder);
 		Engine.SceneBuilder = BuildLevel;
 		Engine.RegisterResource("Prefabs/TileAnimationTemplate", TileAnimationTemplate());
+		Engine.RegisterResource("Effects/fx_paw_hit", Node(null, "fx_paw_hit"));
 
 		GameObject profile_manager = Node(null, "ProfileManager", typeof(PLAYER_PROFILE_MANAGER));
 		profile_manager.tag = "ProfileManager";
@@ -228,6 +229,7 @@ public static class BOOT
 		animator.AddEvent("trigger_death", "PlayerIsDead", 1f);
 		animator.AddEvent("perform_left_180", "HalfTurnDone", 0.4f);
 		animator.AddEvent("perform_right_180", "HalfTurnDone", 0.4f);
+		animator.AddEvent("is_running", "PawHit", 0.3f, "l_f_foot_bone");
 		model.AddComponent<PLAYER_ANIMATION>();
 		PLAYER_MOVEMENT movement = player.AddComponent<PLAYER_MOVEMENT>();
 		movement.Acceleration = 40f;
