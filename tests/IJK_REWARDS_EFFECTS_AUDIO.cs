@@ -1,0 +1,588 @@
+// Jobs I1-I8, J1-J3, K1-K5: rewards, set-piece effects, critters and ambient life, the magic circle, music, sounds and voices.
+using System;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
+{
+	void IDisposable.Dispose() { System.IO.File.AppendAllText("/tmp/ijk_exc.txt", "n=" + Engine.Exceptions.Count + "\n"); foreach (var e in Engine.Exceptions) System.IO.File.AppendAllText("/tmp/ijk_exc.txt", GetType().Name + ": " + e + "\n"); Dispose(); } // DEBUGTMP
+
+	// Boots and plays Scene_Hub, whose CONTENT gets what build adds.
+	void Level(Action<GameObject> build)
+	{
+		Boot((scene_name, content) =>
+		{
+			if (scene_name == "Scene_Hub")
+			{
+				build(content);
+			}
+		});
+		LoadScene("Scene_Hub");
+	}
+
+	static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		return BOOT.Node(parent, name).AddComponent<T>();
+	}
+
+	static GameObject Inactive(GameObject parent, string name)
+	{
+		GameObject node = BOOT.Node(parent, name);
+		node.SetActive(false);
+		return node;
+	}
+
+	static float Points
+	{
+		get { return GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal; }
+	}
+
+	static PLAYER_PREFERENCE Profile
+	{
+		get { return GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile(); }
+	}
+
+	#region I1
+	[Fact]
+	public void I1_DelayedRewardWaitsWhileThePauseMenuIsOpen()
+	{
+		REWARD_ACTIVATE_GAMEOBJECT reward = null;
+		GameObject door = null;
+		Level(content =>
+		{
+			door = Inactive(content, "Door");
+			reward = Add<REWARD_ACTIVATE_GAMEOBJECT>(content, "Lever");
+			reward.ActivatedGameObject = door;
+			reward.RewardDelayTime = 1f;
+		});
+
+		reward.Activate(false);
+		Run(0.5f);
+		Press(KeyCode.Escape);
+		Run(1f);
+		Assert.False(door.activeSelf);
+		Press(KeyCode.Escape);
+		Run(0.6f);
+		Assert.True(door.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(true, COMPLETABLE_DUNGEON.None, false, true)]
+	[InlineData(false, COMPLETABLE_DUNGEON.FireCave, false, false)]
+	[InlineData(false, COMPLETABLE_DUNGEON.FireCave, true, true)]
+	public void I1_RewardNeedsItsDungeonAndSkipsTheDelayAfterAReload(bool after_reload, COMPLETABLE_DUNGEON dungeon, bool completed, bool expected)
+	{
+		REWARD_ACTIVATE_GAMEOBJECT reward = null;
+		GameObject door = null;
+		Level(content =>
+		{
+			door = Inactive(content, "Door");
+			reward = Add<REWARD_ACTIVATE_GAMEOBJECT>(content, "Lever");
+			reward.ActivatedGameObject = door;
+			reward.RequiredDungeonCompletion = dungeon;
+			reward.RewardDelayTime = after_reload ? 5f : 0f;
+		});
+		if (completed)
+		{
+			GAMEOBJECT_MANAGER.ProfileManager.CompleteDungeon(dungeon);
+		}
+
+		reward.Activate(after_reload);
+		Assert.Equal(expected, door.activeSelf);
+	}
+
+	[Fact]
+	public void I1_PendingRewardFiresWhenItsObjectIsDestroyed()
+	{
+		REWARD_ACTIVATE_GAMEOBJECT reward = null;
+		GameObject door = null;
+		Level(content =>
+		{
+			door = Inactive(content, "Door");
+			reward = Add<REWARD_ACTIVATE_GAMEOBJECT>(content, "Lever");
+			reward.ActivatedGameObject = door;
+			reward.RewardDelayTime = 10f;
+		});
+
+		reward.Activate(false);
+		UnityEngine.Object.Destroy(reward.gameObject);
+		Run(0.1f);
+		Assert.True(door.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(false, 30f)]
+	[InlineData(true, 0f)]
+	public void I1_DeadObjectGivesItsRewardsButNoPointsAfterAReload(bool after_reload, float points)
+	{
+		INTERACTABLE_GROUP_FOLLOWER giver = null;
+		GameObject door = null;
+		Level(content =>
+		{
+			door = Inactive(content, "Door");
+			giver = Add<INTERACTABLE_GROUP_FOLLOWER>(content, "Statue");
+			giver.gameObject.AddComponent<REWARD_ACTIVATE_GAMEOBJECT>().ActivatedGameObject = door;
+			giver.gameObject.AddComponent<REWARD_POINT>().RewardAmount = 30;
+		});
+
+		giver.SetMode(INTERACTABLE_OBJECT.INTERACTION_MODE.Dead, after_reload);
+		Assert.True(door.activeSelf);
+		Assert.Equal(points, Points);
+	}
+	#endregion
+	#region I2
+	[Fact]
+	public void I2_StateRewardsSwitchObjectsTeleportAndLockTyping()
+	{
+		GameObject lever = null, door = null, wall = null;
+		Level(content =>
+		{
+			door = Inactive(content, "Door");
+			wall = BOOT.Node(content, "Wall");
+			lever = BOOT.Node(content, "Lever");
+			lever.AddComponent<REWARD_ACTIVATE_GAMEOBJECT>().ActivatedGameObject = door;
+			lever.AddComponent<REWARD_DEACTIVATE_GAMEOBJECT>().DeactivatedGameObject = wall;
+			lever.AddComponent<REWARD_TELEPORT>().TeleportLocation = new Vector3(6f, 0f, 2f);
+			lever.AddComponent<REWARD_TYPE_MODE_AVAILABILITY_CHANGE>().ItLocksTypeMode = true;
+		});
+
+		foreach (REWARD reward in lever.GetComponents<REWARD>())
+		{
+			reward.Activate(false);
+		}
+		Run(0.1f);
+		Press(KeyCode.Space);
+
+		Assert.True(door.activeSelf);
+		Assert.False(wall.activeSelf);
+		Assert.Equal(new Vector3(6f, 0f, 2f), Player.transform.position);
+		Assert.False(GAMEOBJECT_MANAGER.TypingManager.IsWriting());
+		Assert.Equal(new Vector3(6f, 0f, 2f), ES2.Load<Vector3>("game_controller.bin?tag=LastPlayerPosition"));
+	}
+
+	[Fact]
+	public void I2_ForbiddenMovementHoldsThePlayerUntilAllowedAgain()
+	{
+		REWARD forbid = null, allow = null;
+		Level(content =>
+		{
+			forbid = Add<REWARD_FORBID_MOVEMENT>(content, "Forbid");
+			allow = Add<REWARD_ALLOW_MOVEMENT>(content, "Allow");
+		});
+
+		forbid.Activate(false);
+		Engine.Press(KeyCode.W);
+		Run(0.5f);
+		Assert.Equal(Vector3.zero, Player.transform.position);
+		allow.Activate(false);
+		Run(0.5f);
+		Engine.Release(KeyCode.W);
+		Assert.True(Player.transform.position.magnitude > 0.5f);
+	}
+
+	[Fact]
+	public void I2_MoveToWalksThePlayerThereWithoutControl()
+	{
+		REWARD_MOVE_TO reward = null;
+		Level(content =>
+		{
+			reward = Add<REWARD_MOVE_TO>(content, "Cutscene");
+			reward.MoveToLocation = BOOT.Node(content, "Spot").transform;
+			reward.MoveToLocation.position = new Vector3(0f, 0f, 3f);
+		});
+
+		reward.Activate(false);
+		Engine.Press(KeyCode.D);
+		Run(0.5f);
+		Engine.Release(KeyCode.D);
+		Assert.Equal(0f, Player.transform.position.x);
+		Run(1.5f);
+		Assert.InRange(Player.transform.position.z, 2.85f, 3f);
+	}
+
+	[Fact]
+	public void I2_ChangeSceneLoadsTheLinkedSceneAtItsSpawnPoint()
+	{
+		REWARD_CHANGE_SCENE reward = null;
+		Boot((scene_name, content) =>
+		{
+			if (scene_name == "Scene_Hub")
+			{
+				reward = Add<REWARD_CHANGE_SCENE>(content, "Portal");
+				reward.LinkedSceneName = "Scene_Dungeon_Fire";
+				reward.LinkedSpawnPoint = "SpawnPoint_Gate";
+			}
+			BOOT.Node(content, "SpawnPoint_Gate").transform.position = new Vector3(5f, 0f, 5f);
+		});
+		LoadScene("Scene_Hub");
+
+		reward.Activate(false);
+		Run(3.5f);
+		Assert.Equal("Scene_Dungeon_Fire", Game.CurrentScene);
+		Assert.Equal(new Vector3(5f, 0f, 5f), Player.transform.position);
+	}
+	#endregion
+	#region I3, I4
+	// An inspiration pickup: its model, and the effect shown once taken.
+	static REWARD Pickup(GameObject pickup, Type type)
+	{
+		BOOT.Node(pickup, "a_inspi_collectable");
+		BOOT.Node(pickup, "Get_collectible_effect");
+		REWARD reward = (REWARD)pickup.AddComponent(type);
+		type.GetField("RewardAmount").SetValue(reward, 25);
+		return reward;
+	}
+
+	static bool IsRemembered(string unique_identifier)
+	{
+		return ES2.LoadList<string>("Scene_Hub_org.bin?tag=ActivatedInteractableIdList").Contains(unique_identifier);
+	}
+
+	[Fact]
+	public void I3_PickupGivesItsPointsAndItsEffectFollowsThePlayer()
+	{
+		REWARD pickup = null;
+		Level(content => pickup = Pickup(BOOT.Node(content, "Inspiration"), typeof(REWARD_PICKUP)));
+
+		Player.transform.position = new Vector3(2f, 0f, 0f);
+		pickup.Activate(false);
+		Run(0.5f);
+		Assert.Equal(25f, Points);
+		Assert.Equal(25f, ES2.Load<float>("score_manager.bin?tag=InspirationPointGlobal"));
+		Assert.False(pickup.transform.Find("a_inspi_collectable").gameObject.activeSelf);
+		Assert.Equal(new Vector3(2f, 1f, 0f), pickup.transform.Find("Get_collectible_effect").position);
+		Run(2.6f);
+		Assert.True(pickup == null);
+	}
+
+	[Theory]
+	[InlineData(typeof(REWARD_PICKUP_IMAGE), false)]
+	[InlineData(typeof(REWARD_PICKUP), true)]
+	public void I3_PickupNotTakenBeforeTheSceneUnloadsIsForgotten(Type type, bool taken)
+	{
+		REWARD pickup = null;
+		Level(content =>
+		{
+			INTERACTABLE_OBJECT jar = Add<INTERACTABLE_GROUP_FOLLOWER>(content, "Jar");
+			jar.UniqueIdentifier = "jar-1";
+			pickup = Pickup(jar.gameObject, type);
+		});
+		GAMEOBJECT_MANAGER.TileManagerLayer.RegisterUsedInteractable("jar-1");
+		if (taken)
+		{
+			pickup.Activate(false);
+		}
+
+		Game.LoadScene("Scene_Dungeon_Fire");
+		Run(0.1f);
+		Assert.Equal(taken, IsRemembered("jar-1"));
+		Assert.Equal(taken, pickup != null);
+	}
+
+	[Fact]
+	public void I4_PrefabRewardSpawnsItsPrefabWhichHandsBackTheSpawnerIdentifier()
+	{
+		REWARD_PREFAB reward = null;
+		Level(content =>
+		{
+			INTERACTABLE_OBJECT chest = Add<INTERACTABLE_GROUP_FOLLOWER>(BOOT.Node(content, "Room"), "Chest");
+			chest.UniqueIdentifier = "chest-1";
+			chest.transform.position = new Vector3(3f, 0f, 4f);
+			reward = chest.gameObject.AddComponent<REWARD_PREFAB>();
+			reward.PrefabPath = "Prefabs/Rewards";
+			reward.PrefabName = "Inspiration";
+		});
+		GameObject prefab = BOOT.Node(null, "Inspiration", typeof(INTERACTABLE_GROUP_FOLLOWER));
+		Pickup(prefab, typeof(REWARD_PICKUP));
+		Engine.RegisterResource("Prefabs/Rewards/Inspiration", prefab);
+		GAMEOBJECT_MANAGER.TileManagerLayer.RegisterUsedInteractable("chest-1");
+
+		reward.Activate(false);
+		Transform spawned = Find("CONTENT/Room").transform.Find("Inspiration(Clone)");
+		Assert.Equal(new Vector3(3f, 0f, 4f), spawned.position);
+		Assert.True(IsRemembered("chest-1"));
+		LoadScene("Scene_Dungeon_Fire");
+		Assert.False(IsRemembered("chest-1"));
+	}
+	#endregion
+	#region I5, K4
+	// A sign: its world text, and beside it the reward that modifies the sentence; the voice clip lasts 3 s.
+	static T Sign<T>(GameObject content, string name, string sentence) where T : REWARD
+	{
+		Engine.RegisterResource("Voices/" + sentence, new AudioClip { length = 3f });
+		GameObject sign = BOOT.Node(content, name);
+		Add<TextMeshPro>(sign, "Text").gameObject.AddComponent<MeshRenderer>();
+		T reward = Add<T>(sign, "Reward");
+		typeof(T).GetField(typeof(T) == typeof(REWARD_SENTENCE_DISPLAYER) ? "SentenceIdentifier" : "TimeToDisappear").SetValue(reward,
+			typeof(T) == typeof(REWARD_SENTENCE_DISPLAYER) ? (object)sentence : 2f);
+		return reward;
+	}
+
+	static FMOD.Studio.EventInstance Sound(string path)
+	{
+		return FMOD_StudioSystem.instance.Events.FindLast(sound => sound.Path == path);
+	}
+
+	[Fact]
+	public void I5_SentenceAppearsLetterByLetterAlongItsVoice()
+	{
+		REWARD_SENTENCE_DISPLAYER displayer = null;
+		Level(content => displayer = Sign<REWARD_SENTENCE_DISPLAYER>(content, "Sign", "death_sentence_8"));
+		TextMeshPro text = displayer.transform.parent.GetComponentInChildren<TextMeshPro>();
+		Assert.Equal("The tale goes on.", text.text);
+		Assert.False(text.GetComponent<Renderer>().enabled);
+		Profile.VoiceVolume = 0.6f;
+		Profile.EffectVolume = 0.3f;
+
+		displayer.Activate(false);
+		Run(0.1f);
+		AudioSource voice = displayer.GetComponent<AudioSource>();
+		Assert.True(voice.isPlaying);
+		Assert.Equal(0.6f, voice.volume);
+		Assert.True(text.GetComponent<Renderer>().enabled);
+		Assert.InRange(text.maxVisibleCharacters, 0, 2);
+		Assert.True(Sound("event:/Sfx/Background/Writing").Started);
+		Assert.Equal(0.3f, Sound("event:/Sfx/Background/Writing").Volume);
+		Run(1.25f);
+		Assert.InRange(text.maxVisibleCharacters, 8, 10);
+		Run(1.3f);
+		Assert.Equal(17, text.maxVisibleCharacters);
+		Assert.True(Sound("event:/Sfx/Background/Writing").Stopped);
+	}
+
+	[Fact]
+	public void I5_AfterAReloadTheSentenceFadesInWithoutVoiceOrWritingSound()
+	{
+		REWARD_SENTENCE_DISPLAYER displayer = null;
+		Level(content =>
+		{
+			displayer = Sign<REWARD_SENTENCE_DISPLAYER>(content, "Sign", "death_sentence_8");
+			displayer.ApparitionType = SENTENCE_MODIFICATION_TYPE.Fade;
+		});
+		TextMeshPro text = displayer.transform.parent.GetComponentInChildren<TextMeshPro>();
+
+		displayer.Activate(true);
+		Run(0.1f);
+		Assert.False(displayer.GetComponent<AudioSource>().isPlaying);
+		Assert.False(Sound("event:/Sfx/Background/Writing").Started);
+		Assert.InRange(text.color.a, 0f, 0.1f);
+		Run(2.5f);
+		Assert.Equal(1f, text.color.a);
+	}
+
+	[Theory]
+	[InlineData(SENTENCE_MODIFICATION_TYPE.PerCharacter)]
+	[InlineData(SENTENCE_MODIFICATION_TYPE.Fade)]
+	public void I5_ConcealerHidesTheSentenceOverItsTime(SENTENCE_MODIFICATION_TYPE type)
+	{
+		REWARD_SENTENCE_CONCEALER concealer = null;
+		Level(content =>
+		{
+			concealer = Sign<REWARD_SENTENCE_CONCEALER>(content, "Sign", "death_sentence_8");
+			concealer.ApparitionType = type;
+		});
+		TextMeshPro text = concealer.transform.parent.GetComponentInChildren<TextMeshPro>();
+		text.text = "The tale goes on.";
+
+		concealer.Activate(false);
+		Run(1f);
+		Assert.True(text.maxVisibleCharacters > 0 && text.color.a > 0f);
+		Assert.True(text.maxVisibleCharacters < 17 || text.color.a < 1f);
+		Run(1.2f);
+		Assert.True(text.maxVisibleCharacters == 0 || text.color.a == 0f);
+	}
+
+	[Fact]
+	public void K4_VoicesPlayOneAtATimeAndPauseWithTheGame()
+	{
+		REWARD_SENTENCE_DISPLAYER first = null, second = null;
+		Level(content =>
+		{
+			first = Sign<REWARD_SENTENCE_DISPLAYER>(content, "First", "death_sentence_8");
+			second = Sign<REWARD_SENTENCE_DISPLAYER>(content, "Second", "death_sentence_9");
+		});
+
+		first.Activate(false);
+		second.Activate(false);
+		Run(1f);
+		Press(KeyCode.Escape);
+		Run(5f);
+		Assert.False(first.GetComponent<AudioSource>().isPlaying);
+		Assert.False(second.GetComponent<AudioSource>().isPlaying);
+		Press(KeyCode.Escape);
+		Run(1.8f);
+		Assert.True(first.GetComponent<AudioSource>().isPlaying);
+		Assert.False(second.GetComponent<AudioSource>().isPlaying);
+		Run(0.4f);
+		Assert.True(second.GetComponent<AudioSource>().isPlaying);
+	}
+	#endregion
+	#region I6, I7, I8
+	[Fact]
+	public void I6_HudTextRewardsShowOneHudTextAndHideIt()
+	{
+		REWARD show_tutorial = null, show_points = null, hide = null;
+		Level(content =>
+		{
+			show_tutorial = Add<REWARD_HUD_TEXT>(content, "Tutorial");
+			((REWARD_HUD_TEXT)show_tutorial).RewardName = "fire_tuto_image";
+			show_points = Add<REWARD_HUD_TEXT>(content, "Points");
+			((REWARD_HUD_TEXT)show_points).RewardName = "DoorInfoDisplay";
+			hide = Add<REWARD_HIDE_HUD_TEXT>(content, "Hide");
+		});
+		Transform hud = Find("/main_parent/HUDManager/HudCanvas").transform;
+
+		show_tutorial.Activate(false);
+		Assert.True(hud.Find("fire_tuto_image").gameObject.activeSelf);
+		show_points.Activate(false);
+		Assert.False(hud.Find("fire_tuto_image").gameObject.activeSelf);
+		hide.Activate(false);
+		Assert.False(hud.Find("DoorInfoDisplay").gameObject.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(false, 2, 6)]
+	[InlineData(true, 3, 9)]
+	public void I7_FlowersAndGrassGrowOverTheRewardArea(bool sphere, int flowers, int grass)
+	{
+		REWARD_FLOWER_GROWER grower = null;
+		Level(content =>
+		{
+			grower = BOOT.Node(content, "Garden", sphere ? typeof(SphereCollider) : typeof(BoxCollider)).AddComponent<REWARD_FLOWER_GROWER>();
+			grower.transform.position = new Vector3(10f, 0f, 10f);
+			if (sphere)
+			{
+				grower.GetComponent<SphereCollider>().radius = 2f;
+			}
+			else
+			{
+				grower.GetComponent<BoxCollider>().size = new Vector3(4f, 1f, 2f);
+			}
+			grower.GrowSpeed = 10f;
+			grower.FlowerArray = new GameObject[] { Inactive(content, "Flower") };
+			grower.GrassArray = new GameObject[] { Inactive(content, "Grass") };
+			grower.CentralDecor = Inactive(content, "Tree");
+			grower.CentralDecorAnimation = new AnimationClip { name = "tree_grow" };
+		});
+
+		grower.Activate(false);
+		Run(0.35f);
+		Assert.InRange(grower.transform.childCount, 2, flowers + grass);
+		Assert.True(grower.transform.Find("decor_proxy").GetComponent<Animation>().IsPlaying("tree_grow"));
+		Run(1f);
+		Assert.Equal(flowers + grass + 1, grower.transform.childCount);
+		foreach (Transform plant in grower.transform)
+		{
+			Assert.InRange(plant.position.x, 8f, 12f);
+			Assert.InRange(plant.position.z, sphere ? 8f : 9f, sphere ? 12f : 11f);
+		}
+		Assert.Equal(flowers, Array.FindAll(grower.GetComponentsInChildren<Transform>(), plant => plant.name == "flower_parent").Length);
+	}
+
+	[Fact]
+	public void I8_TriggeredMeteorFallsAndStrikes()
+	{
+		REWARD_TRIGGER_EFFECT trigger = null;
+		EFFECT_METEOR meteor = null;
+		Level(content =>
+		{
+			meteor = Add<EFFECT_METEOR>(content, "Meteor");
+			meteor.transform.position = new Vector3(0f, 40f, 0f);
+			Add<ParticleSystem>(meteor.gameObject, "fx_strike_fire");
+			Add<ParticleSystem>(meteor.gameObject, "fx_Meteor_trail");
+			meteor.DestinationTransform = BOOT.Node(content, "Crater").transform;
+			meteor.BaseSpeed = 20f;
+			trigger = Add<REWARD_TRIGGER_EFFECT>(content, "Trigger");
+			trigger.TriggeredEffect = meteor;
+		});
+		Profile.EffectVolume = 0.4f;
+
+		trigger.Activate(true);
+		Run(0.5f);
+		Assert.Equal(40f, meteor.transform.position.y);
+		trigger.Activate(false);
+		Run(0.5f);
+		Assert.True(Sound("event:/Sfx/Background/Meteor Fall").Started);
+		Assert.Equal(0.4f, Sound("event:/Sfx/Background/Meteor Fall").Volume);
+		Run(3f);
+		Assert.Contains(FMOD_StudioSystem.instance.OneShots, shot => shot.path == "event:/Sfx/Background/Meteor Impact" && shot.volume == 0.4f);
+		Assert.True(Sound("event:/Sfx/Background/Meteor Fall").Stopped);
+		Assert.True(meteor == null);
+		Assert.True(Find("CONTENT/fx_strike_fire").GetComponent<ParticleSystem>().isPlaying);
+		Assert.NotNull(Find("CONTENT/fx_Meteor_trail"));
+	}
+
+	[Fact]
+	public void I8_FlyUpTornadoAndTsunamiRunTheirCourse()
+	{
+		EFFECT_FLYUP flyup = null;
+		EFFECT_TORNADO tornado = null;
+		EFFECT_TSUNAMI tsunami = null;
+		Level(content =>
+		{
+			flyup = Add<EFFECT_FLYUP>(content, "Bridge");
+			flyup.DestinationTransform = BOOT.Node(content, "Sky").transform;
+			flyup.DestinationTransform.position = new Vector3(0f, 20f, 0f);
+			flyup.BaseSpeed = 10f;
+			tornado = Add<EFFECT_TORNADO>(content, "Tornado");
+			Add<Animator>(tornado.gameObject, "fx_tornado");
+			tornado.AnimDelay = 1f;
+			tornado.TimeToKill = 2f;
+			tsunami = Add<EFFECT_TSUNAMI>(content, "Tsunami");
+			Add<Animator>(tsunami.gameObject, "Moving").gameObject.SetActive(false);
+			tsunami.TsunamiImpactGameObjects = new GameObject[] { Inactive(content, "Splash"), Inactive(content, "Wreck") };
+			tsunami.TsunamiImpactTimers = new float[] { 1f, 2f };
+			tsunami.EndTime = 3f;
+		});
+		Animator wind = tornado.transform.Find("fx_tornado").GetComponent<Animator>();
+		Assert.False(wind.gameObject.activeSelf);
+
+		foreach (EFFECT_BASE effect in new EFFECT_BASE[] { flyup, tornado, tsunami })
+		{
+			effect.Hit();
+		}
+		Run(1.5f);
+		Assert.True(wind.GetCurrentAnimatorStateInfo(0).IsName("a_tornado_moving"));
+		Assert.True(tsunami.transform.Find("Moving").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("a_tsunami_moving"));
+		GameObject[] impacts = tsunami.TsunamiImpactGameObjects;
+		Assert.True(impacts[0].activeSelf);
+		Assert.False(impacts[1].activeSelf);
+		Run(2f);
+		Assert.True(flyup == null);
+		Assert.False(wind.gameObject.activeSelf);
+		Assert.True(impacts[1].activeSelf);
+		Assert.False(tsunami.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void I8_LightningStormFlashesTheScreenAndFlickersTheBuildings()
+	{
+		EFFECT_LIGHTNING_STORM storm = null;
+		Level(content =>
+		{
+			storm = Add<EFFECT_LIGHTNING_STORM>(content, "Storm");
+			GameObject city = BOOT.Node(storm.gameObject, "u_entrance_lightcity");
+			BOOT.Node(city, "Objects_buildings_on");
+			BOOT.Node(city, "Objects_buildings_off");
+			BOOT.Node(storm.gameObject, "fx_strike_lightning");
+			Add<Animation>(storm.gameObject, "u_entrance_lightcity_falling_parts").AddClip(new AnimationClip(), "u_entrance_lightcity_LightningImpact");
+			storm.FlashCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+		});
+		Transform city_lights = storm.transform.Find("u_entrance_lightcity");
+		CC_Levels flash = Camera.main.GetComponent<CC_Levels>();
+
+		storm.Hit();
+		Run(0.5f);
+		Assert.True(storm.transform.Find("fx_strike_lightning").gameObject.activeSelf);
+		Assert.InRange(flash.CurrentValue, 0.8f, 1f);
+		Run(0.65f);
+		Assert.True(city_lights.Find("Objects_buildings_on").gameObject.activeSelf);
+		Assert.True(storm.transform.Find("u_entrance_lightcity_falling_parts").GetComponent<Animation>().IsPlaying("u_entrance_lightcity_LightningImpact"));
+		Run(0.4f);
+		Assert.False(city_lights.Find("Objects_buildings_on").gameObject.activeSelf);
+		Assert.True(city_lights.Find("Objects_buildings_off").gameObject.activeSelf);
+		Assert.Equal(0f, flash.CurrentValue);
+	}
+	#endregion
+}
