@@ -585,4 +585,205 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.Equal(0f, flash.CurrentValue);
 	}
 	#endregion
+	#region J3
+	static Projector MagicCircle(GameObject parent, string name, bool it_reacts_to_combo)
+	{
+		Projector projector = Add<Projector>(parent, name);
+		projector.material = new Material((Shader)null);
+		projector.orthographicSize = 2f;
+		Add<ParticleSystem>(projector.gameObject, "Center");
+		projector.gameObject.AddComponent<PLAYER_PROJECTOR>().ItReactsToCombo = it_reacts_to_combo;
+		return projector;
+	}
+
+	[Fact]
+	public void J3_MagicCircleFollowsTypingModeAndTheMagicColour()
+	{
+		Projector circle = null, combo = null;
+		Level(content =>
+		{
+			circle = MagicCircle(content, "MagicCircle", false);
+			combo = MagicCircle(content, "ComboCircle", true);
+		});
+		Player.transform.position = new Vector3(1f, 0f, 1f);
+		Run(0.1f);
+		Assert.Equal(new Vector3(1f, 4f, 1f), circle.transform.position);
+		Assert.False(circle.enabled || combo.enabled);
+
+		Press(KeyCode.Space);
+		Assert.True(circle.enabled && combo.enabled);
+		Assert.True(circle.GetComponentInChildren<ParticleSystem>().isPlaying);
+		Assert.Equal(Color.black, circle.material.color);
+		GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic = MAGIC_TYPE.Fire;
+		Assert.Equal(Color.red, circle.material.color);
+		Assert.Equal(Color.red, circle.GetComponentInChildren<ParticleSystem>().startColor);
+		Run(0.5f);
+		Assert.Equal(3f, circle.orthographicSize);
+		Run(1f);
+		Assert.Equal(2f, circle.orthographicSize);
+		Press(KeyCode.Space);
+		Run(0.1f);
+		Assert.False(circle.enabled || combo.enabled);
+	}
+	#endregion
+	#region J1, J2
+	// A spawner of that many critters of the prefab within a 4 m circle.
+	static void Spawner(GameObject parent, GameObject prefab, int amount, Vector3 position)
+	{
+		EFFECT_SPAWNER spawner = BOOT.Node(parent, prefab.name + "Spawner", typeof(SphereCollider)).AddComponent<EFFECT_SPAWNER>();
+		spawner.transform.position = position;
+		spawner.GetComponent<SphereCollider>().radius = 4f;
+		spawner.SpawnedPrefab = prefab;
+		spawner.SpawnAmount = amount;
+	}
+
+	static GameObject Critter(string name, Type type)
+	{
+		GameObject prefab = BOOT.Node(null, name, typeof(Animator), typeof(SphereCollider), type);
+		prefab.GetComponent<EFFECT_CRITTER>().MovementSpeed = 4f;
+		prefab.GetComponent<EFFECT_CRITTER>().FleeingDuration = 5f;
+		prefab.GetComponent<EFFECT_CRITTER>().GoHomeWaitTime = 1f;
+		Engine.MakeAsset(prefab);
+		return prefab;
+	}
+
+	[Fact]
+	public void J1_CrittersSpawnInTheirAreaFleeThePlayerAndComeHome()
+	{
+		Vector3 home = new Vector3(10f, 0f, 10f);
+		Level(content =>
+		{
+			Spawner(content, Critter("Frog", typeof(EFFECT_CRITTER_FROG)), 3, home);
+			GameObject crow = Critter("Crow", typeof(EFFECT_CRITTER_CROW));
+			crow.GetComponent<Animator>().AddEvent("IsFlying", "CrowTakeOff", 0.3f);
+			Spawner(content, crow, 1, home);
+		});
+		Transform[] frogs = Array.ConvertAll(Find("CONTENT/FrogSpawner").GetComponentsInChildren<EFFECT_CRITTER_FROG>(), frog => frog.transform);
+		Transform crow = Find("CONTENT/CrowSpawner").GetComponentInChildren<EFFECT_CRITTER_CROW>().transform;
+		Assert.Equal(3, frogs.Length);
+		foreach (Transform frog in frogs)
+		{
+			Assert.InRange(Vector3.Distance(frog.position, home), 0f, 4f);
+			Assert.Equal(0f, frog.position.y);
+		}
+
+		Player.transform.position = new Vector3(7f, 0f, 7f);
+		float distance = Vector3.Distance(frogs[0].position, Player.transform.position);
+		frogs[0].SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+		crow.SendMessage("OnTriggerEnter", frogs[1].GetComponent<Collider>());
+		Run(0.2f);
+		Assert.True(Vector3.Distance(frogs[0].position, Player.transform.position) > distance);
+		Assert.True(frogs[0].GetComponent<Animator>().GetBool("IsRunning"));
+		Assert.False(crow.GetComponent<Animator>().GetBool("IsFlying"));
+
+		crow.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+		Run(0.5f);
+		Assert.True(crow.position.y > 0.3f);
+		Run(5f);
+		Assert.InRange(Vector3.Distance(frogs[0].position, home), 0f, 2.5f);
+		Assert.False(frogs[0].GetComponent<Animator>().GetBool("IsRunning"));
+	}
+	[Fact]
+	public void J2_BirdsFlyByWhileThePlayerIsInsideAndFishJump()
+	{
+		EFFECT_SPAWNER_OVER_TIME sky = null;
+		Animator fish = null;
+		Level(content =>
+		{
+			GameObject bird = BOOT.Node(null, "Bird", typeof(EFFECT_CRITTER_BIRD));
+			Engine.MakeAsset(bird);
+			sky = Add<EFFECT_SPAWNER_OVER_TIME>(content, "Sky");
+			sky.SpawnedPrefab = bird;
+			sky.SpawnTimeInterval = 4f;
+			fish = Add<Animator>(Inactive(content, "Pond"), "Fish");
+			EFFECT_CRITTER_FISH jumper = fish.gameObject.AddComponent<EFFECT_CRITTER_FISH>();
+			jumper.IntervalMin = jumper.IntervalMax = 2f;
+		});
+		Player.transform.position = new Vector3(5f, 0f, 5f);
+
+		fish.transform.parent.gameObject.SetActive(true);
+		sky.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+		Run(1.9f);
+		Assert.False(fish.GetBool("Jump"));
+		Run(1.1f);
+		Assert.Equal(0, sky.transform.childCount);
+		Assert.True(fish.GetBool("Jump"));
+		Run(1.1f);
+		Transform bird = sky.transform.GetChild(0);
+		Vector3 offset = bird.position - Player.transform.position;
+		Assert.InRange(new Vector3(offset.x, 0f, offset.z).magnitude, 29f, 40.5f);
+		Assert.InRange(offset.y, 4.5f, 10f);
+		sky.SendMessage("OnTriggerExit", Player.GetComponent<Collider>());
+		Run(14f);
+		Assert.Equal(1, sky.transform.childCount);
+		Assert.True(Vector3.Distance(bird.position, Player.transform.position + offset) > 25f);
+		Run(1f);
+		Assert.Equal(0, sky.transform.childCount);
+	}
+
+	[Fact]
+	public void J2_FireballsArcFromTheirStartToTheirEndAndSplash()
+	{
+		EFFECT_FIREBALL volcano = null;
+		Level(content =>
+		{
+			Engine.RegisterResource("Effects/fx_lava_ball", BOOT.Node(null, "fx_lava_ball"));
+			Engine.RegisterResource("Effects/fx_lava_ball_splash", BOOT.Node(null, "fx_lava_ball_splash"));
+			volcano = Add<EFFECT_FIREBALL>(Inactive(content, "Lava"), "Volcano");
+			volcano.ActivationInterval = volcano.MaximumActivationInterval = 1f;
+			Add<SphereCollider>(volcano.gameObject, "start").radius = 0f;
+			Add<SphereCollider>(volcano.gameObject, "end").transform.position = new Vector3(10f, 0f, 0f);
+			volcano.transform.Find("end").GetComponent<SphereCollider>().radius = 0f;
+		});
+		Profile.EffectVolume = 0.5f;
+
+		volcano.transform.parent.gameObject.SetActive(true);
+		Run(1.1f);
+		Transform ball = volcano.transform.Find("fx_lava_ball(Clone)");
+		Assert.Contains(FMOD_StudioSystem.instance.OneShots, shot => shot.path == "event:/Sfx/Background/Fireballs" && shot.volume == 0.5f);
+		Assert.NotNull(Find("fx_lava_ball_splash(Clone)"));
+		Run(0.9f);
+		Assert.InRange(ball.position.x, 4f, 6f);
+		Assert.True(ball.position.y > 2.5f);
+		Run(1.2f);
+		Assert.InRange(ball.position.x, 9.9f, 10.2f);
+		Assert.NotNull(Find("fx_lava_ball_splash(Clone)"));
+		Run(1f);
+		Assert.True(ball == null);
+	}
+
+	[Fact]
+	public void J2_SteamBurstsRotationFadeAndUnderlineRunOverTime()
+	{
+		ParticleSystem steam = null;
+		Transform mill = null, underline = null;
+		SpriteRenderer ghost = null;
+		Level(content =>
+		{
+			content = Inactive(content, "Ambient");
+			steam = Add<ParticleSystem>(content, "Steam");
+			EFFECT_RANDOM_ACTIVATION vent = steam.gameObject.AddComponent<EFFECT_RANDOM_ACTIVATION>();
+			vent.MinimumActivationIntervalTime = vent.MaximumActivationIntervalTime = 1f;
+			mill = Add<EFFECT_ROTATE>(content, "Mill").transform;
+			mill.GetComponent<EFFECT_ROTATE>().RotationAngle = new Vector3(0f, 0.9f, 0f);
+			ghost = Add<SpriteRenderer>(content, "Ghost");
+			ghost.gameObject.AddComponent<alpha_over_time>().TimeToLive = 2f;
+			underline = Add<EFFECT_CHAPTER_UNDERLINE>(content, "Underline").transform;
+			underline.GetComponent<EFFECT_CHAPTER_UNDERLINE>().finalXScale = 2f;
+		});
+		Run(0.5f);
+		steam.transform.parent.gameObject.SetActive(true);
+		Run(1.5f);
+		Assert.True(steam.isPlaying);
+		Assert.Contains(FMOD_StudioSystem.instance.OneShots, shot => shot.path == "event:/Sfx/Background/Steam");
+		Assert.InRange(ghost.material.color.a, 0.2f, 0.3f);
+		Assert.InRange(underline.localScale.x, 0.95f, 1.05f);
+		Run(2f);
+		Assert.False(steam.isPlaying);
+		Assert.True(ghost == null);
+		Assert.InRange(underline.localScale.x, 1.99f, 2.05f);
+		Assert.True(underline.GetComponent<EFFECT_CHAPTER_UNDERLINE>() == null);
+		Assert.InRange(mill.eulerAngles.y, 314f, 320f);
+	}
+	#endregion
 }
