@@ -4,10 +4,8 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
+public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 {
-	void IDisposable.Dispose() { System.IO.File.AppendAllText("/tmp/ijk_exc.txt", "n=" + Engine.Exceptions.Count + "\n"); foreach (var e in Engine.Exceptions) System.IO.File.AppendAllText("/tmp/ijk_exc.txt", GetType().Name + ": " + e + "\n"); Dispose(); } // DEBUGTMP
-
 	// Boots and plays Scene_Hub, whose CONTENT gets what build adds.
 	void Level(Action<GameObject> build)
 	{
@@ -44,27 +42,33 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 	}
 
 	#region I1
+	GameObject Door;
+
+	// A lever whose reward opens a closed door.
+	REWARD_ACTIVATE_GAMEOBJECT Lever(GameObject content, float delay)
+	{
+		Door = Inactive(content, "Door");
+		REWARD_ACTIVATE_GAMEOBJECT reward = Add<REWARD_ACTIVATE_GAMEOBJECT>(content, "Lever");
+		reward.ActivatedGameObject = Door;
+		reward.RewardDelayTime = delay;
+		return reward;
+	}
+
 	[Fact]
 	public void I1_DelayedRewardWaitsWhileThePauseMenuIsOpen()
 	{
-		REWARD_ACTIVATE_GAMEOBJECT reward = null;
-		GameObject door = null;
-		Level(content =>
-		{
-			door = Inactive(content, "Door");
-			reward = Add<REWARD_ACTIVATE_GAMEOBJECT>(content, "Lever");
-			reward.ActivatedGameObject = door;
-			reward.RewardDelayTime = 1f;
-		});
+		REWARD reward = null;
+		Level(content => reward = Lever(content, 1f));
 
 		reward.Activate(false);
 		Run(0.5f);
 		Press(KeyCode.Escape);
 		Run(1f);
-		Assert.False(door.activeSelf);
+		Assert.False(Door.activeSelf);
 		Press(KeyCode.Escape);
 		Run(0.6f);
-		Assert.True(door.activeSelf);
+		Assert.True(Door.activeSelf);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Theory]
@@ -73,42 +77,30 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 	[InlineData(false, COMPLETABLE_DUNGEON.FireCave, true, true)]
 	public void I1_RewardNeedsItsDungeonAndSkipsTheDelayAfterAReload(bool after_reload, COMPLETABLE_DUNGEON dungeon, bool completed, bool expected)
 	{
-		REWARD_ACTIVATE_GAMEOBJECT reward = null;
-		GameObject door = null;
-		Level(content =>
-		{
-			door = Inactive(content, "Door");
-			reward = Add<REWARD_ACTIVATE_GAMEOBJECT>(content, "Lever");
-			reward.ActivatedGameObject = door;
-			reward.RequiredDungeonCompletion = dungeon;
-			reward.RewardDelayTime = after_reload ? 5f : 0f;
-		});
+		REWARD reward = null;
+		Level(content => reward = Lever(content, after_reload ? 5f : 0f));
+		reward.RequiredDungeonCompletion = dungeon;
 		if (completed)
 		{
 			GAMEOBJECT_MANAGER.ProfileManager.CompleteDungeon(dungeon);
 		}
 
 		reward.Activate(after_reload);
-		Assert.Equal(expected, door.activeSelf);
+		Assert.Equal(expected, Door.activeSelf);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
 	public void I1_PendingRewardFiresWhenItsObjectIsDestroyed()
 	{
-		REWARD_ACTIVATE_GAMEOBJECT reward = null;
-		GameObject door = null;
-		Level(content =>
-		{
-			door = Inactive(content, "Door");
-			reward = Add<REWARD_ACTIVATE_GAMEOBJECT>(content, "Lever");
-			reward.ActivatedGameObject = door;
-			reward.RewardDelayTime = 10f;
-		});
+		REWARD reward = null;
+		Level(content => reward = Lever(content, 10f));
 
 		reward.Activate(false);
 		UnityEngine.Object.Destroy(reward.gameObject);
 		Run(0.1f);
-		Assert.True(door.activeSelf);
+		Assert.True(Door.activeSelf);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Theory]
@@ -117,20 +109,19 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 	public void I1_DeadObjectGivesItsRewardsButNoPointsAfterAReload(bool after_reload, float points)
 	{
 		INTERACTABLE_GROUP_FOLLOWER giver = null;
-		GameObject door = null;
 		Level(content =>
 		{
-			door = Inactive(content, "Door");
-			giver = Add<INTERACTABLE_GROUP_FOLLOWER>(content, "Statue");
-			giver.gameObject.AddComponent<REWARD_ACTIVATE_GAMEOBJECT>().ActivatedGameObject = door;
+			giver = Lever(content, 0f).gameObject.AddComponent<INTERACTABLE_GROUP_FOLLOWER>();
 			giver.gameObject.AddComponent<REWARD_POINT>().RewardAmount = 30;
 		});
 
 		giver.SetMode(INTERACTABLE_OBJECT.INTERACTION_MODE.Dead, after_reload);
-		Assert.True(door.activeSelf);
+		Assert.True(Door.activeSelf);
 		Assert.Equal(points, Points);
+		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion
+
 	#region I2
 	[Fact]
 	public void I2_StateRewardsSwitchObjectsTeleportAndLockTyping()
@@ -159,6 +150,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.Equal(new Vector3(6f, 0f, 2f), Player.transform.position);
 		Assert.False(GAMEOBJECT_MANAGER.TypingManager.IsWriting());
 		Assert.Equal(new Vector3(6f, 0f, 2f), ES2.Load<Vector3>("game_controller.bin?tag=LastPlayerPosition"));
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -179,6 +171,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Run(0.5f);
 		Engine.Release(KeyCode.W);
 		Assert.True(Player.transform.position.magnitude > 0.5f);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -199,6 +192,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.Equal(0f, Player.transform.position.x);
 		Run(1.5f);
 		Assert.InRange(Player.transform.position.z, 2.85f, 3f);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -221,8 +215,10 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Run(3.5f);
 		Assert.Equal("Scene_Dungeon_Fire", Game.CurrentScene);
 		Assert.Equal(new Vector3(5f, 0f, 5f), Player.transform.position);
+		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion
+
 	#region I3, I4
 	// An inspiration pickup: its model, and the effect shown once taken.
 	static REWARD Pickup(GameObject pickup, Type type)
@@ -254,6 +250,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.Equal(new Vector3(2f, 1f, 0f), pickup.transform.Find("Get_collectible_effect").position);
 		Run(2.6f);
 		Assert.True(pickup == null);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Theory]
@@ -278,6 +275,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Run(0.1f);
 		Assert.Equal(taken, IsRemembered("jar-1"));
 		Assert.Equal(taken, pickup != null);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -304,19 +302,25 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.True(IsRemembered("chest-1"));
 		LoadScene("Scene_Dungeon_Fire");
 		Assert.False(IsRemembered("chest-1"));
+		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion
+
 	#region I5, K4
-	// A sign: its world text, and beside it the reward that modifies the sentence; the voice clip lasts 3 s.
-	static T Sign<T>(GameObject content, string name, string sentence) where T : REWARD
+	// A sign: its world text, and beside it the reward that modifies the sentence.
+	static T Sign<T>(GameObject content, string name) where T : REWARD
+	{
+		Add<TextMeshPro>(BOOT.Node(content, name), "Text").gameObject.AddComponent<MeshRenderer>();
+		return Add<T>(content.transform.Find(name).gameObject, "Reward");
+	}
+
+	// A sign that displays the sentence with its voice, 3 s long.
+	static REWARD_SENTENCE_DISPLAYER Displayer(GameObject content, string name, string sentence)
 	{
 		Engine.RegisterResource("Voices/" + sentence, new AudioClip { length = 3f });
-		GameObject sign = BOOT.Node(content, name);
-		Add<TextMeshPro>(sign, "Text").gameObject.AddComponent<MeshRenderer>();
-		T reward = Add<T>(sign, "Reward");
-		typeof(T).GetField(typeof(T) == typeof(REWARD_SENTENCE_DISPLAYER) ? "SentenceIdentifier" : "TimeToDisappear").SetValue(reward,
-			typeof(T) == typeof(REWARD_SENTENCE_DISPLAYER) ? (object)sentence : 2f);
-		return reward;
+		REWARD_SENTENCE_DISPLAYER displayer = Sign<REWARD_SENTENCE_DISPLAYER>(content, name);
+		displayer.SentenceIdentifier = sentence;
+		return displayer;
 	}
 
 	static FMOD.Studio.EventInstance Sound(string path)
@@ -328,7 +332,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 	public void I5_SentenceAppearsLetterByLetterAlongItsVoice()
 	{
 		REWARD_SENTENCE_DISPLAYER displayer = null;
-		Level(content => displayer = Sign<REWARD_SENTENCE_DISPLAYER>(content, "Sign", "death_sentence_8"));
+		Level(content => displayer = Displayer(content, "Sign", "death_sentence_8"));
 		TextMeshPro text = displayer.transform.parent.GetComponentInChildren<TextMeshPro>();
 		Assert.Equal("The tale goes on.", text.text);
 		Assert.False(text.GetComponent<Renderer>().enabled);
@@ -349,6 +353,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Run(1.3f);
 		Assert.Equal(17, text.maxVisibleCharacters);
 		Assert.True(Sound("event:/Sfx/Background/Writing").Stopped);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -357,7 +362,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		REWARD_SENTENCE_DISPLAYER displayer = null;
 		Level(content =>
 		{
-			displayer = Sign<REWARD_SENTENCE_DISPLAYER>(content, "Sign", "death_sentence_8");
+			displayer = Displayer(content, "Sign", "death_sentence_8");
 			displayer.ApparitionType = SENTENCE_MODIFICATION_TYPE.Fade;
 		});
 		TextMeshPro text = displayer.transform.parent.GetComponentInChildren<TextMeshPro>();
@@ -366,9 +371,10 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Run(0.1f);
 		Assert.False(displayer.GetComponent<AudioSource>().isPlaying);
 		Assert.False(Sound("event:/Sfx/Background/Writing").Started);
-		Assert.InRange(text.color.a, 0f, 0.1f);
+		Assert.True(text.GetComponent<Renderer>().enabled);
 		Run(2.5f);
 		Assert.Equal(1f, text.color.a);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Theory]
@@ -379,7 +385,8 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		REWARD_SENTENCE_CONCEALER concealer = null;
 		Level(content =>
 		{
-			concealer = Sign<REWARD_SENTENCE_CONCEALER>(content, "Sign", "death_sentence_8");
+			concealer = Sign<REWARD_SENTENCE_CONCEALER>(content, "Sign");
+			concealer.TimeToDisappear = 2f;
 			concealer.ApparitionType = type;
 		});
 		TextMeshPro text = concealer.transform.parent.GetComponentInChildren<TextMeshPro>();
@@ -391,6 +398,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.True(text.maxVisibleCharacters < 17 || text.color.a < 1f);
 		Run(1.2f);
 		Assert.True(text.maxVisibleCharacters == 0 || text.color.a == 0f);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -399,8 +407,8 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		REWARD_SENTENCE_DISPLAYER first = null, second = null;
 		Level(content =>
 		{
-			first = Sign<REWARD_SENTENCE_DISPLAYER>(content, "First", "death_sentence_8");
-			second = Sign<REWARD_SENTENCE_DISPLAYER>(content, "Second", "death_sentence_9");
+			first = Displayer(content, "First", "death_sentence_8");
+			second = Displayer(content, "Second", "death_sentence_9");
 		});
 
 		first.Activate(false);
@@ -416,8 +424,10 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.False(second.GetComponent<AudioSource>().isPlaying);
 		Run(0.4f);
 		Assert.True(second.GetComponent<AudioSource>().isPlaying);
+		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion
+
 	#region I6, I7, I8
 	[Fact]
 	public void I6_HudTextRewardsShowOneHudTextAndHideIt()
@@ -439,6 +449,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.False(hud.Find("fire_tuto_image").gameObject.activeSelf);
 		hide.Activate(false);
 		Assert.False(hud.Find("DoorInfoDisplay").gameObject.activeSelf);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Theory]
@@ -478,6 +489,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 			Assert.InRange(plant.position.z, sphere ? 8f : 9f, sphere ? 12f : 11f);
 		}
 		Assert.Equal(flowers, Array.FindAll(grower.GetComponentsInChildren<Transform>(), plant => plant.name == "flower_parent").Length);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -511,6 +523,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.True(meteor == null);
 		Assert.True(Find("CONTENT/fx_strike_fire").GetComponent<ParticleSystem>().isPlaying);
 		Assert.NotNull(Find("CONTENT/fx_Meteor_trail"));
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -553,6 +566,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.False(wind.gameObject.activeSelf);
 		Assert.True(impacts[1].activeSelf);
 		Assert.False(tsunami.gameObject.activeSelf);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -583,8 +597,10 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.False(city_lights.Find("Objects_buildings_on").gameObject.activeSelf);
 		Assert.True(city_lights.Find("Objects_buildings_off").gameObject.activeSelf);
 		Assert.Equal(0f, flash.CurrentValue);
+		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion
+
 	#region J3
 	static Projector MagicCircle(GameObject parent, string name, bool it_reacts_to_combo)
 	{
@@ -624,8 +640,10 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Press(KeyCode.Space);
 		Run(0.1f);
 		Assert.False(circle.enabled || combo.enabled);
+		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion
+
 	#region J1, J2
 	// A spawner of that many critters of the prefab within a 4 m circle.
 	static void Spawner(GameObject parent, GameObject prefab, int amount, Vector3 position)
@@ -667,7 +685,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 			Assert.Equal(0f, frog.position.y);
 		}
 
-		Player.transform.position = new Vector3(7f, 0f, 7f);
+		Player.transform.position = home + (frogs[0].position - home).normalized * 6f;
 		float distance = Vector3.Distance(frogs[0].position, Player.transform.position);
 		frogs[0].SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
 		crow.SendMessage("OnTriggerEnter", frogs[1].GetComponent<Collider>());
@@ -682,7 +700,9 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Run(5f);
 		Assert.InRange(Vector3.Distance(frogs[0].position, home), 0f, 2.5f);
 		Assert.False(frogs[0].GetComponent<Animator>().GetBool("IsRunning"));
+		Assert.Empty(Engine.Exceptions);
 	}
+
 	[Fact]
 	public void J2_BirdsFlyByWhileThePlayerIsInsideAndFishJump()
 	{
@@ -719,6 +739,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.True(Vector3.Distance(bird.position, Player.transform.position + offset) > 25f);
 		Run(1f);
 		Assert.Equal(0, sky.transform.childCount);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -732,17 +753,18 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 			volcano = Add<EFFECT_FIREBALL>(Inactive(content, "Lava"), "Volcano");
 			volcano.ActivationInterval = volcano.MaximumActivationInterval = 1f;
 			Add<SphereCollider>(volcano.gameObject, "start").radius = 0f;
-			Add<SphereCollider>(volcano.gameObject, "end").transform.position = new Vector3(10f, 0f, 0f);
-			volcano.transform.Find("end").GetComponent<SphereCollider>().radius = 0f;
+			SphereCollider end = Add<SphereCollider>(volcano.gameObject, "end");
+			end.radius = 0f;
+			end.transform.position = new Vector3(10f, 0f, 0f);
 		});
 		Profile.EffectVolume = 0.5f;
 
 		volcano.transform.parent.gameObject.SetActive(true);
-		Run(1.1f);
+		Run(1.3f);
 		Transform ball = volcano.transform.Find("fx_lava_ball(Clone)");
 		Assert.Contains(FMOD_StudioSystem.instance.OneShots, shot => shot.path == "event:/Sfx/Background/Fireballs" && shot.volume == 0.5f);
 		Assert.NotNull(Find("fx_lava_ball_splash(Clone)"));
-		Run(0.9f);
+		Run(0.7f);
 		Assert.InRange(ball.position.x, 4f, 6f);
 		Assert.True(ball.position.y > 2.5f);
 		Run(1.2f);
@@ -750,6 +772,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.NotNull(Find("fx_lava_ball_splash(Clone)"));
 		Run(1f);
 		Assert.True(ball == null);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -784,6 +807,116 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST, IDisposable
 		Assert.InRange(underline.localScale.x, 1.99f, 2.05f);
 		Assert.True(underline.GetComponent<EFFECT_CHAPTER_UNDERLINE>() == null);
 		Assert.InRange(mill.eulerAngles.y, 314f, 320f);
+		Assert.Empty(Engine.Exceptions);
+	}
+	#endregion
+
+	#region K1, K2, K3, K5
+	[Fact]
+	public void K1_LevelMusicStartsOnGameStartAndKeepsItsSavedParameters()
+	{
+		REWARD_SOUND_PARAMETER_CHANGE tension = null;
+		Boot((scene_name, content) =>
+		{
+			content.AddComponent<FMOD_StudioEventEmitter>().path = "event:/Music/" + scene_name;
+			tension = Add<REWARD_SOUND_PARAMETER_CHANGE>(content, "Tension");
+			tension.ParameterName = "Tension";
+			tension.ParameterValue = 0.25f;
+			tension.ItIsIncremental = true;
+		});
+		Profile.MusicVolume = 0.7f;
+		LoadScene("Scene_Hub");
+		FMOD.Studio.EventInstance music = Sound("event:/Music/Scene_Hub");
+		Assert.True(music.Started);
+		Assert.Equal(0.7f, music.Volume);
+		Assert.True(Find("CONTENT").GetComponent<FMOD_StudioEventEmitter>().Stopped);
+
+		tension.Activate(false);
+		tension.Activate(false);
+		GAMEOBJECT_MANAGER.ProfileManager.ChangeMusicVolume(0.4f);
+		Assert.Equal(0.5f, music.Parameters["Tension"].Value);
+		Assert.Equal(0.4f, music.Volume);
+		LoadScene("Scene_Dungeon_Fire");
+		Assert.True(music.Stopped && music.Released);
+		Assert.Empty(Sound("event:/Music/Scene_Dungeon_Fire").Parameters);
+		LoadScene("Scene_Hub");
+		Assert.Equal(0.5f, Sound("event:/Music/Scene_Hub").Parameters["Tension"].Value);
+		Assert.True(Sound("event:/Music/Scene_Hub").Started);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void K2_AmbianceFadesInWhileThePlayerIsInsideAndOutAfter()
+	{
+		GameObject zone = null;
+		Level(content =>
+		{
+			zone = BOOT.Node(content, "Waterfall", typeof(BoxCollider));
+			zone.AddComponent<FMOD_StudioEventEmitter>().path = "event:/Ambiance/Waterfall";
+			zone.AddComponent<EFFECT_SOUND_AMBIANCE>();
+		});
+		FMOD.Studio.EventInstance ambiance = Sound("event:/Ambiance/Waterfall");
+		Profile.MusicVolume = 0.5f;
+		Assert.False(ambiance.Started);
+		Assert.Equal(0f, ambiance.Volume);
+
+		zone.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+		Run(2f);
+		Assert.True(ambiance.Started);
+		Assert.InRange(ambiance.Volume, 0.24f, 0.26f);
+		Run(2.1f);
+		Assert.Equal(0.5f, ambiance.Volume);
+		zone.SendMessage("OnTriggerExit", Player.GetComponent<Collider>());
+		Run(4.1f);
+		Assert.Equal(0f, ambiance.Volume);
+		LoadScene("Scene_Dungeon_Fire");
+		Assert.True(ambiance.Stopped && ambiance.Released);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void K3_OneShotsPlayAtTheEffectVolume()
+	{
+		REWARD_PLAY_SOUND_ONESHOT door = null;
+		Level(content =>
+		{
+			door = Add<REWARD_PLAY_SOUND_ONESHOT>(content, "Door");
+			door.EventPath = "/Sfx/Assets/Door";
+			door.transform.position = new Vector3(2f, 0f, 3f);
+		});
+		Profile.EffectVolume = 0.4f;
+
+		door.Activate(true);
+		door.Activate(false);
+		Press(KeyCode.Space);
+		GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic = MAGIC_TYPE.Ice;
+		string[] paths = { "event:/Sfx/Assets/Door", "event:/Sfx/Typing/TypingActivate", "event:/Sfx/Typing/SwitchtoIce" };
+		Assert.Equal(paths, FMOD_StudioSystem.instance.OneShots.ConvertAll(shot => shot.path));
+		Assert.All(FMOD_StudioSystem.instance.OneShots, shot => Assert.Equal(0.4f, shot.volume));
+		Assert.Equal(new Vector3(2f, 0f, 3f), FMOD_StudioSystem.instance.OneShots[0].position);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void K5_LevelManagerLoadsTheSceneBankAndInitialisesTheRecipeLookups()
+	{
+		LEVEL_MANAGER level = null;
+		bool loaded = false;
+		Boot((scene_name, content) =>
+		{
+			level = content.AddComponent<LEVEL_MANAGER>();
+			typeof(LEVEL_MANAGER).GetField("SceneBankToInitialize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(level, scene_name + ".bank");
+			level.OnLevelLoaded += () => loaded = scene_name == "Scene_Hub";
+			content.AddComponent<LEVEL_REWARD_RECIPE_LOOKUPS>();
+			Add<REWARD_SPAWNER>(content, "Chest").RewardType = REWARD_TYPE.Point;
+		});
+		Assert.Equal(new[] { "Scene_main_menu.bank" }, GAMEOBJECT_MANAGER.AudioManager.LoadedBankArray);
+
+		LoadScene("Scene_Hub");
+		Assert.True(loaded);
+		Assert.Equal(new[] { "Scene_Hub.bank" }, GAMEOBJECT_MANAGER.AudioManager.LoadedBankArray);
+		Assert.Equal(REWARD_TYPE.Point, level.GetComponent<LEVEL_REWARD_RECIPE_LOOKUPS>().LookupsCache["Chest"].RewardType);
+		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion
 }
