@@ -357,7 +357,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 	}
 
 	[Fact]
-	public void I5_AfterAReloadTheSentenceFadesInWithoutVoiceOrWritingSound()
+	public void I5_AfterAReloadTheSentenceShowsWithoutVoiceOrWritingSound()
 	{
 		REWARD_SENTENCE_DISPLAYER displayer = null;
 		Level(content =>
