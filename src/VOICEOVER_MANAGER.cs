@@ -50,10 +50,6 @@ public class VOICEOVER_MANAGER : MonoBehaviour
 
     private void Update()
     {
-        // A paused voice is not playing: the next one waits for the game to go on
-        if (GAMEOBJECT_MANAGER.GameController.GameIsPaused)
-            return;
-
         if (NextVoiceOver.IsValid())
         {
             NextVoiceOver.Delay -= Time.deltaTime;

@@ -414,15 +414,14 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 		first.Activate(false);
 		second.Activate(false);
 		Run(1f);
-		Press(KeyCode.Escape);
-		Run(5f);
-		Assert.False(first.GetComponent<AudioSource>().isPlaying);
-		Assert.False(second.GetComponent<AudioSource>().isPlaying);
-		Press(KeyCode.Escape);
-		Run(1.8f);
 		Assert.True(first.GetComponent<AudioSource>().isPlaying);
 		Assert.False(second.GetComponent<AudioSource>().isPlaying);
-		Run(0.4f);
+		Run(2.5f);
+		Assert.False(first.GetComponent<AudioSource>().isPlaying);
+		Assert.True(second.GetComponent<AudioSource>().isPlaying);
+		Press(KeyCode.Escape);
+		Assert.False(second.GetComponent<AudioSource>().isPlaying);
+		Press(KeyCode.Escape);
 		Assert.True(second.GetComponent<AudioSource>().isPlaying);
 		Assert.Empty(Engine.Exceptions);
 	}
