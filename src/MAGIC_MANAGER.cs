@@ -211,7 +211,7 @@ public class MAGIC_MANAGER : MonoBehaviour, ISaveable
 
     public bool IsMagicAvailable(MAGIC_TYPE magic_type)
     {
-        if (magic_type == MAGIC_TYPE.Neutral || GAMEOBJECT_MANAGER.GameController.GameIsInArenaMode)
+        if (magic_type == MAGIC_TYPE.Neutral || magic_type == MAGIC_TYPE.None || GAMEOBJECT_MANAGER.GameController.GameIsInArenaMode)
             return true;
 
         return !GAMEOBJECT_MANAGER.SkillManager.IsSkillLocked( ConvertMagicType(magic_type) );

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Object: names, Unity's null rule for destroyed objects, Instantiate, Destroy and the object queries.
+// Stand-in for UnityEngine.Object: names, Unity's null rule for destroyed objects, Instantiate, Destroy and the object queries;
+// the scripts' finalizers are not run (they would touch the game from the finalizer thread, beside the frame loop).
 using System;
 using System.Collections.Generic;
 
@@ -10,6 +11,11 @@ namespace UnityEngine
 		readonly int InstanceId = ++NextInstanceId;
 		string ObjectName = "";
 		internal bool IsDestroyed;
+
+		public Object()
+		{
+			GC.SuppressFinalize(this);
+		}
 
 		public virtual string name
 		{
