@@ -45,7 +45,9 @@ public class D_MAGIC : GAME_TEST
 		});
 		foreach (string magic in new[] { "fire", "ice", "lightning", "neutral", "wind", "none" })
 		{
-			Engine.RegisterResource("Effects/fx_prepare_" + magic, BOOT.Node(null, "fx_prepare_" + magic, typeof(ParticleSystem), typeof(EFFECT_SPELL)));
+			GameObject spell = BOOT.Node(null, "fx_prepare_" + magic, typeof(ParticleSystem), typeof(EFFECT_SPELL));
+			BOOT.Node(spell, "light", typeof(Light));
+			Engine.RegisterResource("Effects/fx_prepare_" + magic, spell);
 		}
 		foreach (string effect in new[] { "piou", "monsters_death" })
 		{
@@ -164,15 +166,19 @@ public class D_MAGIC : GAME_TEST
 	[Theory]
 	[InlineData(MAGIC_TYPE.Neutral, "spell_is_typing", "cast_spell")]
 	[InlineData(MAGIC_TYPE.Wind, "lightning_spell_is_typing", "cast_lightning_spell")]
-	public void D1_SpellsQueueAndLaunchOneByOneWithTheAnimationOfTheMagic(MAGIC_TYPE magic, string typing_parameter, string cast_parameter)
+	public void D1_SpellsQueueAndLaunchOneByOneWithTheAnimationOfTheMagicAndTheComboLight(MAGIC_TYPE magic, string typing_parameter, string cast_parameter)
 	{
 		Play(-6f, 6f);
+		string first = Enemies[0].GetCurrentText();
+		string second = Enemies[1].GetCurrentText();
 		Magic.CurrentSelectedMagic = magic;
 		Press(KeyCode.Space);
-		Type(Enemies[0].GetCurrentText().Substring(0, 1));
+		Type(first.Substring(0, 1));
 		Assert.True(PlayerAnimator.GetBool(typing_parameter));
 
-		Type(Enemies[0].GetCurrentText().Substring(1) + Enemies[1].GetCurrentText());
+		Type(first.Substring(1) + second.Substring(0, 1));
+		Assert.Equal(0.5f, Player.GetComponentsInChildren<Light>().Last().intensity);
+		Type(second.Substring(1));
 		Assert.Equal(2, PlayerAnimator.GetInteger(cast_parameter));
 		Run(0.3f);
 		Assert.Equal(1, PlayerAnimator.GetInteger(cast_parameter));
