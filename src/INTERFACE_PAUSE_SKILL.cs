@@ -161,6 +161,7 @@ public class INTERFACE_PAUSE_SKILL : INTERFACE_BASE
         gameObject.SetActive(false);
         OnToggle += INTERFACE_PAUSE_SKILL_OnToggle;
         GAMEOBJECT_MANAGER.SkillManager.OnSkillLevelChanged += SkillManager_OnSkillLevelChanged;
+        GAMEOBJECT_MANAGER.SkillManager.OnSkillUnlocked += SkillManager_OnSkillUnlocked;
 	}
 
 

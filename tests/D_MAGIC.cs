@@ -467,6 +467,8 @@ public class D_MAGIC : GAME_TEST
 		Assert.Equal("You walk faster.", velocity.Find("DescriptionTemplate").GetComponent<TextMeshProUGUI>().text);
 		Assert.Equal(1, ES2.LoadArray<int>("skill_manager.bin?tag=SkillLevelArray")[(int)LEVELABLE_ATTRIBUTE.Velocity]);
 		Assert.Equal(1, ES2.Load<int>("skill_manager.bin?tag=UnassignedSkillPointCount"));
+		GAMEOBJECT_MANAGER.MagicManager.UnlockMagic(MAGIC_TYPE.Fire);
+		Assert.True(SkillCanvas.Find("Fire").gameObject.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
 
