@@ -112,7 +112,7 @@ public class INTERACTABLE_EXTINGUISHABLE_TORCH : INTERACTABLE_WORLD_TEXT
 
                     // Hide the torch, enable reveal ability
                     SetMode(INTERACTABLE_OBJECT.INTERACTION_MODE.Inactive, false);
-                    Reset();
+                    HardReset();
                     GAMEOBJECT_MANAGER.TypingManager.AddWorldText(this);
                     if (GAMEOBJECT_MANAGER.TypingManager.IsWriting()) {
                         ChangeRenderer(true);

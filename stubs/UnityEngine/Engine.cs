@@ -25,8 +25,16 @@ namespace UnityEngine
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 
 		// A fresh engine: every object is gone (and reads as destroyed), time, input, resources and scenes start again.
+		// As when the player stops, the awake scripts of the live objects get their OnDestroy first.
 		public static void Reset()
 		{
+			foreach (GameObject game_object in Objects.ToArray())
+			{
+				if (!game_object.IsDestroyed && game_object.transform.parent == null)
+				{
+					SendDestroy(game_object);
+				}
+			}
 			foreach (GameObject game_object in Objects)
 			{
 				game_object.IsDestroyed = true;
