@@ -88,6 +88,7 @@ public class INTERACTABLE_EXQUISITE_CORPSE : INTERACTABLE_WORLD_TEXT
 		switch(CurrentMode)
 		{
 			case INTERACTION_MODE.Changing:
+				SetMode(INTERACTION_MODE.Active, false);
 			break;
 			case INTERACTION_MODE.Active:
 				GAMEOBJECT_MANAGER.TileManagerLayer.RegisterUsedInteractable(UniqueIdentifier);

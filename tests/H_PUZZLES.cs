@@ -364,4 +364,237 @@ public class H_PUZZLES : GAME_TEST
 		Assert.All(doors, door => Assert.Equal("", door.GetCurrentText()));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void H7_DynamoChargedByWordsDecaysAndFinishesAtFullCharge()
+	{
+		INTERACTABLE_DYNAMO dynamo = null;
+		Play(content =>
+		{
+			dynamo = Word<INTERACTABLE_DYNAMO>(BOOT.Node(Zone(content), "machine", typeof(MeshRenderer)), "dynamo", 0f, typeof(Animation), typeof(ParticleSystem));
+			dynamo.GetComponent<Animation>().AddClip(new AnimationClip(), "spin");
+			dynamo.ChargeRequired = 5;
+			dynamo.ChargeGainedPerWord = 2;
+			dynamo.ChargeDecayPerSecond = 0.5f;
+		});
+		AnimationState spin = dynamo.GetComponent<Animation>()["spin"];
+		dynamo.GetComponent<ParticleSystem>().Stop();
+		TypeWord(dynamo);
+		TypeWord(dynamo);
+		Assert.InRange(spin.speed, 2f, 3f);
+		Run(8f);
+		Assert.InRange(spin.speed, 0.05f, 0.5f);
+
+		TypeWord(dynamo);
+		Assert.NotEqual("", dynamo.GetCurrentText());
+		TypeWord(dynamo);
+		TypeWord(dynamo);
+
+		Assert.Equal("", dynamo.GetCurrentText());
+		Assert.True(dynamo.GetComponent<ParticleSystem>().isPlaying);
+		Assert.Equal(0f, Find("machine").GetComponent<Renderer>().material.GetFloat("_IsActive"));
+		Assert.True(Saved("dynamo"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Windmills side by side, the first showing the word that sends the gust.
+	static INTERACTABLE_WINDMILL[] Windmills(GameObject parent)
+	{
+		GameObject mills = BOOT.Node(parent, "mills");
+		INTERACTABLE_WINDMILL[] windmills = Enumerable.Range(0, 3).Select(i => Word<INTERACTABLE_WINDMILL>(mills, "mill_" + i, i * 5f - 5f, typeof(BoxCollider))).ToArray();
+		foreach (INTERACTABLE_WINDMILL windmill in windmills)
+		{
+			BOOT.Node(windmill.gameObject, "a_wind_mill", typeof(Animation));
+			windmill.TimeToStop = 2f;
+		}
+		windmills[0].ItShouldDisplayWord = true;
+		return windmills;
+	}
+
+	static void Blow(EFFECT_WIND_BLOWING gust, INTERACTABLE_WINDMILL windmill)
+	{
+		gust.SendMessage("OnTriggerEnter", windmill.GetComponent<Collider>());
+	}
+
+	static bool Turning(INTERACTABLE_WINDMILL windmill, string clip)
+	{
+		return windmill.transform.Find("a_wind_mill").GetComponent<Animation>().IsPlaying(clip);
+	}
+
+	[Fact]
+	public void H8_OneGustReachingEveryWindmillInTimeSetsThemAllTurning()
+	{
+		INTERACTABLE_WINDMILL[] windmills = null;
+		Play(content => windmills = Windmills(Zone(content)));
+		Prefab("Effects/fx_puzzle_wind_blow", typeof(SphereCollider), typeof(EFFECT_WIND_BLOWING));
+
+		TypeWord(windmills[0]);
+		EFFECT_WIND_BLOWING gust = UnityEngine.Object.FindObjectOfType<EFFECT_WIND_BLOWING>();
+		Blow(gust, windmills[0]);
+		Blow(gust, windmills[1]);
+		Assert.True(Turning(windmills[1], "a_wind_mill_activated"));
+		Run(1f);
+		Blow(gust, windmills[2]);
+
+		Assert.All(windmills, windmill => Assert.True(Turning(windmill, "a_wind_mill_loop") && Saved(windmill.name)));
+		Assert.Equal("", windmills[0].GetCurrentText());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(MAGIC_TYPE.Ice, "_freezing")]
+	[InlineData(MAGIC_TYPE.Fire, "_burning")]
+	public void H9_GroupLeaderWordFreezesOrBurnsItsFollowersAway(MAGIC_TYPE magic, string shader_value)
+	{
+		INTERACTABLE_GROUP_LEADER leader = null;
+		INTERACTABLE_GROUP_FOLLOWER[] followers = null;
+		Play(content =>
+		{
+			leader = Word<INTERACTABLE_GROUP_LEADER>(Zone(content), "leader", 0f);
+			leader.MagicType = magic;
+			leader.TimeToChange = 1f;
+			followers = Enumerable.Range(0, 2).Select(i => BOOT.Node(Zone(content), "follower_" + i, typeof(MeshRenderer), typeof(NavMeshObstacle), typeof(Animation))).Select(node => node.AddComponent<INTERACTABLE_GROUP_FOLLOWER>()).ToArray();
+			leader.InteractableGroupArray = followers;
+			Array.ForEach(followers, follower => follower.GetComponent<NavMeshObstacle>().carving = true);
+		});
+		ParticleSystem freezing = Prefab("f_ice_freezing", typeof(MeshRenderer), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		freezing.duration = freezing.startLifetime = 1f;
+		Engine.RegisterResource("freezing_mat_end", new Material(Shader.Find("Standard")) { name = "freezing_mat_end" });
+		Material[] materials = followers.Select(follower => follower.GetComponent<Renderer>().material).ToArray();
+		GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic = magic;
+
+		TypeWord(leader);
+		Assert.True(Saved("leader"));
+		Run(1.5f);
+		Assert.All(followers, follower => Assert.False(follower.GetComponent<NavMeshObstacle>().carving));
+		GameObject ice = Find("f_ice_freezing(Clone)");
+		Assert.True((magic == MAGIC_TYPE.Ice ? ice.GetComponent<Renderer>().material : materials[0]).GetFloat(shader_value) > 0f);
+		Run(1f);
+
+		Assert.All(followers, follower => Assert.True(follower == null));
+		Assert.True(magic != MAGIC_TYPE.Ice || ice.GetComponent<Renderer>().sharedMaterial.name == "freezing_mat_end");
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void H10_ExquisiteCorpseSentenceDropsAPiecePerWordAndGoesWhenAllIsTyped()
+	{
+		INTERACTABLE_EXQUISITE_CORPSE corpse = null;
+		Play(content =>
+		{
+			corpse = Word<INTERACTABLE_EXQUISITE_CORPSE>(Zone(content), "corpse", 0f);
+			GameObject pieces = BOOT.Node(corpse.gameObject, "intermediate_parent");
+			for (int i = 0; i < 8; i++)
+			{
+				BOOT.Node(pieces, "piece_" + i, typeof(Animation)).GetComponent<Animation>().AddClip(new AnimationClip { length = 60f }, "exquisite_fall");
+			}
+		});
+		Animation[] pieces = corpse.GetComponentsInChildren<Animation>();
+		Assert.All(pieces, piece => Assert.True(piece.IsPlaying("exquisite_idle")));
+		string sentence = "";
+
+		for (int i = 1; i < 8; i++)
+		{
+			sentence += corpse.GetCurrentText() + " ";
+			TypeWord(corpse);
+			Assert.Equal(i, pieces.Count(piece => piece.IsPlaying("exquisite_fall")));
+		}
+		sentence += corpse.GetCurrentText();
+		TypeWord(corpse);
+
+		Assert.Matches("^the (fox|owl) (slowly|boldly) (eats|sees) the (red|big) (hat|cup) and$", sentence);
+		Assert.True(Saved("corpse"));
+		Assert.True(corpse == null);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Tiles side by side under one parent, the last one resetting the others; each has its paper material second.
+	static T[] Tiles<T>(GameObject parent, int count) where T : INTERACTABLE_OBJECT
+	{
+		GameObject tiles = BOOT.Node(parent, "tiles");
+		return Enumerable.Range(0, count).Select(i =>
+		{
+			GameObject tile = BOOT.Node(tiles, "tile_" + i, typeof(MeshRenderer), typeof(BoxCollider));
+			tile.GetComponent<Renderer>().sharedMaterials = new[] { new Material(Shader.Find("Standard")), new Material(Shader.Find("Standard")) };
+			T script = tile.AddComponent<T>();
+			script.UniqueIdentifier = tile.name;
+			return script;
+		}).ToArray();
+	}
+
+	static void Step(Component tile, string message = "OnTriggerEnter")
+	{
+		tile.SendMessage(message, Player.GetComponent<Collider>());
+	}
+
+	static Color Paper(Component tile)
+	{
+		return tile.GetComponent<Renderer>().materials[1].GetColor("_Diffusecolor");
+	}
+
+	[Fact]
+	public void H11_PianoTilesToggledByStepsResetAndAllActiveFinishSaved()
+	{
+		PIANO_TILES[] tiles = null;
+		Play(content =>
+		{
+			tiles = Tiles<PIANO_TILES>(Zone(content), 4);
+			tiles[3].ItIsResetTile = true;
+			Array.ForEach(tiles, tile => tile.ActiveColor = Color.red);
+		});
+		Step(tiles[0]);
+		Step(tiles[1]);
+		Run(1f);
+		Step(tiles[1]);
+		Run(1f);
+		Assert.Equal(new[] { Color.red, new Color() }, tiles.Take(2).Select(Paper));
+
+		Step(tiles[3]);
+		Run(1f);
+		Assert.Equal(new Color(), Paper(tiles[0]));
+		Array.ForEach(tiles.Take(3).ToArray(), tile => Step(tile));
+		Run(1f);
+
+		Assert.All(tiles, tile => Assert.True(Saved(tile.name)));
+		Assert.Equal(tiles[0].FinishedColor, Paper(tiles[0]));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static bool Pillar(TILE_GHOST tile)
+	{
+		return tile.transform.Find("ghost_pilars").gameObject.activeSelf;
+	}
+
+	[Fact]
+	public void H12_GhostTilePathFollowedInTimeFinishesSavedAndATimeoutStartsItAgain()
+	{
+		TILE_GHOST[] tiles = null;
+		Play(content =>
+		{
+			tiles = Tiles<TILE_GHOST>(Zone(content), 3);
+			for (int i = 0; i < 3; i++)
+			{
+				BOOT.Node(tiles[i].gameObject, "ghost_tile", typeof(Animation));
+				BOOT.Node(tiles[i].gameObject, "ghost_pilars");
+				BOOT.Node(tiles[i].gameObject, "active_particle", typeof(ParticleSystem));
+				tiles[i].TimeToActivate = 2f;
+				tiles[i].SequenceNextElement = i < 2 ? tiles[i + 1] : null;
+			}
+			tiles[0].ItIsFirst = true;
+		});
+		Assert.Equal(new[] { true, false, false }, tiles.Select(Pillar));
+		Step(tiles[1], "OnTriggerStay");
+		Step(tiles[0], "OnTriggerStay");
+		Assert.Equal(new[] { false, true, false }, tiles.Select(Pillar));
+		Run(2.1f);
+		Assert.Equal(new[] { true, false, false }, tiles.Select(Pillar));
+
+		Array.ForEach(tiles, tile => Step(tile, "OnTriggerStay"));
+
+		Assert.Equal(new[] { false, false, false }, tiles.Select(Pillar));
+		Assert.True(Saved("tile_2"));
+		Run(2.1f);
+		Assert.False(Pillar(tiles[0]));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
