@@ -227,7 +227,6 @@ public class H_PUZZLES : GAME_TEST
 		INTERACTABLE_BIG_CRYSTAL big_crystal = null;
 		INTERACTABLE_SMALL_CRYSTAL small_crystal = null;
 		INTERACTABLE_REPEATING_PATTERN hidden = null;
-		Material tile = null;
 		Light light = null;
 		Play(content =>
 		{
@@ -241,11 +240,11 @@ public class H_PUZZLES : GAME_TEST
 			big_crystal.LoopCurve = Curve(1f, 1f);
 			small_crystal = SmallCrystal(zone, "small_crystal", -20f);
 			hidden = Word<INTERACTABLE_REPEATING_PATTERN>(zone, "hidden", 3f, typeof(NavMeshObstacle), typeof(EFFECT_FOG), typeof(ParticleSystem));
-			tile = EmissiveTile(Part(content, "Tiles", 1), "tile").sharedMaterial;
+			EmissiveTile(Part(content, "Tiles", 1), "tile");
 			light = BOOT.Node(Part(content, "Lighting", 1), "light", typeof(Light)).GetComponent<Light>();
 			light.intensity = 2f;
 		});
-		tile = Find("CONTENT/Tiles/tiles (1)/tile").GetComponent<Renderer>().material;
+		Material tile = Find("CONTENT/Tiles/tiles (1)/tile").GetComponent<Renderer>().material;
 		Assert.False(hidden.ItIsRevealed);
 		Assert.True(small_crystal.ItIsRevealed);
 		Assert.Equal(0.1f, tile.GetFloat("_Emissivemult"));
@@ -595,6 +594,131 @@ public class H_PUZZLES : GAME_TEST
 		Assert.True(Saved("tile_2"));
 		Run(2.1f);
 		Assert.False(Pillar(tiles[0]));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A one-word obstacle: a fog that the word clears.
+	static INTERACTABLE_REPEATING_PATTERN Fog(GameObject parent, string name, float x)
+	{
+		return Word<INTERACTABLE_REPEATING_PATTERN>(parent, name, x, typeof(NavMeshObstacle), typeof(ParticleSystem), typeof(EFFECT_FOG));
+	}
+
+	static T Lock<T>(GameObject node, int lock_identifier) where T : INTERACTABLE_OBJECT
+	{
+		node.AddComponent<REWARD_LOCK>().LockIdentifier = lock_identifier;
+		T locked = node.AddComponent<T>();
+		locked.UniqueIdentifier = node.name;
+		return locked;
+	}
+
+	// A door and a teleporter under the lock of that identifier; the teleporter's exit is at (20, 0, 20).
+	static void Locks(GameObject parent, int lock_identifier)
+	{
+		GameObject door = BOOT.Node(parent, "door", typeof(NavMeshObstacle));
+		BOOT.Node(door, "a_door", typeof(Animation));
+		Lock<TILE_DOOR>(door, lock_identifier);
+		GameObject teleporter = BOOT.Node(parent, "teleporter");
+		GameObject tile = BOOT.Node(teleporter, "a_teleporter_tile");
+		BOOT.Node(tile, "a_light_pilars");
+		BOOT.Node(tile, "bottom_light", typeof(Light));
+		foreach (string particles in new string[] { "fx_paperbands_loop", "Enter_activated", "Enter_activated2" })
+		{
+			BOOT.Node(teleporter, particles, typeof(ParticleSystem));
+		}
+		TELEPORTER locked_teleporter = Lock<TELEPORTER>(teleporter, lock_identifier);
+		locked_teleporter.TeleporterExit = BOOT.Node(parent, "exit");
+		locked_teleporter.TeleporterExit.transform.position = new Vector3(20f, 0f, 20f);
+	}
+
+	static Vector3 TeleportedTo()
+	{
+		Step(Find("teleporter").transform);
+		Run(1f);
+		return Player.transform.position;
+	}
+
+	[Fact]
+	public void H13_KeyRewardOpensTheDoorsAndTeleportersOfItsLock()
+	{
+		INTERACTABLE_REPEATING_PATTERN chest = null;
+		Play(content =>
+		{
+			chest = Fog(Zone(content), "chest", 0f);
+			chest.gameObject.AddComponent<REWARD_KEY>().LockIdentifier = 7;
+			Locks(content, 7);
+		});
+		Animation door = Find("a_door").GetComponent<Animation>();
+		Assert.True(Find("door").GetComponent<NavMeshObstacle>().enabled);
+		Assert.NotEqual(new Vector3(20f, 0f, 20f), TeleportedTo());
+
+		TypeWord(chest);
+
+		Assert.False(Find("door").GetComponent<NavMeshObstacle>().enabled);
+		Assert.True(door.IsPlaying("a_door_open") && door["a_door_open"].speed == 1f);
+		Assert.True(Saved("door"));
+		Assert.True(Find("a_light_pilars").activeSelf);
+		Assert.Equal(new Vector3(20f, 0f, 20f), TeleportedTo());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void H14_LightSwitchWordLightsItsLampRevealingTheWordsAndEnemiesInItsRadius()
+	{
+		INTERACTABLE_REPEATING_PATTERN hidden = null;
+		COMBAT_ENEMY enemy = null;
+		REWARD_LIGHT lamp = null;
+		Play(content =>
+		{
+			lamp = BOOT.Node(content, "lamp", typeof(Light), typeof(SphereCollider)).AddComponent<REWARD_LIGHT>();
+			lamp.transform.position = new Vector3(10f, 0f, 30f);
+			lamp.GetComponent<SphereCollider>().radius = 5f;
+			lamp.GetComponent<Light>().intensity = 3f;
+			Fog(Zone(content), "switch", 0f).gameObject.AddComponent<REWARD_LIGHT_SWITCH>().LightSwitchedArray = new[] { lamp };
+			hidden = Fog(content, "hidden", 12f);
+			enemy = Word<COMBAT_ENEMY>(content, "enemy", 8f, typeof(SphereCollider));
+		});
+		lamp.SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
+		Assert.Equal(0f, lamp.GetComponent<Light>().intensity);
+		Assert.False(hidden.ItIsRevealed);
+
+		TypeWord(Find("switch").GetComponent<INTERACTABLE_TEXT>());
+
+		Assert.Equal(3f, lamp.GetComponent<Light>().intensity);
+		Assert.True(hidden.ItIsRevealed);
+		Assert.Equal(1, enemy.LightCount);
+		TypeWord(hidden);
+		Assert.Equal("", hidden.GetCurrentText());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void H15_LightCityZoneRewardActivatesTheStagesReachedAndTheEffectsOfItsOwn()
+	{
+		GameObject[] stages = new GameObject[7], effects = new GameObject[7];
+		Light[] lights = new Light[7];
+		INTERACTABLE_REPEATING_PATTERN word = null;
+		Play(content =>
+		{
+			word = Fog(Part(content, "Items/Zone_Start", 0), "word", 0f);
+			word.gameObject.AddComponent<REWARD_LIGHT_CITY_ZONE>().ZoneNumber = 2;
+			foreach (string parent in new string[] { "ManualElements/Decors", "ManualElements/Buildings", "Tiles" })
+			{
+				Part(content, parent, 0);
+			}
+			for (int stage = 0; stage < 7; stage++)
+			{
+				stages[stage] = Part(content, "ManualElements/Buildings", stage);
+				effects[stage] = Part(content, "ManualElements/Effects", stage);
+				lights[stage] = BOOT.Node(Part(content, "Lighting", stage), "light", typeof(Light)).GetComponent<Light>();
+				lights[stage].shadows = LightShadows.Hard;
+			}
+		});
+
+		TypeWord(word);
+
+		Assert.Equal(new[] { true, true, true, false, false, false, false }, stages.Select(stage => stage.activeSelf));
+		Assert.Equal(new[] { false, false, true, false, false, false, false }, effects.Select(effect => effect.activeSelf));
+		Assert.Equal(new[] { LightShadows.None, LightShadows.None, LightShadows.Hard }, lights.Take(3).Select(light => light.shadows));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
