@@ -99,6 +99,23 @@ public class H_PUZZLES : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact]
+	public void H1_TheChestMapIconShowsOnRevealedChestsFromKnowledgeLevelThree()
+	{
+		GameObject[] icons = new GameObject[2];
+		Play(content =>
+		{
+			icons[0] = BOOT.Node(Fog(Zone(content), "chest", 0f).gameObject, "MapIcon_chest");
+			icons[1] = BOOT.Node(Fog(content, "hidden_chest", 3f).gameObject, "MapIcon_chest");
+		});
+		Assert.False(icons[0].activeSelf || icons[1].activeSelf);
+
+		GAMEOBJECT_MANAGER.SkillManager.SetSkillLevel(LEVELABLE_ATTRIBUTE.Knowledge, 3, true);
+
+		Assert.True(icons[0].activeSelf);
+		Assert.False(icons[1].activeSelf);
+	}
+
 	[Theory]
 	[InlineData(typeof(EFFECT_CODE_CHEST), null, "a_code_chest_opening", "", "")]
 	[InlineData(typeof(EFFECT_PAPERCHEST), "Assets_hit_anim", "paperchest_opening", "", "")]
@@ -133,6 +150,7 @@ public class H_PUZZLES : GAME_TEST
 			}
 			obstacle.gameObject.AddComponent(effect);
 		});
+		// The spider nest's web fades with this material.
 		Engine.RegisterResource("spiderweb_2sidedpaper", new Material(Shader.Find("Custom/2sidedpaper")));
 		Animation animation = obstacle.GetComponent<Animation>();
 		Transform gone_object = gone == null ? null : gone == "" ? obstacle.transform : obstacle.transform.Find(gone);
@@ -150,11 +168,13 @@ public class H_PUZZLES : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// A one-second curve.
 	static AnimationCurve Curve(float from, float to)
 	{
 		return new AnimationCurve(new Keyframe(0f, from), new Keyframe(1f, to));
 	}
 
+	// A mine tile whose emissive material glows at 2.
 	static MeshRenderer EmissiveTile(GameObject parent, string name)
 	{
 		MeshRenderer tile = BOOT.Node(parent, name, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
@@ -163,6 +183,7 @@ public class H_PUZZLES : GAME_TEST
 		return tile;
 	}
 
+	// A small crystal lighting a sphere of radius 5 for 3 seconds, once its spell has hit it.
 	static INTERACTABLE_SMALL_CRYSTAL SmallCrystal(GameObject parent, string name, float x, params Light[] lights)
 	{
 		INTERACTABLE_SMALL_CRYSTAL crystal = Word<INTERACTABLE_SMALL_CRYSTAL>(parent, name, x, typeof(SphereCollider));
@@ -191,7 +212,10 @@ public class H_PUZZLES : GAME_TEST
 			light.intensity = 2f;
 			crystal = SmallCrystal(Zone(content), "crystal", 0f, light);
 			crystal.AffectedMeshArray = new[] { EmissiveTile(content, "tile") };
-			hidden = Word<INTERACTABLE_REPEATING_PATTERN>(content, "hidden", 3f, typeof(NavMeshObstacle), typeof(EFFECT_FOG), typeof(ParticleSystem));
+			GameObject bridge = BOOT.Node(content, "bridge");
+			bridge.SetActive(false);
+			crystal.gameObject.AddComponent<REWARD_ACTIVATE_GAMEOBJECT>().ActivatedGameObject = bridge;
+			hidden = Fog(content, "hidden", 3f);
 			enemy = Word<COMBAT_ENEMY>(content, "enemy", -3f, typeof(SphereCollider));
 		});
 		Material tile = crystal.AffectedMeshArray[0].material;
@@ -201,7 +225,7 @@ public class H_PUZZLES : GAME_TEST
 
 		TypeWord(crystal);
 		Assert.True(hidden.ItIsRevealed && enemy.ItIsRevealed);
-		Assert.True(Saved("crystal"));
+		Assert.True(Saved("crystal") && Find("bridge") != null);
 		Run(2f);
 		Assert.Equal(2f, light.intensity);
 		Assert.Equal(2f, tile.GetFloat("_Emissivemult"));
@@ -239,7 +263,7 @@ public class H_PUZZLES : GAME_TEST
 			big_crystal.LitZoneNumber = 1;
 			big_crystal.LoopCurve = Curve(1f, 1f);
 			small_crystal = SmallCrystal(zone, "small_crystal", -20f);
-			hidden = Word<INTERACTABLE_REPEATING_PATTERN>(zone, "hidden", 3f, typeof(NavMeshObstacle), typeof(EFFECT_FOG), typeof(ParticleSystem));
+			hidden = Fog(zone, "hidden", 3f);
 			EmissiveTile(Part(content, "Tiles", 1), "tile");
 			light = BOOT.Node(Part(content, "Lighting", 1), "light", typeof(Light)).GetComponent<Light>();
 			light.intensity = 2f;
@@ -263,6 +287,7 @@ public class H_PUZZLES : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// A lightning switch with both symbols: it keeps the one of its type.
 	static INTERACTABLE_LIGHTNING_SWITCH Switch(GameObject parent, string name, float x, INTERACTABLE_LIGHTNING_SWITCH.SWITCH_TYPE type)
 	{
 		INTERACTABLE_LIGHTNING_SWITCH lightning_switch = Word<INTERACTABLE_LIGHTNING_SWITCH>(parent, name, x);
@@ -273,6 +298,7 @@ public class H_PUZZLES : GAME_TEST
 		return lightning_switch;
 	}
 
+	// 1 while the switch's symbol is up, -1 once flipped.
 	static float SymbolUp(INTERACTABLE_LIGHTNING_SWITCH lightning_switch)
 	{
 		return Mathf.Round(lightning_switch.transform.GetChild(0).up.y);
@@ -364,20 +390,23 @@ public class H_PUZZLES : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// A dynamo in its machine, gaining two charge points a word and losing half a point a second.
+	static INTERACTABLE_DYNAMO Dynamo(GameObject parent, int charge_required)
+	{
+		INTERACTABLE_DYNAMO dynamo = Word<INTERACTABLE_DYNAMO>(BOOT.Node(parent, "machine", typeof(MeshRenderer)), "dynamo", 0f, typeof(Animation), typeof(ParticleSystem));
+		dynamo.GetComponent<Animation>().AddClip(new AnimationClip(), "spin");
+		dynamo.ChargeRequired = charge_required;
+		dynamo.ChargeGainedPerWord = 2;
+		dynamo.ChargeDecayPerSecond = 0.5f;
+		return dynamo;
+	}
+
 	[Fact]
 	public void H7_DynamoChargedByWordsDecaysAndFinishesAtFullCharge()
 	{
 		INTERACTABLE_DYNAMO dynamo = null;
-		Play(content =>
-		{
-			dynamo = Word<INTERACTABLE_DYNAMO>(BOOT.Node(Zone(content), "machine", typeof(MeshRenderer)), "dynamo", 0f, typeof(Animation), typeof(ParticleSystem));
-			dynamo.GetComponent<Animation>().AddClip(new AnimationClip(), "spin");
-			dynamo.ChargeRequired = 5;
-			dynamo.ChargeGainedPerWord = 2;
-			dynamo.ChargeDecayPerSecond = 0.5f;
-		});
+		Play(content => dynamo = Dynamo(Zone(content), 5));
 		AnimationState spin = dynamo.GetComponent<Animation>()["spin"];
-		dynamo.GetComponent<ParticleSystem>().Stop();
 		TypeWord(dynamo);
 		TypeWord(dynamo);
 		Assert.InRange(spin.speed, 2f, 3f);
@@ -403,7 +432,7 @@ public class H_PUZZLES : GAME_TEST
 		INTERACTABLE_WINDMILL[] windmills = Enumerable.Range(0, 3).Select(i => Word<INTERACTABLE_WINDMILL>(mills, "mill_" + i, i * 5f - 5f, typeof(BoxCollider))).ToArray();
 		foreach (INTERACTABLE_WINDMILL windmill in windmills)
 		{
-			BOOT.Node(windmill.gameObject, "a_wind_mill", typeof(Animation));
+			BOOT.Node(windmill.gameObject, "a_wind_mill", typeof(Animation)).GetComponent<Animation>().AddClip(new AnimationClip { wrapMode = WrapMode.Loop }, "a_wind_mill_loop");
 			windmill.TimeToStop = 2f;
 		}
 		windmills[0].ItShouldDisplayWord = true;
@@ -440,25 +469,28 @@ public class H_PUZZLES : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// A group leader and its two followers blocking the way; the ice effect it spawns.
+	static INTERACTABLE_GROUP_LEADER Group(GameObject parent, MAGIC_TYPE magic)
+	{
+		INTERACTABLE_GROUP_LEADER leader = Word<INTERACTABLE_GROUP_LEADER>(parent, "leader", 0f);
+		leader.MagicType = magic;
+		leader.TimeToChange = 1f;
+		leader.InteractableGroupArray = Enumerable.Range(0, 2).Select(i => BOOT.Node(parent, "follower_" + i, typeof(MeshRenderer), typeof(NavMeshObstacle), typeof(Animation))).Select(node => node.AddComponent<INTERACTABLE_GROUP_FOLLOWER>()).ToArray();
+		Array.ForEach(leader.InteractableGroupArray, follower => follower.GetComponent<NavMeshObstacle>().carving = true);
+		ParticleSystem freezing = Prefab("f_ice_freezing", typeof(MeshRenderer), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		freezing.duration = freezing.startLifetime = 1f;
+		Engine.RegisterResource("freezing_mat_end", new Material(Shader.Find("Standard")) { name = "freezing_mat_end" });
+		return leader;
+	}
+
 	[Theory]
 	[InlineData(MAGIC_TYPE.Ice, "_freezing")]
 	[InlineData(MAGIC_TYPE.Fire, "_burning")]
 	public void H9_GroupLeaderWordFreezesOrBurnsItsFollowersAway(MAGIC_TYPE magic, string shader_value)
 	{
 		INTERACTABLE_GROUP_LEADER leader = null;
-		INTERACTABLE_GROUP_FOLLOWER[] followers = null;
-		Play(content =>
-		{
-			leader = Word<INTERACTABLE_GROUP_LEADER>(Zone(content), "leader", 0f);
-			leader.MagicType = magic;
-			leader.TimeToChange = 1f;
-			followers = Enumerable.Range(0, 2).Select(i => BOOT.Node(Zone(content), "follower_" + i, typeof(MeshRenderer), typeof(NavMeshObstacle), typeof(Animation))).Select(node => node.AddComponent<INTERACTABLE_GROUP_FOLLOWER>()).ToArray();
-			leader.InteractableGroupArray = followers;
-			Array.ForEach(followers, follower => follower.GetComponent<NavMeshObstacle>().carving = true);
-		});
-		ParticleSystem freezing = Prefab("f_ice_freezing", typeof(MeshRenderer), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-		freezing.duration = freezing.startLifetime = 1f;
-		Engine.RegisterResource("freezing_mat_end", new Material(Shader.Find("Standard")) { name = "freezing_mat_end" });
+		Play(content => leader = Group(Zone(content), magic));
+		INTERACTABLE_GROUP_FOLLOWER[] followers = leader.InteractableGroupArray;
 		Material[] materials = followers.Select(follower => follower.GetComponent<Renderer>().material).ToArray();
 		GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic = magic;
 
@@ -475,13 +507,18 @@ public class H_PUZZLES : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact]
-	public void H10_ExquisiteCorpseSentenceDropsAPiecePerWordAndGoesWhenAllIsTyped()
+	[Theory]
+	[InlineData(16, EXQUISITE_CORPSE_WORD_SIZE.Short, "the (fox|owl) (slowly|boldly) (eats|sees) the (red|big) (hat|cup) and")]
+	[InlineData(24, EXQUISITE_CORPSE_WORD_SIZE.Long, "the (dragon|lizard) (slowly|boldly) (devours|admires) the (golden|broken) (lantern|compass) and "
+		+ "the (ancient|gentle) (dragon|lizard) (slowly|boldly) (devours|admires) the (golden|broken) (lantern|compass) and")]
+	public void H10_ExquisiteCorpseSentenceDropsAPiecePerWordAndGoesWhenAllIsTyped(int word_count, EXQUISITE_CORPSE_WORD_SIZE word_length, string pattern)
 	{
 		INTERACTABLE_EXQUISITE_CORPSE corpse = null;
 		Play(content =>
 		{
 			corpse = Word<INTERACTABLE_EXQUISITE_CORPSE>(Zone(content), "corpse", 0f);
+			corpse.WordCount = word_count;
+			corpse.WordLength = word_length;
 			GameObject pieces = BOOT.Node(corpse.gameObject, "intermediate_parent");
 			for (int i = 0; i < 8; i++)
 			{
@@ -492,33 +529,55 @@ public class H_PUZZLES : GAME_TEST
 		Assert.All(pieces, piece => Assert.True(piece.IsPlaying("exquisite_idle")));
 		string sentence = "";
 
-		for (int i = 1; i < 8; i++)
+		for (int i = 1; corpse != null; i++)
 		{
-			sentence += corpse.GetCurrentText() + " ";
+			sentence += " " + corpse.GetCurrentText();
 			TypeWord(corpse);
-			Assert.Equal(i, pieces.Count(piece => piece.IsPlaying("exquisite_fall")));
+			Assert.True(corpse == null || Math.Min(i, 8) == pieces.Count(piece => piece.IsPlaying("exquisite_fall")));
 		}
-		sentence += corpse.GetCurrentText();
-		TypeWord(corpse);
 
-		Assert.Matches("^the (fox|owl) (slowly|boldly) (eats|sees) the (red|big) (hat|cup) and$", sentence);
+		Assert.Matches("^" + pattern + "$", sentence.Trim());
 		Assert.True(Saved("corpse"));
-		Assert.True(corpse == null);
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	// Tiles side by side under one parent, the last one resetting the others; each has its paper material second.
-	static T[] Tiles<T>(GameObject parent, int count) where T : INTERACTABLE_OBJECT
+	// Tiles side by side under one parent, named after it; each has its paper material second.
+	static T[] Tiles<T>(GameObject parent, string name, int count) where T : INTERACTABLE_OBJECT
 	{
-		GameObject tiles = BOOT.Node(parent, "tiles");
+		GameObject tiles = BOOT.Node(parent, name);
 		return Enumerable.Range(0, count).Select(i =>
 		{
-			GameObject tile = BOOT.Node(tiles, "tile_" + i, typeof(MeshRenderer), typeof(BoxCollider));
+			GameObject tile = BOOT.Node(tiles, name + "_" + i, typeof(MeshRenderer), typeof(BoxCollider));
 			tile.GetComponent<Renderer>().sharedMaterials = new[] { new Material(Shader.Find("Standard")), new Material(Shader.Find("Standard")) };
 			T script = tile.AddComponent<T>();
 			script.UniqueIdentifier = tile.name;
 			return script;
 		}).ToArray();
+	}
+
+	// Three piano tiles and the reset tile.
+	static PIANO_TILES[] Piano(GameObject parent)
+	{
+		PIANO_TILES[] tiles = Tiles<PIANO_TILES>(parent, "piano", 4);
+		tiles[3].ItIsResetTile = true;
+		Array.ForEach(tiles, tile => tile.ActiveColor = Color.red);
+		return tiles;
+	}
+
+	// A path of three ghost tiles, each lit for two seconds.
+	static TILE_GHOST[] GhostPath(GameObject parent)
+	{
+		TILE_GHOST[] tiles = Tiles<TILE_GHOST>(parent, "ghost", 3);
+		for (int i = 0; i < 3; i++)
+		{
+			BOOT.Node(tiles[i].gameObject, "ghost_tile", typeof(Animation));
+			BOOT.Node(tiles[i].gameObject, "ghost_pilars");
+			BOOT.Node(tiles[i].gameObject, "active_particle", typeof(ParticleSystem));
+			tiles[i].TimeToActivate = 2f;
+			tiles[i].SequenceNextElement = i < 2 ? tiles[i + 1] : null;
+		}
+		tiles[0].ItIsFirst = true;
+		return tiles;
 	}
 
 	static void Step(Component tile, string message = "OnTriggerEnter")
@@ -535,12 +594,7 @@ public class H_PUZZLES : GAME_TEST
 	public void H11_PianoTilesToggledByStepsResetAndAllActiveFinishSaved()
 	{
 		PIANO_TILES[] tiles = null;
-		Play(content =>
-		{
-			tiles = Tiles<PIANO_TILES>(Zone(content), 4);
-			tiles[3].ItIsResetTile = true;
-			Array.ForEach(tiles, tile => tile.ActiveColor = Color.red);
-		});
+		Play(content => tiles = Piano(Zone(content)));
 		Step(tiles[0]);
 		Step(tiles[1]);
 		Run(1f);
@@ -568,19 +622,7 @@ public class H_PUZZLES : GAME_TEST
 	public void H12_GhostTilePathFollowedInTimeFinishesSavedAndATimeoutStartsItAgain()
 	{
 		TILE_GHOST[] tiles = null;
-		Play(content =>
-		{
-			tiles = Tiles<TILE_GHOST>(Zone(content), 3);
-			for (int i = 0; i < 3; i++)
-			{
-				BOOT.Node(tiles[i].gameObject, "ghost_tile", typeof(Animation));
-				BOOT.Node(tiles[i].gameObject, "ghost_pilars");
-				BOOT.Node(tiles[i].gameObject, "active_particle", typeof(ParticleSystem));
-				tiles[i].TimeToActivate = 2f;
-				tiles[i].SequenceNextElement = i < 2 ? tiles[i + 1] : null;
-			}
-			tiles[0].ItIsFirst = true;
-		});
+		Play(content => tiles = GhostPath(Zone(content)));
 		Assert.Equal(new[] { true, false, false }, tiles.Select(Pillar));
 		Step(tiles[1], "OnTriggerStay");
 		Step(tiles[0], "OnTriggerStay");
@@ -591,7 +633,7 @@ public class H_PUZZLES : GAME_TEST
 		Array.ForEach(tiles, tile => Step(tile, "OnTriggerStay"));
 
 		Assert.Equal(new[] { false, false, false }, tiles.Select(Pillar));
-		Assert.True(Saved("tile_2"));
+		Assert.True(Saved("ghost_2"));
 		Run(2.1f);
 		Assert.False(Pillar(tiles[0]));
 		Assert.Empty(Engine.Exceptions);
@@ -603,6 +645,7 @@ public class H_PUZZLES : GAME_TEST
 		return Word<INTERACTABLE_REPEATING_PATTERN>(parent, name, x, typeof(NavMeshObstacle), typeof(ParticleSystem), typeof(EFFECT_FOG));
 	}
 
+	// A locked object: its REWARD_LOCK beside it.
 	static T Lock<T>(GameObject node, int lock_identifier) where T : INTERACTABLE_OBJECT
 	{
 		node.AddComponent<REWARD_LOCK>().LockIdentifier = lock_identifier;
@@ -630,6 +673,7 @@ public class H_PUZZLES : GAME_TEST
 		locked_teleporter.TeleporterExit.transform.position = new Vector3(20f, 0f, 20f);
 	}
 
+	// Where the player ends after stepping on the teleporter.
 	static Vector3 TeleportedTo()
 	{
 		Step(Find("teleporter").transform);
@@ -719,6 +763,142 @@ public class H_PUZZLES : GAME_TEST
 		Assert.Equal(new[] { true, true, true, false, false, false, false }, stages.Select(stage => stage.activeSelf));
 		Assert.Equal(new[] { false, false, true, false, false, false, false }, effects.Select(effect => effect.activeSelf));
 		Assert.Equal(new[] { LightShadows.None, LightShadows.None, LightShadows.Hard }, lights.Take(3).Select(light => light.shadows));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void H_SolvedPuzzlesAreRestoredFromTheSaveAfterAReload()
+	{
+		INTERACTABLE_REPEATING_PATTERN chest = null, gone = null;
+		INTERACTABLE_LIGHTNING_SWITCH[] switches = null;
+		INTERACTABLE_TWIN_DOOR[] doors = null;
+		INTERACTABLE_WINDMILL[] windmills = null;
+		PIANO_TILES[] piano = null;
+		TILE_GHOST[] ghosts = null;
+		INTERACTABLE_GROUP_LEADER leader = null;
+		Play(content =>
+		{
+			GameObject zone = Zone(content);
+			chest = Fog(zone, "chest", 0f);
+			chest.gameObject.AddComponent<REWARD_KEY>().LockIdentifier = 7;
+			Locks(content, 7);
+			gone = Fog(zone, "gone", 2f);
+			gone.StaysAfterDestruction = false;
+			gone.DictionaryCategory = "medium";
+			switches = new[] { Switch(zone, "switch_a", -4f, 0), Switch(zone, "switch_b", 4f, 0) };
+			doors = TwinDoors(zone);
+			windmills = Windmills(zone);
+			windmills[0].DictionaryCategory = "medium";
+			piano = Piano(zone);
+			ghosts = GhostPath(zone);
+			leader = Group(zone, MAGIC_TYPE.Ice);
+		});
+		Prefab("Effects/fx_puzzle_wind_blow", typeof(EFFECT_WIND_BLOWING));
+		Array.ForEach(new INTERACTABLE_TEXT[] { chest, gone, switches[0], doors[0], doors[1], windmills[0] }, TypeWord);
+		Array.ForEach(windmills, windmill => Blow(UnityEngine.Object.FindObjectOfType<EFFECT_WIND_BLOWING>(), windmill));
+		Array.ForEach(piano.Take(3).ToArray(), tile => Step(tile));
+		Array.ForEach(ghosts, tile => Step(tile, "OnTriggerStay"));
+		GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic = MAGIC_TYPE.Ice;
+		TypeWord(leader);
+		Run(3f);
+
+		LoadScene("Scene_Hub");
+
+		Assert.Equal("", chest.GetCurrentText());
+		Assert.True(gone == null);
+		Assert.False(Find("door").GetComponent<NavMeshObstacle>().enabled);
+		Assert.True(Find("a_light_pilars").activeSelf);
+		Assert.Equal(new[] { -1f, -1f }, switches.Select(SymbolUp));
+		Assert.All(doors, door => Assert.Equal("", door.GetCurrentText()));
+		Assert.False(Find("doors/central_obstacle").GetComponent<NavMeshObstacle>().carving);
+		Assert.All(windmills, windmill => Assert.True(Turning(windmill, "a_wind_mill_loop")));
+		Assert.All(piano.Take(3), tile => Assert.Equal(tile.FinishedColor, Paper(tile)));
+		Assert.DoesNotContain(true, ghosts.Select(Pillar));
+		Run(2f);
+		Assert.All(leader.InteractableGroupArray, follower => Assert.True(follower == null));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void H7_DynamoWordsStartAgainAfterTheFifteenthWhileTheChargeIsShort()
+	{
+		INTERACTABLE_DYNAMO dynamo = null;
+		Play(content => dynamo = Dynamo(Zone(content), 100));
+		string first_word = dynamo.GetCurrentText();
+
+		for (int i = 0; i < 15; i++)
+		{
+			TypeWord(dynamo);
+		}
+
+		Assert.Equal(first_word, dynamo.GetCurrentText());
+		TypeWord(dynamo);
+		Assert.False(Saved("dynamo"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void H6_ATwinDoorTypedAloneClosesAfterItsTimeAndItsWordReturns()
+	{
+		INTERACTABLE_TWIN_DOOR[] doors = null;
+		Play(content => doors = TwinDoors(Zone(content)));
+		Animation animation = Find("doors").GetComponent<Animation>();
+
+		TypeWord(doors[0]);
+		Assert.True(animation.IsPlaying("anim_left"));
+		Run(2f);
+		Assert.True(animation.IsPlaying("anim_left_R"));
+		Assert.Equal("sun", doors[0].GetCurrentText());
+		TypeWord(doors[1]);
+		Run(2f);
+
+		Assert.True(animation.IsPlaying("anim_right_R"));
+		Assert.True(Find("doors/central_obstacle").GetComponent<NavMeshObstacle>().carving);
+		Assert.False(Saved("door_left") || Saved("door_right"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(true, 2.5f)]
+	[InlineData(false, 0f)]
+	public void H8_WindmillsReachedTooLateOrByAnotherGustStopAgain(bool it_is_the_same_gust, float delay)
+	{
+		INTERACTABLE_WINDMILL[] windmills = null;
+		Play(content => windmills = Windmills(Zone(content)));
+		GameObject prefab = Prefab("Effects/fx_puzzle_wind_blow", typeof(EFFECT_WIND_BLOWING));
+		TypeWord(windmills[0]);
+		EFFECT_WIND_BLOWING gust = UnityEngine.Object.FindObjectOfType<EFFECT_WIND_BLOWING>();
+		Blow(gust, windmills[0]);
+		Blow(gust, windmills[1]);
+		Run(delay);
+
+		Blow(it_is_the_same_gust ? gust : ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<EFFECT_WIND_BLOWING>(), windmills[2]);
+		Run(2.1f);
+
+		Assert.DoesNotContain(windmills, windmill => Saved(windmill.name));
+		Assert.NotEqual("", windmills[0].GetCurrentText());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void H13_AClosingKeyLocksItsOpenDoorAgain()
+	{
+		INTERACTABLE_REPEATING_PATTERN chest = null;
+		Play(content =>
+		{
+			chest = Fog(Zone(content), "chest", 0f);
+			chest.gameObject.AddComponent<REWARD_KEY>().ItIsUsedToOpen = false;
+			Locks(content, 0);
+			content.transform.Find("door").GetComponent<REWARD_LOCK>().LockOnStart = false;
+		});
+		Animation door = Find("a_door").GetComponent<Animation>();
+		Assert.True(Saved("door"));
+
+		TypeWord(chest);
+
+		Assert.True(Find("door").GetComponent<NavMeshObstacle>().enabled);
+		Assert.True(door.IsPlaying("a_door_open") && door["a_door_open"].speed == -1f);
+		Assert.False(Saved("door"));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
