@@ -529,7 +529,7 @@ public class H_PUZZLES : GAME_TEST
 		Assert.All(pieces, piece => Assert.True(piece.IsPlaying("exquisite_idle")));
 		string sentence = "";
 
-		for (int i = 1; corpse != null; i++)
+		for (int i = 1; corpse != null && i < 20; i++)
 		{
 			sentence += " " + corpse.GetCurrentText();
 			TypeWord(corpse);
