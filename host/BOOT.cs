@@ -192,7 +192,7 @@ public static class BOOT
 		GameObject death_transition = Node(death, "DeathTransitionScreen");
 		Movie(death_transition, "DeathPreScreen");
 		Movie(death_transition, "DeathPostScreen");
-		Text(Node(death, "DeathScreen"), "DeathText", "", typeof(INTERFACE_NON_TYPEABLE_TEXT));
+		Text(Node(death, "DeathScreen"), "DeathText", "death_sentence_0", typeof(INTERFACE_NON_TYPEABLE_TEXT));
 		death.AddComponent<INTERFACE_DEATH_SCREEN>();
 	}
 

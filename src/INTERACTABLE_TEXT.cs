@@ -298,14 +298,14 @@ public abstract class INTERACTABLE_TEXT : INTERACTABLE_OBJECT
 	/// <summary>
 	/// Matches the typed <c>text</c> (spaces removed, <c>length</c> letters) against the current word.
 	/// Incomplete: the word starts with it; NextWord or Complete: the word is typed and more words 
-	/// follow or it was the last one; Mismatch: the word does not start with it.
+	/// follow or it was the last one; Mismatch: the word does not start with it, or there is no word to type.
 	/// </summary>
 	public TEXT_COMPLETION UpdateText(string text, int length)
 	{
 		string current_word = GetCurrentText().Replace(" ", string.Empty);
 		TEXT_COMPLETION completion;
 
-		if (!current_word.StartsWith(text, StringComparison.Ordinal))
+		if (current_word.Length == 0 || !current_word.StartsWith(text, StringComparison.Ordinal))
 		{
 			return TEXT_COMPLETION.Mismatch;
 		}

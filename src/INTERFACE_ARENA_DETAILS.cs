@@ -240,6 +240,7 @@ public class INTERFACE_ARENA_DETAILS : INTERFACE_BASE
         }
 
         MissingPersonaArray.Clear();
+        PersonalEntrySlot = -1;
 
         CurrentArenaSceneName = "Scene_Arena_" + arena_name;
         CurrentArenaName = arena_name;

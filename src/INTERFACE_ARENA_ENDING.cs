@@ -35,9 +35,15 @@ public class INTERFACE_ARENA_ENDING : INTERFACE_BASE
 
 	#region Private Methods
 
+	// The run is over: the player is brought back to the arena's respawn point for the next one
 	void INTERFACE_ARENA_ENDING_OnPlayerWillRespawn()
 	{
 		SetVisible(false);
+
+		if (GAMEOBJECT_MANAGER.GameController.GameIsInArenaMode)
+		{
+			GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().FinalizeRespawnArena();
+		}
 	}
 
 	void SetVisible(bool it_is_visible)

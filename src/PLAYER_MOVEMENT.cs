@@ -109,6 +109,8 @@ public class PLAYER_MOVEMENT : MonoBehaviour {
 		ResetMovement();
 		ItIsDead = false;
 
+		PlayerAnimation.Respawn();
+
 		if (GAMEOBJECT_MANAGER.TypingManager.IsWriting()) {
 			GAMEOBJECT_MANAGER.TypingManager.StopWriting();
 		}

@@ -1,0 +1,536 @@
+// Jobs C1-C8: nest combats, enemies, free enemy zones, the infinite arena with its leaderboard and HUD, death and respawn.
+using System;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class C_COMBAT : GAME_TEST
+{
+	const string Level = "Scene_Dungeon_Fire";
+
+	static TYPING_MANAGER Typing
+	{
+		get { return GAMEOBJECT_MANAGER.TypingManager; }
+	}
+
+	static PLAYER_MOVEMENT Movement
+	{
+		get { return Player.GetComponent<PLAYER_MOVEMENT>(); }
+	}
+
+	// The enemy prefab a scene holds as Prefabs/<archetype>: the enemy on its trigger collider, its model and its word template;
+	// the spell and word effects it needs.
+	static COMBAT_ENEMY Prefab(string archetype, Type kind, int health_point = 1)
+	{
+		foreach (string effect in new string[] { "piou", "piou2", "piou3", "piou4", "monsters_death" })
+		{
+			Engine.RegisterResource("Effects/" + effect, BOOT.Node(null, effect, typeof(ParticleSystem)));
+		}
+		Engine.RegisterResource("Effects/fx_prepare_neutral", BOOT.Node(null, "fx_prepare_neutral", typeof(ParticleSystem), typeof(EFFECT_SPELL)));
+		GameObject template = BOOT.Node(null, "word", typeof(MeshRenderer), typeof(TextMeshPro));
+		Engine.MakeAsset(template);
+		GameObject prefab = BOOT.Node(null, archetype, typeof(SphereCollider), typeof(NavMeshAgent));
+		BOOT.Node(prefab, "model", typeof(Animator), typeof(MeshRenderer));
+		COMBAT_ENEMY enemy = (COMBAT_ENEMY)prefab.AddComponent(kind);
+		enemy.TextTemplate = template.GetComponent<TextMeshPro>();
+		enemy.DictionaryCategory = "easy";
+		enemy.AlternativeDictionaryChance = 0f;
+		enemy.ItMustReceiveHit = true;
+		enemy.HealthPoint = health_point;
+		enemy.Speed = 0.5f;
+		enemy.PointsOnDeath = 10;
+		Engine.RegisterResource("Prefabs/" + archetype, prefab);
+		return enemy;
+	}
+
+	// A nest as a level holds it: the trigger reading its file, its spawners, the respawn point, the event children each
+	// activating an object of the level.
+	static T Nest<T>(GameObject content, string id) where T : INTERACTABLE_OBJECT
+	{
+		GameObject node = BOOT.Node(content.transform.Find("Items/Zone_Start").gameObject, "nest", typeof(BoxCollider));
+		node.transform.position = new Vector3(0f, 0f, 8f);
+		T nest = node.AddComponent<T>();
+		nest.UniqueIdentifier = id;
+		Child(node, "Spawner_A", new Vector3(-4f, 0f, 8f), "EnemySpawner").AddComponent<COMBAT_SPAWNER>();
+		Child(node, "Spawner_B", new Vector3(4f, 0f, 8f), "EnemySpawner").AddComponent<COMBAT_SPAWNER>();
+		Child(node, "Respawn", new Vector3(0f, 0f, -4f), "Respawn");
+		foreach (string name in new string[] { "Event_Gate", "Victory", "Perfect", "Defeat" })
+		{
+			GameObject shown = BOOT.Node(content, "Shown" + name);
+			shown.SetActive(false);
+			Child(node, name, Vector3.zero, "Untagged").AddComponent<REWARD_ACTIVATE_GAMEOBJECT>().ActivatedGameObject = shown;
+		}
+		return nest;
+	}
+
+	static GameObject Child(GameObject parent, string name, Vector3 local_position, string tag)
+	{
+		GameObject child = BOOT.Node(parent, name);
+		child.transform.localPosition = local_position;
+		child.tag = tag;
+		return child;
+	}
+
+	static COMBAT_ENEMY[] Enemies()
+	{
+		return UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>().Where(enemy => enemy.GetCurrentText() != "").ToArray();
+	}
+
+	// Types the word of each enemy alive and lets the spells fly.
+	static void TypeEnemies()
+	{
+		foreach (COMBAT_ENEMY enemy in Enemies())
+		{
+			Type(enemy.GetCurrentText());
+		}
+		Run(2.5f);
+	}
+
+	static bool Shown(string name)
+	{
+		return Find("Shown" + name) != null;
+	}
+
+	COMBAT_TRIGGER NestCombat;
+
+	void PlayNest()
+	{
+		Boot((scene_name, content) =>
+		{
+			if (scene_name == Level)
+			{
+				NestCombat = Nest<COMBAT_TRIGGER>(content, "nest_1");
+				NestCombat.CombatInformationFile = "nest_combat";
+			}
+		});
+		Prefab("crawl_B", typeof(COMBAT_NORMAL_ENEMY));
+		LoadScene(Level);
+	}
+
+	[Fact]
+	public void C1_TypingEveryEnemyWordWinsTheNestCombatForGood()
+	{
+		PlayNest();
+		int won = 0;
+		COMBAT_TRIGGER.OnCombatWon += () => won++;
+
+		NestCombat.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+		Assert.True(Typing.ItIsInCombat && Typing.IsWriting());
+		Run(1.1f);
+		Assert.Single(Enemies());
+		Assert.False(Shown("Event_Gate"));
+		Run(0.5f);
+		Assert.True(Shown("Event_Gate"));
+
+		TypeEnemies();
+		Run(1f);
+		Assert.Single(Enemies());
+		TypeEnemies();
+
+		Assert.False(Typing.ItIsInCombat);
+		Assert.True(Shown("Victory") && Shown("Perfect") && !Shown("Defeat"));
+		Assert.Equal(1, won);
+		Assert.Equal(1, GAMEOBJECT_MANAGER.StatisticsManager.NestClearedCount);
+		Assert.Empty(Engine.Exceptions);
+
+		LoadScene("Scene_Hub");
+		LoadScene(Level);
+		Assert.True(Shown("Event_Gate") && Shown("Victory"));
+		NestCombat.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+		Assert.False(Typing.ItIsInCombat);
+	}
+
+	static void Enter(Component trigger)
+	{
+		trigger.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
+	}
+
+	[Theory]
+	[InlineData(typeof(COMBAT_NORMAL_ENEMY))]
+	[InlineData(typeof(COMBAT_NAVMESH_ENEMY))]
+	public void C2_EnemyChasesThePlayerTakesAWordPerHitPointAndDies(Type kind)
+	{
+		PlayNest();
+		Prefab("crawl_B", kind, 2).GetComponent<NavMeshAgent>().speed = 0.5f;
+		int deaths = 0;
+		COMBAT_ENEMY.OnEnemyDeath += () => deaths++;
+		Enter(NestCombat);
+		Run(1.1f);
+		COMBAT_ENEMY enemy = Enemies()[0];
+		Vector3 start = enemy.transform.position;
+		Run(1f);
+		Assert.Equal(0.5f, Vector3.Distance(start, enemy.transform.position), 1);
+		Assert.True(Vector3.Distance(enemy.transform.position, Player.transform.position) < Vector3.Distance(start, Player.transform.position) - 0.45f);
+
+		TypeEnemies();
+		Assert.Equal(0, deaths);
+		TypeEnemies();
+		Assert.Equal(1, deaths);
+		Assert.Equal(1, GAMEOBJECT_MANAGER.StatisticsManager.EnemyKilledCount);
+		Assert.NotNull(enemy.transform.Find("monsters_death(Clone)"));
+		Assert.Equal(0, NestCombat.transform.Find("Spawner_A").GetComponent<COMBAT_SPAWNER>().GetSpawnedEnemyCount());
+		Run(3f);
+		Assert.True(enemy == null);
+
+		Enter(Enemies()[0]);
+		Assert.True(Movement.ItIsDead);
+	}
+
+	[Fact]
+	public void C8_DeathInANestShowsASentenceRollsTheScoreBackAndRespawnsForAnotherTry()
+	{
+		PlayNest();
+		Enter(NestCombat);
+		Run(1.1f);
+		TypeEnemies();
+		Assert.Equal(10f, GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal);
+		Run(1f);
+		float difficulty = GAMEOBJECT_MANAGER.DifficultyManager.CurrentDifficultyLevel;
+
+		Enter(Enemies()[0]);
+		Assert.True(Movement.ItIsDead);
+		Assert.False(Typing.IsWriting() || Typing.ItIsInCombat);
+		Assert.Equal(0f, GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal);
+		Assert.Equal(difficulty - 5f, GAMEOBJECT_MANAGER.DifficultyManager.CurrentDifficultyLevel);
+		Run(3f);
+		TextMeshProUGUI sentence = Find("/main_parent/HUDManager/DeathCanvas/DeathScreen/DeathText").GetComponent<TextMeshProUGUI>();
+		Assert.Contains(sentence.text, Enumerable.Range(0, 13).Select(i => TEXT_SENTENCE_MANAGER.GetSentence("death_sentence_" + i)));
+		Run(4.5f);
+		Assert.False(Movement.ItIsDead);
+		Assert.Equal(new Vector3(0f, 0f, 4f), Player.transform.position);
+		Assert.True(Shown("Defeat"));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
+
+		Enter(NestCombat);
+		Assert.True(Typing.ItIsInCombat);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// A free enemy zone: the zone's trigger, the trigger that spawns its guardian at SpawnPoint, its bounds, the respawn point.
+	static COMBAT_ARENA Zone(GameObject content)
+	{
+		GameObject node = BOOT.Node(content.transform.Find("Items/Zone_Start").gameObject, "free_enemy_zone", typeof(BoxCollider));
+		node.transform.position = new Vector3(0f, 0f, 10f);
+		Child(node, "SpawnPoint", new Vector3(0f, 0f, 6f), "Untagged");
+		Child(node, "PlayerRespawnPoint", new Vector3(0f, 0f, -7f), "Untagged");
+		Child(node, "MovementBounds", Vector3.zero, "Untagged").AddComponent<BoxCollider>().size = new Vector3(20f, 5f, 20f);
+		Child(node, "Spawner", Vector3.zero, "Untagged").AddComponent<COMBAT_ARENA_SPAWNER>();
+		COMBAT_ARENA zone = node.AddComponent<COMBAT_ARENA>();
+		zone.UniqueIdentifier = "zone_1";
+		zone.EnemyArchetype = "crawl_B";
+		zone.ItRespawnsAfterReload = false;
+		return zone;
+	}
+
+	COMBAT_ARENA FreeZone;
+
+	void PlayZone()
+	{
+		Boot((scene_name, content) =>
+		{
+			if (scene_name == Level)
+			{
+				FreeZone = Zone(content);
+				content.transform.Find("SpawnPoint").position = new Vector3(0f, 0f, 1f);
+			}
+		});
+		Prefab("crawl_B", typeof(COMBAT_NORMAL_ENEMY));
+		LoadScene(Level);
+	}
+
+	[Fact]
+	public void C3_AFreeEnemyGuardsItsPointChasesThePlayerInItsZoneAndStaysDefeated()
+	{
+		PlayZone();
+		int defeated = 0;
+		COMBAT_ARENA.OnEnemyDefeated += () => defeated++;
+		Enter(FreeZone.transform.Find("Spawner"));
+		Enter(FreeZone.transform.Find("Spawner"));
+		COMBAT_ENEMY enemy = UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>().Single();
+		Run(1f);
+		Assert.Equal(new Vector3(0f, 0f, 16f), enemy.transform.position);
+
+		Enter(FreeZone);
+		Run(3f);
+		Assert.Equal(14.5f, enemy.transform.position.z, 1);
+		FreeZone.SendMessage("OnTriggerExit", Player.GetComponent<Collider>());
+		Run(1f);
+		Assert.Equal(15f, enemy.transform.position.z, 1);
+
+		Press(KeyCode.Space);
+		TypeEnemies();
+		Assert.Equal(1, defeated);
+		Run(3f);
+		LoadScene("Scene_Hub");
+		LoadScene(Level);
+		Enter(FreeZone.transform.Find("Spawner"));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void C3_TheGuardianTouchingThePlayerKillsItToTheZoneRespawnPointAndLeaves()
+	{
+		PlayZone();
+		Enter(FreeZone.transform.Find("Spawner"));
+		Enter(FreeZone);
+		Run(0.1f);
+
+		Enter(UnityEngine.Object.FindObjectOfType<COMBAT_ENEMY>());
+		Run(8f);
+
+		Assert.False(Movement.ItIsDead);
+		Assert.Equal(new Vector3(0f, 0f, 3f), Player.transform.position);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
+	}
+
+	const string Arena = "Scene_Arena_Halloween";
+
+	COMBAT_TRIGGER_INFINITE ArenaCombat;
+
+	// Boots with the arena scene holding its infinite trigger (files of CombatArena/Halloween) and what fill adds.
+	void BootArena(Action<string, GameObject> fill = null)
+	{
+		Boot((scene_name, content) =>
+		{
+			if (scene_name == Arena)
+			{
+				ArenaCombat = Nest<COMBAT_TRIGGER_INFINITE>(content, "arena_1");
+				ArenaCombat.FolderName = "Halloween";
+				ArenaCombat.FileToLevelUpCountArray = new int[] { 1 };
+			}
+			if (fill != null)
+			{
+				fill(scene_name, content);
+			}
+		});
+		Prefab("crawl_B", typeof(COMBAT_NORMAL_ENEMY));
+		Prefab("crawl_D", typeof(COMBAT_NORMAL_ENEMY));
+	}
+
+	void PlayArena()
+	{
+		BootArena();
+		Game.GameIsInArenaMode = true;
+		LoadScene(Arena);
+		Enter(ArenaCombat);
+		Run(1.1f);
+	}
+
+	static string Display(string canvas, string display)
+	{
+		return Find("/main_parent/HUDManager/" + canvas + "/" + display + "/Text").GetComponent<TextMeshProUGUI>().text;
+	}
+
+	[Fact]
+	public void C4_TheArenaClimbsInDifficultyAndOnDeathUploadsTheScoreAndShowsTheResult()
+	{
+		PlayArena();
+		Assert.Equal("crawl_B(Clone)", Enemies().Single().name);
+		TypeEnemies();
+		Run(1f);
+		Assert.Equal("crawl_D(Clone)", Enemies().Single().name);
+		TypeEnemies();
+		Run(1f);
+		Assert.Equal("crawl_D(Clone)", Enemies().Single().name);
+
+		Enter(Enemies()[0]);
+		Run(0.1f);
+		Assert.Equal(20, Steamworks.SteamStore.BoardsByName[Arena].Ranked.Single().m_nScore);
+		Assert.Equal("20", Display("ArenaEndingCanvas", "PointsDisplay"));
+		Assert.Equal("1", Display("ArenaEndingCanvas", "RankDisplay"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// The arena details canvas of the main menu: the leaderboard's ten entries, the arena name and its typed entries.
+	static INTERFACE_ARENA_DETAILS Details(GameObject parent)
+	{
+		GameObject canvas = BOOT.Node(parent, "ArenaCanvas");
+		GameObject layout = BOOT.Node(BOOT.Node(BOOT.Node(canvas, "Leaderboards"), "Panel"), "VertLayout");
+		for (int i = 0; i < 10; i++)
+		{
+			GameObject entry = BOOT.Node(layout, "Entry_" + i);
+			BOOT.Node(entry, "Avatar", typeof(Image));
+			foreach (string text in new string[] { "Number", "Name", "Score" })
+			{
+				BOOT.Text(entry, text, "");
+			}
+		}
+		BOOT.Text(BOOT.Node(canvas, "ArenaName"), "ArenaName", "");
+		INTERFACE_ARENA_DETAILS details = canvas.AddComponent<INTERFACE_ARENA_DETAILS>();
+		Word(canvas, "FilterWorld", "world", details.OnFilterWorldClicked);
+		Word(canvas, "FilterFriends", "friends", details.OnFilterFriendsClicked);
+		Word(canvas, "FilterMe", "mine", details.OnFilterMeClicked);
+		Word(canvas, "Previous", "previous", details.OnPreviousClicked);
+		Word(canvas, "Next", "next", details.OnNextClicked);
+		Word(canvas, "Refresh", "refresh", details.OnRefreshClicked);
+		Word(canvas, "Play", "play", details.OnArenaPlayClicked);
+		return details;
+	}
+
+	static void Word(GameObject parent, string name, string word, UnityEngine.Events.UnityAction action)
+	{
+		INTERFACE_TEXT entry = BOOT.Word(parent, word);
+		entry.name = name;
+		entry.GetComponent<Button>().onClick.AddListener(action);
+	}
+
+	INTERFACE_ARENA_DETAILS ArenaDetails;
+
+	// The main menu scene: its menu with the arena entry beside the option, stats and arena details canvases.
+	void BuildMenu(string scene_name, GameObject content)
+	{
+		if (scene_name != "Scene_main_menu")
+		{
+			return;
+		}
+		GameObject canvases = BOOT.Node(content, "Menu");
+		GameObject main = BOOT.Node(canvases, "MainMenuCanvas");
+		BOOT.Node(canvases, "OptionsCanvas", typeof(INTERFACE_BASE));
+		BOOT.Node(canvases, "StatsCanvas", typeof(INTERFACE_BASE));
+		ArenaDetails = Details(canvases);
+		BOOT.Word(main, "new game").name = "New Game";
+		BOOT.Word(main, "continue").name = "Continue";
+		Word(main, "Arena", "arena", main.AddComponent<INTERFACE_MAIN_MENU>().OnArenaGameButtonClicked);
+	}
+
+	[Fact]
+	public void C5_PlayingAnArenaFromItsDetailsLoadsItsSceneInArenaMode()
+	{
+		BootArena(BuildMenu);
+		Type("arena");
+		Assert.Empty(Engine.Exceptions);
+		ArenaDetails.UpdateInformations("Halloween");
+		Run(0.5f);
+
+		Type("play");
+		Assert.Empty(Engine.Exceptions);
+		Run(3.5f);
+
+		Assert.Equal(Arena, Game.CurrentScene);
+		Assert.True(Game.GameIsInArenaMode);
+		Enter(ArenaCombat);
+		Assert.True(Typing.ItIsInCombat);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void C5_TheEventMenuStartsItsArenaInArenaModeWithPauseAllowed()
+	{
+		BootArena((scene_name, content) =>
+		{
+			if (scene_name == "Scene_main_menu")
+			{
+				GameObject main = BOOT.Node(content, "MainMenuCanvas");
+				BOOT.Node(content, "OptionsCanvas", typeof(INTERFACE_BASE));
+				Word(main, "Arena", "arena", main.AddComponent<INTERFACE_MAIN_MENU_JALRERA>().OnArenaGameButtonClicked);
+			}
+		});
+
+		Type("arena");
+		Run(3.5f);
+
+		Assert.Equal(Arena, Game.CurrentScene);
+		Assert.True(Game.GameIsInArenaMode && GAMEOBJECT_MANAGER.HudManager.PauseIsAllowed);
+	}
+
+	// Entries shown on the details canvas: rank, name and score of each, in order.
+	string[] Entries()
+	{
+		Transform layout = ArenaDetails.transform.Find("Leaderboards/Panel/VertLayout");
+		return Enumerable.Range(0, 10).Select(i => layout.Find("Entry_" + i)).Where(entry => entry.gameObject.activeSelf)
+			.Select(entry => string.Join(" ", new string[] { "Number", "Name", "Score" }.Select(text => entry.Find(text).GetComponent<TextMeshProUGUI>().text))).ToArray();
+	}
+
+	static void Browse(string word)
+	{
+		Type(word);
+		Run(0.1f);
+	}
+
+	[Fact]
+	public void C6_TheArenaLeaderboardShowsTheWorldPagesFriendsAndTheUsersOwnEntry()
+	{
+		Boot(BuildMenu);
+		Steamworks.SteamLeaderboard_t board = Steamworks.SteamStore.FindOrCreate(Arena).Handle;
+		for (int user = 1; user <= 14; user++)
+		{
+			Steamworks.SteamStore.Upload(board, new Steamworks.CSteamID((ulong)user), Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 100 - user);
+		}
+		Steamworks.SteamStore.Upload(board, Steamworks.SteamStore.LocalUser, Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 50);
+		Type("arena");
+
+		ArenaDetails.UpdateInformations("Halloween");
+		Run(0.1f);
+		Assert.Equal("Halloween", ArenaDetails.transform.Find("ArenaName/ArenaName").GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal(new[] { "1 User 1 99", "2 User 2 98" }, Entries().Take(2));
+		Assert.Equal("15 Player 50", Entries()[9]);
+		Assert.NotNull(ArenaDetails.transform.Find("Leaderboards/Panel/VertLayout/Entry_0/Avatar").GetComponent<Image>().sprite);
+
+		Browse("next");
+		Assert.Equal(new[] { "10 User 10 90", "11 User 11 89" }, Entries().Take(2));
+		Assert.Equal(6, Entries().Length);
+		Browse("previous");
+		Assert.Equal("1 User 1 99", Entries()[0]);
+		Browse("friends");
+		Assert.Equal(new[] { "15 Player 50" }, Entries());
+		Browse("world");
+		Assert.Equal(10, Entries().Length);
+	}
+
+	[Fact]
+	public void C7_TheArenaHudShowsTheArenaPointsAndHighScoreFromZeroEachGame()
+	{
+		PlayArena();
+		GameObject hud = Find("/main_parent/HUDManager/ArenaHudCanvas");
+		TypeEnemies();
+		Assert.Equal("10", Display("ArenaHudCanvas", "PointsInfoDisplay"));
+		Assert.Equal("10", Display("ArenaHudCanvas", "HighScoreDisplay"));
+
+		LoadScene(Arena);
+		Assert.Equal("0", Display("ArenaHudCanvas", "PointsInfoDisplay"));
+		Assert.Equal("10", Display("ArenaHudCanvas", "HighScoreDisplay"));
+		Game.GameIsInArenaMode = false;
+		LoadScene("Scene_Hub");
+		Assert.False(hud.activeSelf);
+	}
+
+	[Theory]
+	[InlineData("friends")]
+	[InlineData("mine")]
+	public void C6_FriendsAndOwnFiltersShowTheUsersEntryEvenFirstInTheWorld(string filter)
+	{
+		Boot(BuildMenu);
+		Steamworks.SteamLeaderboard_t board = Steamworks.SteamStore.FindOrCreate(Arena).Handle;
+		Steamworks.SteamStore.Upload(board, new Steamworks.CSteamID(7UL), Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 60);
+		Steamworks.SteamStore.Upload(board, Steamworks.SteamStore.LocalUser, Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 70);
+		Type("arena");
+		ArenaDetails.UpdateInformations("Halloween");
+		Run(0.1f);
+
+		Browse(filter);
+
+		Assert.Equal(new[] { "1 Player 70" }, Entries());
+	}
+
+	[Fact]
+	public void C8_DeathInTheArenaEndsTheRunAndRespawnsForTheNext()
+	{
+		PlayArena();
+		for (int run = 0; run < 2; run++)
+		{
+			Enter(Enemies()[0]);
+			Run(8f);
+
+			Assert.False(Movement.ItIsDead, "run " + run);
+			Assert.Equal(new Vector3(0f, 0f, 4f), Player.transform.position);
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
+			Enter(ArenaCombat);
+			Run(1.1f);
+		}
+		Assert.Empty(Engine.Exceptions);
+	}
+}
