@@ -2,7 +2,8 @@ using UnityEngine;
 using TMPro;
 
 /// <summary>
-/// Arena result, shown once the arena score is uploaded to the leaderboard, hidden when the player respawns.
+/// Arena result, shown once the arena score is uploaded to the leaderboard, hidden when the player respawns; the arena
+/// respawn is then finalised (PLAYER_MOVEMENT.Respawn leaves it to the arena).
 /// The canvas object stays active (it is found by its path), it is hidden through the alpha of its renderers.
 /// </summary>
 public class INTERFACE_ARENA_ENDING : INTERFACE_BASE
@@ -35,7 +36,6 @@ public class INTERFACE_ARENA_ENDING : INTERFACE_BASE
 
 	#region Private Methods
 
-	// The run is over: the player is brought back to the arena's respawn point for the next one
 	void INTERFACE_ARENA_ENDING_OnPlayerWillRespawn()
 	{
 		SetVisible(false);

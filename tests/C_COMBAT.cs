@@ -1,6 +1,5 @@
 // Jobs C1-C8: nest combats, enemies, free enemy zones, the infinite arena with its leaderboard and HUD, death and respawn.
 using System;
-using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -41,13 +40,14 @@ public class C_COMBAT : GAME_TEST
 		enemy.ItMustReceiveHit = true;
 		enemy.HealthPoint = health_point;
 		enemy.Speed = 0.5f;
+		prefab.GetComponent<NavMeshAgent>().speed = 0.5f;
 		enemy.PointsOnDeath = 10;
 		Engine.RegisterResource("Prefabs/" + archetype, prefab);
 		return enemy;
 	}
 
-	// A nest as a level holds it: the trigger reading its file, its spawners, the respawn point, the event children each
-	// activating an object of the level.
+	// A nest as a level holds it: the trigger reading its file, its spawners, the respawn point, its reward and the event
+	// children, each activating an object of the level.
 	static T Nest<T>(GameObject content, string id) where T : INTERACTABLE_OBJECT
 	{
 		GameObject node = BOOT.Node(content.transform.Find("Items/Zone_Start").gameObject, "nest", typeof(BoxCollider));
@@ -57,11 +57,12 @@ public class C_COMBAT : GAME_TEST
 		Child(node, "Spawner_A", new Vector3(-4f, 0f, 8f), "EnemySpawner").AddComponent<COMBAT_SPAWNER>();
 		Child(node, "Spawner_B", new Vector3(4f, 0f, 8f), "EnemySpawner").AddComponent<COMBAT_SPAWNER>();
 		Child(node, "Respawn", new Vector3(0f, 0f, -4f), "Respawn");
-		foreach (string name in new string[] { "Event_Gate", "Victory", "Perfect", "Defeat" })
+		foreach (string name in new string[] { "Reward", "Event_Gate", "Victory", "Perfect", "Defeat" })
 		{
 			GameObject shown = BOOT.Node(content, "Shown" + name);
 			shown.SetActive(false);
-			Child(node, name, Vector3.zero, "Untagged").AddComponent<REWARD_ACTIVATE_GAMEOBJECT>().ActivatedGameObject = shown;
+			GameObject holder = name == "Reward" ? node : Child(node, name, Vector3.zero, "Untagged");
+			holder.AddComponent<REWARD_ACTIVATE_GAMEOBJECT>().ActivatedGameObject = shown;
 		}
 		return nest;
 	}
@@ -89,6 +90,16 @@ public class C_COMBAT : GAME_TEST
 		Run(2.5f);
 	}
 
+	// Whether holding the forward key moves the player.
+	static bool Moves()
+	{
+		Vector3 position = Player.transform.position;
+		Engine.Press(KeyCode.W);
+		Run(0.3f);
+		Engine.Release(KeyCode.W);
+		return Player.transform.position != position;
+	}
+
 	static bool Shown(string name)
 	{
 		return Find("Shown" + name) != null;
@@ -96,7 +107,7 @@ public class C_COMBAT : GAME_TEST
 
 	COMBAT_TRIGGER NestCombat;
 
-	void PlayNest()
+	void PlayNest(string missing_spawner = null)
 	{
 		Boot((scene_name, content) =>
 		{
@@ -104,43 +115,14 @@ public class C_COMBAT : GAME_TEST
 			{
 				NestCombat = Nest<COMBAT_TRIGGER>(content, "nest_1");
 				NestCombat.CombatInformationFile = "nest_combat";
+				if (missing_spawner != null)
+				{
+					UnityEngine.Object.DestroyImmediate(NestCombat.transform.Find(missing_spawner).gameObject);
+				}
 			}
 		});
 		Prefab("crawl_B", typeof(COMBAT_NORMAL_ENEMY));
 		LoadScene(Level);
-	}
-
-	[Fact]
-	public void C1_TypingEveryEnemyWordWinsTheNestCombatForGood()
-	{
-		PlayNest();
-		int won = 0;
-		COMBAT_TRIGGER.OnCombatWon += () => won++;
-
-		NestCombat.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
-		Assert.True(Typing.ItIsInCombat && Typing.IsWriting());
-		Run(1.1f);
-		Assert.Single(Enemies());
-		Assert.False(Shown("Event_Gate"));
-		Run(0.5f);
-		Assert.True(Shown("Event_Gate"));
-
-		TypeEnemies();
-		Run(1f);
-		Assert.Single(Enemies());
-		TypeEnemies();
-
-		Assert.False(Typing.ItIsInCombat);
-		Assert.True(Shown("Victory") && Shown("Perfect") && !Shown("Defeat"));
-		Assert.Equal(1, won);
-		Assert.Equal(1, GAMEOBJECT_MANAGER.StatisticsManager.NestClearedCount);
-		Assert.Empty(Engine.Exceptions);
-
-		LoadScene("Scene_Hub");
-		LoadScene(Level);
-		Assert.True(Shown("Event_Gate") && Shown("Victory"));
-		NestCombat.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
-		Assert.False(Typing.ItIsInCombat);
 	}
 
 	static void Enter(Component trigger)
@@ -148,71 +130,12 @@ public class C_COMBAT : GAME_TEST
 		trigger.SendMessage("OnTriggerEnter", Player.GetComponent<Collider>());
 	}
 
-	[Theory]
-	[InlineData(typeof(COMBAT_NORMAL_ENEMY))]
-	[InlineData(typeof(COMBAT_NAVMESH_ENEMY))]
-	public void C2_EnemyChasesThePlayerTakesAWordPerHitPointAndDies(Type kind)
-	{
-		PlayNest();
-		Prefab("crawl_B", kind, 2).GetComponent<NavMeshAgent>().speed = 0.5f;
-		int deaths = 0;
-		COMBAT_ENEMY.OnEnemyDeath += () => deaths++;
-		Enter(NestCombat);
-		Run(1.1f);
-		COMBAT_ENEMY enemy = Enemies()[0];
-		Vector3 start = enemy.transform.position;
-		Run(1f);
-		Assert.Equal(0.5f, Vector3.Distance(start, enemy.transform.position), 1);
-		Assert.True(Vector3.Distance(enemy.transform.position, Player.transform.position) < Vector3.Distance(start, Player.transform.position) - 0.45f);
-
-		TypeEnemies();
-		Assert.Equal(0, deaths);
-		TypeEnemies();
-		Assert.Equal(1, deaths);
-		Assert.Equal(1, GAMEOBJECT_MANAGER.StatisticsManager.EnemyKilledCount);
-		Assert.NotNull(enemy.transform.Find("monsters_death(Clone)"));
-		Assert.Equal(0, NestCombat.transform.Find("Spawner_A").GetComponent<COMBAT_SPAWNER>().GetSpawnedEnemyCount());
-		Run(3f);
-		Assert.True(enemy == null);
-
-		Enter(Enemies()[0]);
-		Assert.True(Movement.ItIsDead);
-	}
-
-	[Fact]
-	public void C8_DeathInANestShowsASentenceRollsTheScoreBackAndRespawnsForAnotherTry()
-	{
-		PlayNest();
-		Enter(NestCombat);
-		Run(1.1f);
-		TypeEnemies();
-		Assert.Equal(10f, GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal);
-		Run(1f);
-		float difficulty = GAMEOBJECT_MANAGER.DifficultyManager.CurrentDifficultyLevel;
-
-		Enter(Enemies()[0]);
-		Assert.True(Movement.ItIsDead);
-		Assert.False(Typing.IsWriting() || Typing.ItIsInCombat);
-		Assert.Equal(0f, GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal);
-		Assert.Equal(difficulty - 5f, GAMEOBJECT_MANAGER.DifficultyManager.CurrentDifficultyLevel);
-		Run(3f);
-		TextMeshProUGUI sentence = Find("/main_parent/HUDManager/DeathCanvas/DeathScreen/DeathText").GetComponent<TextMeshProUGUI>();
-		Assert.Contains(sentence.text, Enumerable.Range(0, 13).Select(i => TEXT_SENTENCE_MANAGER.GetSentence("death_sentence_" + i)));
-		Run(4.5f);
-		Assert.False(Movement.ItIsDead);
-		Assert.Equal(new Vector3(0f, 0f, 4f), Player.transform.position);
-		Assert.True(Shown("Defeat"));
-		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
-
-		Enter(NestCombat);
-		Assert.True(Typing.ItIsInCombat);
-		Assert.Empty(Engine.Exceptions);
-	}
-
 	// A free enemy zone: the zone's trigger, the trigger that spawns its guardian at SpawnPoint, its bounds, the respawn point.
-	static COMBAT_ARENA Zone(GameObject content)
+	static COMBAT_ARENA Zone(GameObject content, string zone_name, bool it_respawns_after_reload)
 	{
-		GameObject node = BOOT.Node(content.transform.Find("Items/Zone_Start").gameObject, "free_enemy_zone", typeof(BoxCollider));
+		Transform items = content.transform.Find("Items");
+		GameObject zone_node = items.Find(zone_name) != null ? items.Find(zone_name).gameObject : BOOT.Node(items.gameObject, zone_name);
+		GameObject node = BOOT.Node(zone_node, "free_enemy_zone", typeof(BoxCollider));
 		node.transform.position = new Vector3(0f, 0f, 10f);
 		Child(node, "SpawnPoint", new Vector3(0f, 0f, 6f), "Untagged");
 		Child(node, "PlayerRespawnPoint", new Vector3(0f, 0f, -7f), "Untagged");
@@ -221,70 +144,24 @@ public class C_COMBAT : GAME_TEST
 		COMBAT_ARENA zone = node.AddComponent<COMBAT_ARENA>();
 		zone.UniqueIdentifier = "zone_1";
 		zone.EnemyArchetype = "crawl_B";
-		zone.ItRespawnsAfterReload = false;
+		zone.ItRespawnsAfterReload = it_respawns_after_reload;
 		return zone;
 	}
 
 	COMBAT_ARENA FreeZone;
 
-	void PlayZone()
+	void PlayZone(string zone_name = "Zone_Start", bool it_respawns_after_reload = false)
 	{
 		Boot((scene_name, content) =>
 		{
 			if (scene_name == Level)
 			{
-				FreeZone = Zone(content);
+				FreeZone = Zone(content, zone_name, it_respawns_after_reload);
 				content.transform.Find("SpawnPoint").position = new Vector3(0f, 0f, 1f);
 			}
 		});
 		Prefab("crawl_B", typeof(COMBAT_NORMAL_ENEMY));
 		LoadScene(Level);
-	}
-
-	[Fact]
-	public void C3_AFreeEnemyGuardsItsPointChasesThePlayerInItsZoneAndStaysDefeated()
-	{
-		PlayZone();
-		int defeated = 0;
-		COMBAT_ARENA.OnEnemyDefeated += () => defeated++;
-		Enter(FreeZone.transform.Find("Spawner"));
-		Enter(FreeZone.transform.Find("Spawner"));
-		COMBAT_ENEMY enemy = UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>().Single();
-		Run(1f);
-		Assert.Equal(new Vector3(0f, 0f, 16f), enemy.transform.position);
-
-		Enter(FreeZone);
-		Run(3f);
-		Assert.Equal(14.5f, enemy.transform.position.z, 1);
-		FreeZone.SendMessage("OnTriggerExit", Player.GetComponent<Collider>());
-		Run(1f);
-		Assert.Equal(15f, enemy.transform.position.z, 1);
-
-		Press(KeyCode.Space);
-		TypeEnemies();
-		Assert.Equal(1, defeated);
-		Run(3f);
-		LoadScene("Scene_Hub");
-		LoadScene(Level);
-		Enter(FreeZone.transform.Find("Spawner"));
-		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
-		Assert.Empty(Engine.Exceptions);
-	}
-
-	[Fact]
-	public void C3_TheGuardianTouchingThePlayerKillsItToTheZoneRespawnPointAndLeaves()
-	{
-		PlayZone();
-		Enter(FreeZone.transform.Find("Spawner"));
-		Enter(FreeZone);
-		Run(0.1f);
-
-		Enter(UnityEngine.Object.FindObjectOfType<COMBAT_ENEMY>());
-		Run(8f);
-
-		Assert.False(Movement.ItIsDead);
-		Assert.Equal(new Vector3(0f, 0f, 3f), Player.transform.position);
-		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
 	}
 
 	const string Arena = "Scene_Arena_Halloween";
@@ -323,26 +200,6 @@ public class C_COMBAT : GAME_TEST
 	static string Display(string canvas, string display)
 	{
 		return Find("/main_parent/HUDManager/" + canvas + "/" + display + "/Text").GetComponent<TextMeshProUGUI>().text;
-	}
-
-	[Fact]
-	public void C4_TheArenaClimbsInDifficultyAndOnDeathUploadsTheScoreAndShowsTheResult()
-	{
-		PlayArena();
-		Assert.Equal("crawl_B(Clone)", Enemies().Single().name);
-		TypeEnemies();
-		Run(1f);
-		Assert.Equal("crawl_D(Clone)", Enemies().Single().name);
-		TypeEnemies();
-		Run(1f);
-		Assert.Equal("crawl_D(Clone)", Enemies().Single().name);
-
-		Enter(Enemies()[0]);
-		Run(0.1f);
-		Assert.Equal(20, Steamworks.SteamStore.BoardsByName[Arena].Ranked.Single().m_nScore);
-		Assert.Equal("20", Display("ArenaEndingCanvas", "PointsDisplay"));
-		Assert.Equal("1", Display("ArenaEndingCanvas", "RankDisplay"));
-		Assert.Empty(Engine.Exceptions);
 	}
 
 	// The arena details canvas of the main menu: the leaderboard's ten entries, the arena name and its typed entries.
@@ -397,21 +254,259 @@ public class C_COMBAT : GAME_TEST
 		Word(main, "Arena", "arena", main.AddComponent<INTERFACE_MAIN_MENU>().OnArenaGameButtonClicked);
 	}
 
+	// Entries shown on the details canvas: rank, name and score of each, in order.
+	string[] Entries()
+	{
+		Transform layout = ArenaDetails.transform.Find("Leaderboards/Panel/VertLayout");
+		return Enumerable.Range(0, 10).Select(i => layout.Find("Entry_" + i)).Where(entry => entry.gameObject.activeSelf)
+			.Select(entry => string.Join(" ", new string[] { "Number", "Name", "Score" }.Select(text => entry.Find(text).GetComponent<TextMeshProUGUI>().text))).ToArray();
+	}
+
+	static void Upload(Steamworks.CSteamID user, int score)
+	{
+		Steamworks.SteamStore.Upload(Steamworks.SteamStore.FindOrCreate(Arena).Handle, user, Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, score);
+	}
+
+	static void Browse(string word)
+	{
+		Type(word);
+		Run(0.1f);
+	}
+
+	[Fact]
+	public void C1_TypingEveryEnemyWordWinsTheNestCombatForGood()
+	{
+		PlayNest();
+		int won = 0;
+		COMBAT_TRIGGER.OnCombatWon += () => won++;
+
+		Enter(NestCombat);
+		Assert.True(Typing.ItIsInCombat && Typing.IsWriting());
+		Run(1.1f);
+		Assert.Single(Enemies());
+		Assert.False(Shown("Event_Gate"));
+		Run(0.5f);
+		Assert.True(Shown("Event_Gate"));
+
+		TypeEnemies();
+		Run(1f);
+		Assert.Single(Enemies());
+		TypeEnemies();
+
+		Assert.False(Typing.ItIsInCombat);
+		Assert.True(Moves());
+		Assert.True(Shown("Reward") && Shown("Victory") && Shown("Perfect") && !Shown("Defeat"));
+		Assert.Equal(1, won);
+		Assert.Equal(1, GAMEOBJECT_MANAGER.StatisticsManager.NestClearedCount);
+		Assert.Empty(Engine.Exceptions);
+
+		LoadScene("Scene_Hub");
+		LoadScene(Level);
+		Assert.True(Shown("Event_Gate") && Shown("Victory"));
+		Enter(NestCombat);
+		Assert.False(Typing.ItIsInCombat);
+	}
+
+	[Fact]
+	public void C1_AWinAfterADeathGivesTheVictoryButNotThePerfectOne()
+	{
+		PlayNest();
+		Enter(NestCombat);
+		Run(1.1f);
+		Enter(Enemies()[0]);
+		Run(8f);
+
+		Enter(NestCombat);
+		Run(1.1f);
+		TypeEnemies();
+		Run(1f);
+		TypeEnemies();
+
+		Assert.True(Shown("Victory") && !Shown("Perfect"));
+	}
+
+	[Fact]
+	public void C1_AnEnemyOfASpawnerMissingInTheSceneIsSkippedAndTheCombatStillWon()
+	{
+		PlayNest("Spawner_B");
+		Enter(NestCombat);
+		Run(1.1f);
+
+		TypeEnemies();
+		Run(1f);
+
+		Assert.False(Typing.ItIsInCombat);
+		Assert.True(Shown("Victory"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(typeof(COMBAT_NORMAL_ENEMY))]
+	[InlineData(typeof(COMBAT_NAVMESH_ENEMY))]
+	public void C2_EnemyChasesThePlayerTakesAWordPerHitPointAndDies(Type kind)
+	{
+		PlayNest();
+		Prefab("crawl_B", kind, 2);
+		int deaths = 0;
+		COMBAT_ENEMY.OnEnemyDeath += () => deaths++;
+		Enter(NestCombat);
+		Run(1.1f);
+		COMBAT_ENEMY enemy = Enemies()[0];
+		Vector3 start = enemy.transform.position;
+		Run(1f);
+		Assert.Equal(0.5f, Vector3.Distance(start, enemy.transform.position), 1);
+		Assert.True(Vector3.Angle(enemy.transform.position - start, Player.transform.position - start) < 10f);
+
+		TypeEnemies();
+		Assert.Equal(0, deaths);
+		TypeEnemies();
+		Assert.Equal(1, deaths);
+		Assert.Equal(1, GAMEOBJECT_MANAGER.StatisticsManager.EnemyKilledCount);
+		Assert.NotNull(enemy.transform.Find("monsters_death(Clone)"));
+		Assert.Equal(0, NestCombat.transform.Find("Spawner_A").GetComponent<COMBAT_SPAWNER>().GetSpawnedEnemyCount());
+		Run(3f);
+		Assert.True(enemy == null);
+
+		Enter(Enemies()[0]);
+		Assert.True(Movement.ItIsDead);
+	}
+
+	[Theory]
+	[InlineData(typeof(COMBAT_NORMAL_ENEMY))]
+	[InlineData(typeof(COMBAT_NAVMESH_ENEMY))]
+	public void C2_AnEnemyWaitsWhileTheGameIsPausedAndKeepsToItsBounds(Type kind)
+	{
+		PlayZone();
+		Prefab("crawl_B", kind);
+		Transform bounds = FreeZone.transform.Find("MovementBounds");
+		bounds.position = new Vector3(0f, 0f, 16f);
+		bounds.GetComponent<BoxCollider>().size = new Vector3(4f, 5f, 4f);
+		Enter(FreeZone.transform.Find("Spawner"));
+		Enter(FreeZone);
+		COMBAT_ENEMY enemy = UnityEngine.Object.FindObjectOfType<COMBAT_ENEMY>();
+
+		Press(KeyCode.Escape);
+		Run(1f);
+		Assert.Equal(16f, enemy.transform.position.z, 1);
+		Press(KeyCode.Escape);
+		Run(6f);
+		Assert.Equal(14f, enemy.transform.position.z, 1);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void C3_AFreeEnemyGuardsItsPointChasesThePlayerInItsZoneAndStaysDefeatedUnlessItRespawns(bool it_respawns_after_reload)
+	{
+		PlayZone("Zone_Start", it_respawns_after_reload);
+		int defeated = 0;
+		COMBAT_ARENA.OnEnemyDefeated += () => defeated++;
+		Enter(FreeZone.transform.Find("Spawner"));
+		Enter(FreeZone.transform.Find("Spawner"));
+		COMBAT_ENEMY enemy = UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>().Single();
+		Run(1f);
+		Assert.Equal(new Vector3(0f, 0f, 16f), enemy.transform.position);
+
+		Enter(FreeZone);
+		Run(3f);
+		Assert.Equal(14.5f, enemy.transform.position.z, 1);
+		FreeZone.SendMessage("OnTriggerExit", Player.GetComponent<Collider>());
+		Run(1f);
+		Assert.Equal(15f, enemy.transform.position.z, 1);
+
+		Press(KeyCode.Space);
+		TypeEnemies();
+		Assert.Equal(1, defeated);
+		Run(3f);
+		LoadScene("Scene_Hub");
+		LoadScene(Level);
+		Enter(FreeZone.transform.Find("Spawner"));
+		Assert.Equal(it_respawns_after_reload ? 1 : 0, UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>().Length);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Theory]
+	[InlineData("Zone_Start", 1)]
+	[InlineData("Zone_1", 0)]
+	public void C3_TheGuardianOnlyAppearsInARevealedZone(string zone_name, int guardian_count)
+	{
+		PlayZone(zone_name);
+
+		Enter(FreeZone.transform.Find("Spawner"));
+
+		Assert.Equal(guardian_count, UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>().Length);
+	}
+
+	[Fact]
+	public void C3_TheGuardianTouchingThePlayerKillsItToTheZoneRespawnPointAndLeaves()
+	{
+		PlayZone();
+		Enter(FreeZone.transform.Find("Spawner"));
+		Enter(FreeZone);
+		Run(0.1f);
+
+		Enter(UnityEngine.Object.FindObjectOfType<COMBAT_ENEMY>());
+		Run(8f);
+
+		Assert.False(Movement.ItIsDead);
+		Assert.Equal(new Vector3(0f, 0f, 3f), Player.transform.position);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
+	}
+
+	[Fact]
+	public void C4_TheArenaClimbsInDifficultyAndOnDeathUploadsTheScoreAndShowsTheResult()
+	{
+		PlayArena();
+		Assert.Equal("crawl_B(Clone)", Enemies().Single().name);
+		TypeEnemies();
+		Run(1f);
+		Assert.Equal("crawl_D(Clone)", Enemies().Single().name);
+		TypeEnemies();
+		Run(1f);
+		Assert.Equal("crawl_D(Clone)", Enemies().Single().name);
+
+		Enter(Enemies()[0]);
+		Run(0.1f);
+		Assert.Equal(20, Steamworks.SteamStore.BoardsByName[Arena].Ranked.Single().m_nScore);
+		Assert.Equal("20", Display("ArenaEndingCanvas", "PointsDisplay"));
+		Assert.Equal("1", Display("ArenaEndingCanvas", "RankDisplay"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(5, "2 > 1", 20)]
+	[InlineData(30, "1", 30)]
+	public void C4_TheLeaderboardKeepsTheBestScoreAndTheResultShowsTheRankChange(int previous_score, string rank, int kept_score)
+	{
+		PlayArena();
+		Upload(new Steamworks.CSteamID(7UL), 15);
+		Upload(Steamworks.SteamStore.LocalUser, previous_score);
+		TypeEnemies();
+		Run(1f);
+		TypeEnemies();
+		Run(1f);
+
+		Enter(Enemies()[0]);
+		Run(0.1f);
+
+		Assert.Equal(rank, Display("ArenaEndingCanvas", "RankDisplay"));
+		Assert.Equal(kept_score, Steamworks.SteamStore.BoardsByName[Arena].Ranked[0].m_nScore);
+	}
+
 	[Fact]
 	public void C5_PlayingAnArenaFromItsDetailsLoadsItsSceneInArenaMode()
 	{
 		BootArena(BuildMenu);
 		Type("arena");
-		Assert.Empty(Engine.Exceptions);
 		ArenaDetails.UpdateInformations("Halloween");
 		Run(0.5f);
 
 		Type("play");
-		Assert.Empty(Engine.Exceptions);
 		Run(3.5f);
 
 		Assert.Equal(Arena, Game.CurrentScene);
 		Assert.True(Game.GameIsInArenaMode);
+		Assert.NotEqual(Arena, Game.LatestSceneLoaded);
 		Enter(ArenaCombat);
 		Assert.True(Typing.ItIsInCombat);
 		Assert.Empty(Engine.Exceptions);
@@ -437,30 +532,15 @@ public class C_COMBAT : GAME_TEST
 		Assert.True(Game.GameIsInArenaMode && GAMEOBJECT_MANAGER.HudManager.PauseIsAllowed);
 	}
 
-	// Entries shown on the details canvas: rank, name and score of each, in order.
-	string[] Entries()
-	{
-		Transform layout = ArenaDetails.transform.Find("Leaderboards/Panel/VertLayout");
-		return Enumerable.Range(0, 10).Select(i => layout.Find("Entry_" + i)).Where(entry => entry.gameObject.activeSelf)
-			.Select(entry => string.Join(" ", new string[] { "Number", "Name", "Score" }.Select(text => entry.Find(text).GetComponent<TextMeshProUGUI>().text))).ToArray();
-	}
-
-	static void Browse(string word)
-	{
-		Type(word);
-		Run(0.1f);
-	}
-
 	[Fact]
 	public void C6_TheArenaLeaderboardShowsTheWorldPagesFriendsAndTheUsersOwnEntry()
 	{
 		Boot(BuildMenu);
-		Steamworks.SteamLeaderboard_t board = Steamworks.SteamStore.FindOrCreate(Arena).Handle;
 		for (int user = 1; user <= 14; user++)
 		{
-			Steamworks.SteamStore.Upload(board, new Steamworks.CSteamID((ulong)user), Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 100 - user);
+			Upload(new Steamworks.CSteamID((ulong)user), 100 - user);
 		}
-		Steamworks.SteamStore.Upload(board, Steamworks.SteamStore.LocalUser, Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 50);
+		Upload(Steamworks.SteamStore.LocalUser, 50);
 		Type("arena");
 
 		ArenaDetails.UpdateInformations("Halloween");
@@ -481,6 +561,23 @@ public class C_COMBAT : GAME_TEST
 		Assert.Equal(10, Entries().Length);
 	}
 
+	[Theory]
+	[InlineData("friends")]
+	[InlineData("mine")]
+	public void C6_FriendsAndOwnFiltersShowTheUsersEntryEvenFirstInTheWorld(string filter)
+	{
+		Boot(BuildMenu);
+		Upload(new Steamworks.CSteamID(7UL), 60);
+		Upload(Steamworks.SteamStore.LocalUser, 70);
+		Type("arena");
+		ArenaDetails.UpdateInformations("Halloween");
+		Run(0.1f);
+
+		Browse(filter);
+
+		Assert.Equal(new[] { "1 Player 70" }, Entries());
+	}
+
 	[Fact]
 	public void C7_TheArenaHudShowsTheArenaPointsAndHighScoreFromZeroEachGame()
 	{
@@ -498,22 +595,34 @@ public class C_COMBAT : GAME_TEST
 		Assert.False(hud.activeSelf);
 	}
 
-	[Theory]
-	[InlineData("friends")]
-	[InlineData("mine")]
-	public void C6_FriendsAndOwnFiltersShowTheUsersEntryEvenFirstInTheWorld(string filter)
+	[Fact]
+	public void C8_DeathInANestShowsASentenceRollsTheScoreBackAndRespawnsForAnotherTry()
 	{
-		Boot(BuildMenu);
-		Steamworks.SteamLeaderboard_t board = Steamworks.SteamStore.FindOrCreate(Arena).Handle;
-		Steamworks.SteamStore.Upload(board, new Steamworks.CSteamID(7UL), Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 60);
-		Steamworks.SteamStore.Upload(board, Steamworks.SteamStore.LocalUser, Steamworks.ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 70);
-		Type("arena");
-		ArenaDetails.UpdateInformations("Halloween");
-		Run(0.1f);
+		PlayNest();
+		Enter(NestCombat);
+		Run(1.1f);
+		TypeEnemies();
+		Assert.Equal(10f, GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal);
+		Run(1f);
+		float difficulty = GAMEOBJECT_MANAGER.DifficultyManager.CurrentDifficultyLevel;
 
-		Browse(filter);
+		Enter(Enemies()[0]);
+		Assert.True(Movement.ItIsDead);
+		Assert.False(Typing.IsWriting() || Typing.ItIsInCombat || Moves());
+		Assert.Equal(0f, GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal);
+		Assert.Equal(difficulty - 5f, GAMEOBJECT_MANAGER.DifficultyManager.CurrentDifficultyLevel);
+		Run(3f);
+		TextMeshProUGUI sentence = Find("/main_parent/HUDManager/DeathCanvas/DeathScreen/DeathText").GetComponent<TextMeshProUGUI>();
+		Assert.Contains(sentence.text, Enumerable.Range(0, 13).Select(i => TEXT_SENTENCE_MANAGER.GetSentence("death_sentence_" + i)));
+		Run(4.5f);
+		Assert.False(Movement.ItIsDead);
+		Assert.Equal(new Vector3(0f, 0f, 4f), Player.transform.position);
+		Assert.True(Shown("Defeat"));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
 
-		Assert.Equal(new[] { "1 Player 70" }, Entries());
+		Enter(NestCombat);
+		Assert.True(Typing.ItIsInCombat);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -522,8 +631,11 @@ public class C_COMBAT : GAME_TEST
 		PlayArena();
 		for (int run = 0; run < 2; run++)
 		{
+			TypeEnemies();
+			Run(1f);
 			Enter(Enemies()[0]);
 			Run(8f);
+			Assert.Equal("0", Display("ArenaHudCanvas", "PointsInfoDisplay"));
 
 			Assert.False(Movement.ItIsDead, "run " + run);
 			Assert.Equal(new Vector3(0f, 0f, 4f), Player.transform.position);
