@@ -2,7 +2,8 @@ using UnityEngine;
 using TMPro;
 
 /// <summary>
-/// Arena result, shown once the arena score is uploaded to the leaderboard, hidden when the player respawns.
+/// Arena result, shown once the arena score is uploaded to the leaderboard, hidden when the player respawns; the arena
+/// respawn is then finalised (PLAYER_MOVEMENT.Respawn leaves it to the arena).
 /// The canvas object stays active (it is found by its path), it is hidden through the alpha of its renderers.
 /// </summary>
 public class INTERFACE_ARENA_ENDING : INTERFACE_BASE
@@ -38,6 +39,11 @@ public class INTERFACE_ARENA_ENDING : INTERFACE_BASE
 	void INTERFACE_ARENA_ENDING_OnPlayerWillRespawn()
 	{
 		SetVisible(false);
+
+		if (GAMEOBJECT_MANAGER.GameController.GameIsInArenaMode)
+		{
+			GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().FinalizeRespawnArena();
+		}
 	}
 
 	void SetVisible(bool it_is_visible)
