@@ -41,7 +41,7 @@ public class B_TYPING : GAME_TEST
 	}
 
 	// A repeating pattern in the level's start zone: its words hide a fog that clears when they are typed.
-	static INTERACTABLE_REPEATING_PATTERN WorldWord(GameObject content, string category, float x)
+	internal static INTERACTABLE_REPEATING_PATTERN WorldWord(GameObject content, string category, float x)
 	{
 		GameObject node = BOOT.Node(content.transform.Find("Items/Zone_Start").gameObject, "pattern_" + x, typeof(NavMeshObstacle), typeof(ParticleSystem), typeof(EFFECT_FOG));
 		node.transform.position = new Vector3(x, 0f, 30f);

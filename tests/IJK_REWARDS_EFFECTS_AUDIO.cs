@@ -612,14 +612,21 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 	}
 
 	[Fact]
-	public void J3_MagicCircleFollowsTypingModeAndTheMagicColour()
+	public void J3_MagicCircleFollowsTypingModeTheComboAndTheMagicColour()
 	{
 		Projector circle = null, combo = null;
+		INTERACTABLE_REPEATING_PATTERN word = null;
 		Level(content =>
 		{
 			circle = MagicCircle(content, "MagicCircle", false);
 			combo = MagicCircle(content, "ComboCircle", true);
+			word = B_TYPING.WorldWord(content, "easy", 0f);
+			foreach (string effect in new string[] { "fx_prepare_none", "piou" })
+			{
+				Engine.RegisterResource("Effects/" + effect, BOOT.Node(null, effect, typeof(ParticleSystem), typeof(EFFECT_SPELL)));
+			}
 		});
+		GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().ItSwitchesBackToMoveModeAutomatically = false;
 		Player.transform.position = new Vector3(1f, 0f, 1f);
 		Run(0.1f);
 		Assert.Equal(new Vector3(1f, 4f, 1f), circle.transform.position);
@@ -629,6 +636,9 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 		Assert.True(circle.enabled && combo.enabled);
 		Assert.True(circle.GetComponentInChildren<ParticleSystem>().isPlaying);
 		Assert.Equal(Color.black, circle.material.color);
+		Type(word.GetCurrentText());
+		Assert.Equal(2.5f, combo.orthographicSize);
+		Assert.Equal(2f, circle.orthographicSize);
 		GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic = MAGIC_TYPE.Fire;
 		Assert.Equal(Color.red, circle.material.color);
 		Assert.Equal(Color.red, circle.GetComponentInChildren<ParticleSystem>().startColor);
@@ -638,7 +648,10 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 		Assert.Equal(2f, circle.orthographicSize);
 		Press(KeyCode.Space);
 		Run(0.1f);
-		Assert.False(circle.enabled || combo.enabled);
+		Assert.False(circle.enabled);
+		Assert.True(combo.enabled);
+		Run(3f);
+		Assert.False(combo.enabled);
 		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion

@@ -222,6 +222,32 @@ public class L_DEBUG : GAME_TEST
 		Assert.True(first.GetComponent<vBugGameObjectReflectable>() == null);
 	}
 
+	// In the editor out of play mode, an empty or duplicated id gets a new one, registered, with the inspector's id marker (L5).
+	[Fact]
+	public void L5_InEditModeEmptyAndDuplicatedIdsGetNewRegisteredOnes()
+	{
+		Engine.Reset();
+		Application.isEditor = true;
+		Application.isPlaying = false;
+
+		TILE_DOOR first = EditorDoor("door"), copy = EditorDoor("door"), blank = EditorDoor("");
+
+		Assert.Equal("door", first.UniqueIdentifier);
+		Assert.NotEqual("door", copy.UniqueIdentifier);
+		Assert.False(string.IsNullOrEmpty(blank.UniqueIdentifier));
+		Assert.Equal(copy.GetInstanceID(), UNIQUE_ID_REGISTRY.GetInstanceId(copy.UniqueIdentifier));
+		Assert.NotNull(blank.GetComponent<vBugGameObjectReflectable>());
+	}
+
+	static TILE_DOOR EditorDoor(string id)
+	{
+		GameObject node = BOOT.Node(null, "door");
+		TILE_DOOR door = node.AddComponent<TILE_DOOR>();
+		door.UniqueIdentifier = id;
+		node.SetActive(true);
+		return door;
+	}
+
 	[Fact]
 	public void L4_PlotsReceiveThePlayerSpeedMistypesAndDifficulty()
 	{

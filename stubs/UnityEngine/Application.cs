@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Application, Debug, Time and Input: a settable save folder and language, the log with its event,
+// Stand-in for UnityEngine's Application, Debug, Time and Input: a settable save folder, language and editor/play mode, the log with its event,
 // the clock that the frame loop advances, and the keys and typed text that the host sets for each frame.
 using System;
 using System.Collections.Generic;
@@ -42,15 +42,9 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; }
 
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
-		public static bool isPlaying
-		{
-			get { return true; }
-		}
+		// A player by default; the host or a test may play the editor out of play mode (edit mode).
+		public static bool isEditor { get; set; }
+		public static bool isPlaying { get; set; } = true;
 
 		// The screenshot of a game without a renderer: a blank image file.
 		public static void CaptureScreenshot(string filename, int superSize)

@@ -54,6 +54,8 @@ namespace UnityEngine
 			BuildingScene = null;
 			SceneBuilder = null;
 			QuitRequested = false;
+			Application.isEditor = false;
+			Application.isPlaying = true;
 			Time.ResetClock();
 			Input.ResetKeys();
 			Resources.Clear();
