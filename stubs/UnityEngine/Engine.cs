@@ -38,6 +38,7 @@ namespace UnityEngine
 			foreach (GameObject game_object in Objects)
 			{
 				game_object.IsDestroyed = true;
+				game_object.IsLive = false;
 				foreach (Component component in game_object.Components)
 				{
 					component.IsDestroyed = true;
@@ -114,6 +115,7 @@ namespace UnityEngine
 		static void RemoveLive(GameObject game_object)
 		{
 			Objects.Remove(game_object);
+			game_object.IsLive = false;
 			foreach (Component component in game_object.Components)
 			{
 				TickedComponents.Remove(component);
@@ -219,12 +221,13 @@ namespace UnityEngine
 		{
 			game_object.SceneName = BuildingScene ?? ActiveScene;
 			Objects.Add(game_object);
+			game_object.IsLive = true;
 		}
 
 		internal static void OnComponentAdded(Component component)
 		{
 			GameObject game_object = component.gameObject;
-			if (game_object.IsAsset || !Objects.Contains(game_object))
+			if (!game_object.IsLive)
 			{
 				return;
 			}
@@ -263,7 +266,7 @@ namespace UnityEngine
 		internal static void OnEnabledChanged(Behaviour behaviour)
 		{
 			MonoBehaviour script = behaviour as MonoBehaviour;
-			if (script != null && script.Awoken && script.OwnerObject.activeInHierarchy && Objects.Contains(script.OwnerObject))
+			if (script != null && script.Awoken && script.OwnerObject.activeInHierarchy && script.OwnerObject.IsLive)
 			{
 				Call(script, behaviour.Enabled ? "OnEnable" : "OnDisable");
 			}
@@ -272,7 +275,7 @@ namespace UnityEngine
 		internal static void OnHierarchyActivationChanged(GameObject game_object, bool was_active)
 		{
 			bool is_active = game_object.activeInHierarchy;
-			if (was_active == is_active || game_object.IsAsset || !Objects.Contains(game_object))
+			if (was_active == is_active || !game_object.IsLive)
 			{
 				return;
 			}
@@ -596,6 +599,7 @@ namespace UnityEngine
 				component.IsDestroyed = true;
 			}
 			Objects.Remove(game_object);
+			game_object.IsLive = false;
 			game_object.IsDestroyed = true;
 		}
 		#endregion

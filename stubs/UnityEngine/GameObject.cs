@@ -9,6 +9,7 @@ namespace UnityEngine
 		internal readonly List<Component> Components = new List<Component>();
 		internal bool ActiveSelf = true;
 		internal bool IsAsset;
+		internal bool IsLive;
 		internal bool Persistent;
 		internal string SceneName;
 		string Tag = "Untagged";
