@@ -74,11 +74,6 @@ public static class ES2
 		Merge(file, tags);
 	}
 
-	public static void Save<TKey, TValue>(Dictionary<TKey, TValue> param, string identifier)
-	{
-		Save<Dictionary<TKey, TValue>>(param, identifier);
-	}
-
 	public static string[] GetTags(string path)
 	{
 		string file, tag;
@@ -200,7 +195,7 @@ public static class ES2
 	}
 }
 
-public class ES2Writer : IDisposable
+public class ES2Writer
 {
 	private readonly string FileName;
 	private JsonObject Pending = new JsonObject();
@@ -222,29 +217,14 @@ public class ES2Writer : IDisposable
 		Put(tag, JsonSerializer.SerializeToNode<T>(param, ES2.Options));
 	}
 
-	public void Write<T>(T[] param, string tag)
-	{
-		Put(tag, JsonSerializer.SerializeToNode<T[]>(param, ES2.Options));
-	}
-
 	public void Write<T>(List<T> param, string tag)
 	{
 		Put(tag, JsonSerializer.SerializeToNode<List<T>>(param, ES2.Options));
 	}
 
-	public void Write<T>(HashSet<T> param, string tag)
-	{
-		Put(tag, JsonSerializer.SerializeToNode<HashSet<T>>(param, ES2.Options));
-	}
-
 	public void Save()
 	{
 		ES2.Merge(FileName, Pending);
-		Pending = new JsonObject();
-	}
-
-	public void Dispose()
-	{
 		Pending = new JsonObject();
 	}
 

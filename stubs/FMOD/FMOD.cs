@@ -62,11 +62,8 @@ namespace FMOD.Studio
 		public string Path { get; private set; }
 		public bool Started { get; private set; }
 		public bool Stopped { get; private set; }
-		public STOP_MODE StopMode { get; private set; }
-		public bool Paused { get; private set; }
 		public bool Released { get; private set; }
 		public float Volume { get; private set; } = 1f;
-		public ATTRIBUTES_3D Attributes { get; private set; }
 		public IReadOnlyDictionary<string, ParameterInstance> Parameters { get { return _parameters; } }
 
 		public EventInstance(string path)
@@ -84,13 +81,11 @@ namespace FMOD.Studio
 		public RESULT stop(STOP_MODE mode)
 		{
 			Stopped = true;
-			StopMode = mode;
 			return RESULT.OK;
 		}
 
 		public RESULT setPaused(bool paused)
 		{
-			Paused = paused;
 			return RESULT.OK;
 		}
 
@@ -108,7 +103,6 @@ namespace FMOD.Studio
 
 		public RESULT set3DAttributes(ATTRIBUTES_3D attributes)
 		{
-			Attributes = attributes;
 			return RESULT.OK;
 		}
 

@@ -1,7 +1,5 @@
 // Stand-in for TextMesh Pro: texts that keep what the scripts set, with the character information and the mesh colours computed from the text (no rendering).
 using System.Collections.Generic;
-using System.Globalization;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -44,7 +42,6 @@ namespace TMPro
 		// Plain sizes: a line is a tenth of the font size high, a character half as wide.
 		const float LineHeight = 0.1f;
 		const float CharacterWidth = 0.05f;
-		static readonly Regex Tag = new Regex("^(/?[A-Za-z][A-Za-z-]*(=[^<>]*)?|#[0-9A-Fa-f]{3,8})$");
 
 		string Text = "";
 		float FontSize = 36f;
@@ -156,7 +153,7 @@ namespace TMPro
 			return TextInfo == null || BuiltFor != GetInstanceID() || BuiltText != Text;
 		}
 
-		// The characters of the text without its rich-text tags; <color=...> (or <#...>) and <alpha=#..> colour the characters after them.
+		// The characters of the text, each in the text's colour.
 		void Layout()
 		{
 			if (BuiltFor != GetInstanceID())
@@ -166,46 +163,12 @@ namespace TMPro
 				BuiltFor = GetInstanceID();
 			}
 			string source = Text ?? "";
-			Color32 base_colour = color;
-			Color32 colour = base_colour;
-			Stack<Color32> colours = new Stack<Color32>();
-			int alpha = -1;
+			Color32 colour = color;
 			List<TMP_CharacterInfo> characters = new List<TMP_CharacterInfo>();
 			for (int i = 0; i < source.Length; i++)
 			{
-				int end = source[i] == '<' ? source.IndexOf('>', i) : -1;
-				if (end > i && Tag.IsMatch(source.Substring(i + 1, end - i - 1)))
-				{
-					string tag = source.Substring(i + 1, end - i - 1);
-					string tag_value = tag.Contains("=") ? tag.Substring(tag.IndexOf('=') + 1).Trim('"') : tag;
-					string tag_name = tag.StartsWith("#") ? "color" : tag.Split('=')[0].ToLowerInvariant();
-					if (tag_name == "color")
-					{
-						colours.Push(colour);
-						colour = ParseColour(tag_value, colour);
-					}
-					else if (tag_name == "/color")
-					{
-						colour = colours.Count > 0 ? colours.Pop() : base_colour;
-					}
-					else if (tag_name == "alpha")
-					{
-						alpha = (int)ParseHex(tag_value, 2, alpha);
-					}
-					else if (tag_name == "/alpha")
-					{
-						alpha = -1;
-					}
-					i = end;
-					continue;
-				}
 				TMP_CharacterInfo character = new TMP_CharacterInfo();
 				character.color = colour;
-				if (alpha >= 0)
-				{
-					character.color.a = (byte)alpha;
-				}
-				character.color.a = character.color.a < base_colour.a ? character.color.a : base_colour.a;
 				character.vertexIndex = (short)(characters.Count * 4);
 				characters.Add(character);
 			}
@@ -227,42 +190,6 @@ namespace TMPro
 			}
 			TextMesh.colors32 = colours;
 			MeshIsDirty = false;
-		}
-
-		// #RRGGBB, #RRGGBBAA or a colour name; anything else leaves the colour as it was.
-		static Color32 ParseColour(string value, Color32 current)
-		{
-			switch (value.ToLowerInvariant())
-			{
-				case "black": return new Color32(0, 0, 0, 255);
-				case "white": return new Color32(255, 255, 255, 255);
-				case "red": return new Color32(255, 0, 0, 255);
-				case "green": return new Color32(0, 255, 0, 255);
-				case "blue": return new Color32(0, 0, 255, 255);
-				case "yellow": return new Color32(255, 255, 0, 255);
-			}
-			long rgb = ParseHex(value, 6, -1);
-			long rgba = ParseHex(value, 8, -1);
-			if (rgb >= 0)
-			{
-				return new Color32((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb, 255);
-			}
-			if (rgba >= 0)
-			{
-				return new Color32((byte)(rgba >> 24), (byte)(rgba >> 16), (byte)(rgba >> 8), (byte)rgba);
-			}
-			return current;
-		}
-
-		// "#" and the given number of hex digits, else the fallback.
-		static long ParseHex(string value, int digits, long fallback)
-		{
-			long number;
-			if (value.Length != digits + 1 || value[0] != '#' || !long.TryParse(value.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out number))
-			{
-				return fallback;
-			}
-			return number;
 		}
 	}
 

@@ -2,7 +2,6 @@
 public static class TalkFXHelper
 {
 	public static float XpBarFillAmount;
-	public static int DeathSequenceCount;
 
 	public static void DisplayXpBar(float fillAmount)
 	{
@@ -11,6 +10,5 @@ public static class TalkFXHelper
 
 	public static void StartDeathSequence()
 	{
-		DeathSequenceCount++;
 	}
 }

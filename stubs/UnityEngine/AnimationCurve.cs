@@ -13,14 +13,6 @@ namespace UnityEngine
 			outTangent = 0f;
 		}
 
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time;
-			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
-		}
-
 		public float time { get; set; }
 		public float value { get; set; }
 		public float inTangent { get; set; }

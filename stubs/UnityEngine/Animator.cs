@@ -146,18 +146,12 @@ namespace UnityEngine
 		#region states
 		public void Play(string stateName)
 		{
-			SetState(0, stateName);
-		}
-
-		// Stand-in only: the host or a test sets the current state of a layer (Play sets layer 0).
-		public void SetState(int layer, string state_name)
-		{
-			while (LayerStates.Count <= layer)
+			if (LayerStates.Count == 0)
 			{
 				LayerStates.Add("");
 			}
-			LayerStates[layer] = state_name;
-			Schedule(state_name);
+			LayerStates[0] = stateName;
+			Schedule(stateName);
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

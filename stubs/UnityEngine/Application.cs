@@ -38,7 +38,7 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceived;
 
-		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "TypingAdventure");
+		public static string persistentDataPath { get; set; }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; }
 

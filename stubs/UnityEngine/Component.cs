@@ -147,16 +147,6 @@ namespace UnityEngine
 				routine.Finished = true;
 			}
 		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this, null);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
 	public class YieldInstruction

@@ -77,15 +77,6 @@ namespace UnityEngine
 			Encapsulate(bounds.min);
 			Encapsulate(bounds.max);
 		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			Vector3 blo = bounds.min;
-			Vector3 bhi = bounds.max;
-			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-		}
 	}
 
 	public struct Rect

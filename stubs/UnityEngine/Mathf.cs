@@ -92,10 +92,5 @@ namespace UnityEngine
 		{
 			return a + (b - a) * Clamp01(t);
 		}
-
-		public static bool Approximately(float a, float b)
-		{
-			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-		}
 	}
 }

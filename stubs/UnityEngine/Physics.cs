@@ -13,8 +13,6 @@ namespace UnityEngine
 			set { Enabled = value; }
 		}
 
-		public bool isTrigger { get; set; }
-
 		public Bounds bounds
 		{
 			get { return WorldBounds(); }

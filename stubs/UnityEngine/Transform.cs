@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Transform: the hierarchy, local and world position, rotation and scale, and the point and direction transforms.
+// Stand-in for UnityEngine.Transform: the hierarchy, local and world position, rotation and scale, and the point transforms.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -141,18 +141,6 @@ namespace UnityEngine
 			return Children[index];
 		}
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform current = this; current != null; current = current.ParentTransform)
-			{
-				if (current == parent)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
 		public Transform Find(string name)
 		{
 			if (name.StartsWith("/"))
@@ -205,16 +193,6 @@ namespace UnityEngine
 			return new Vector3(Divide(local.x, scale.x), Divide(local.y, scale.y), Divide(local.z, scale.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
 		public void LookAt(Transform target)
 		{
 			LookAt(target.position, Vector3.up);
@@ -232,16 +210,6 @@ namespace UnityEngine
 			{
 				rotation = Quaternion.LookRotation(direction, worldUp);
 			}
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 		}
 
 		public void Rotate(Vector3 eulerAngles)

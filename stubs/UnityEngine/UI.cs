@@ -7,16 +7,8 @@ namespace UnityEngine
 {
 	public sealed class CanvasRenderer : Component
 	{
-		float Alpha = 1f;
-
 		public void SetAlpha(float alpha)
 		{
-			Alpha = alpha;
-		}
-
-		public float GetAlpha()
-		{
-			return Alpha;
 		}
 	}
 
@@ -43,11 +35,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			Listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction call)
-		{
-			Listeners.Remove(call);
 		}
 
 		public void Invoke()
@@ -146,34 +133,12 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		float MinValue;
-		float MaxValue = 1f;
 		float Value;
-
-		public float minValue
-		{
-			get { return MinValue; }
-			set
-			{
-				MinValue = value;
-				this.value = Value;
-			}
-		}
-
-		public float maxValue
-		{
-			get { return MaxValue; }
-			set
-			{
-				MaxValue = value;
-				this.value = Value;
-			}
-		}
 
 		public float value
 		{
 			get { return Value; }
-			set { Value = Mathf.Clamp(value, MinValue, MaxValue); }
+			set { Value = Mathf.Clamp01(value); }
 		}
 	}
 }
