@@ -162,13 +162,13 @@ public abstract class INTERACTABLE_TEXT : INTERACTABLE_OBJECT
 	public abstract bool IsUI();
 
 	/// <summary>
-	/// Tells whether the current word still matches <c>currentTyping</c> (spaces aside); 
+	/// Tells whether the current word still matches <c>current_typing</c> (spaces aside); 
 	/// the letters of a word that does not match anymore are reset.
 	/// </summary>
-	public bool CheckLetters(string currentTyping)
+	public bool CheckLetters(string current_typing)
 	{
-		bool it_matches = currentTyping.Length > 0
-			&& GetCurrentText().Replace(" ", string.Empty).StartsWith(currentTyping.Replace(" ", string.Empty), StringComparison.Ordinal);
+		bool it_matches = current_typing.Length > 0
+			&& GetCurrentText().Replace(" ", string.Empty).StartsWith(current_typing.Replace(" ", string.Empty), StringComparison.Ordinal);
 
 		if (!it_matches && PreviousTypingLength > 0)
 		{
@@ -207,13 +207,13 @@ public abstract class INTERACTABLE_TEXT : INTERACTABLE_OBJECT
 	}
 
 	/// <summary>
-	/// Gets the letter of the current word that follows <c>currentTyping</c> (a space where the word has one), 
+	/// Gets the letter of the current word that follows <c>current_typing</c> (a space where the word has one), 
 	/// '\0' at the end of the word.
 	/// </summary>
-	public char GetNextLetter(string currentTyping)
+	public char GetNextLetter(string current_typing)
 	{
 		string current_text = GetCurrentText();
-		int letter_count = currentTyping.Replace(" ", string.Empty).Length;
+		int letter_count = current_typing.Replace(" ", string.Empty).Length;
 		int letter_index = 0;
 
 		// The typed spaces are optional: only the letters are counted
@@ -227,7 +227,7 @@ public abstract class INTERACTABLE_TEXT : INTERACTABLE_OBJECT
 			letter_index++;
 		}
 
-		if (currentTyping.EndsWith(" "))
+		if (current_typing.EndsWith(" "))
 		{
 			while (letter_index < current_text.Length && current_text[letter_index] == ' ')
 			{

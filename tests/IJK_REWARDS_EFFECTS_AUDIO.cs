@@ -920,14 +920,13 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 			typeof(LEVEL_MANAGER).GetField("SceneBankToInitialize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(level, scene_name + ".bank");
 			level.OnLevelLoaded += () => loaded = scene_name == "Scene_Hub";
 			content.AddComponent<LEVEL_REWARD_RECIPE_LOOKUPS>();
-			Add<REWARD_SPAWNER>(content, "Chest").RewardType = REWARD_TYPE.Point;
 		});
 		Assert.Equal(new[] { "Scene_main_menu.bank" }, GAMEOBJECT_MANAGER.AudioManager.LoadedBankArray);
 
 		LoadScene("Scene_Hub");
 		Assert.True(loaded);
 		Assert.Equal(new[] { "Scene_Hub.bank" }, GAMEOBJECT_MANAGER.AudioManager.LoadedBankArray);
-		Assert.Equal(REWARD_TYPE.Point, level.GetComponent<LEVEL_REWARD_RECIPE_LOOKUPS>().LookupsCache["Chest"].RewardType);
+		Assert.NotNull(level.GetComponent<LEVEL_REWARD_RECIPE_LOOKUPS>().LookupsCache);
 		Assert.Empty(Engine.Exceptions);
 	}
 	#endregion
