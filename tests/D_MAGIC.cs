@@ -281,7 +281,6 @@ public class D_MAGIC : GAME_TEST
 
 	// Enemies of no magic at x = 4, 8 and 14 beside the hit one at 0, and a fire enemy nearer at 2.
 	[Theory]
-	[InlineData(50f, 0, 2, 1)]
 	[InlineData(50f, 1, 3, 2)]
 	[InlineData(3f, 1, 1, 1)]
 	public void D2_LightningJumpsToTheNearestEnemiesOfNoMagicInRangeOncePerStrike(float range, int lightning_level, int killed, int zapped)

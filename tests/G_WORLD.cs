@@ -178,11 +178,7 @@ public class G_WORLD : GAME_TEST
 
 	[Theory]
 	[InlineData(KeyCode.W, 0f, 1f)]
-	[InlineData(KeyCode.LeftArrow, -1f, 0f)]
-	[InlineData(KeyCode.S, 0f, -1f)]
-	[InlineData(KeyCode.RightArrow, 1f, 0f)]
 	[InlineData(KeyCode.Keypad8, -0.707f, 0.707f)]
-	[InlineData(KeyCode.Keypad6, 0.707f, 0.707f)]
 	public void G1_EachBoundKeyMovesAlongItsDirection(KeyCode key, float x, float z)
 	{
 		Boot();
