@@ -11,6 +11,9 @@ public static class BOOT
 {
 	public const float FrameTime = 1f / 60f;
 	public const string HeroLevelInformationFile = "hero_information";
+	// The level scenes the code names (the new game's museum, the loading screen's titles), each with a collectible.
+	static readonly string[] LevelScenes = { "Scene_Museum_2", "Scene_Dungeon_Fire", "Scene_Dungeon_Forest", "Scene_Dungeon_WaterSpring",
+		"Scene_Dungeon_IceMountain", "Scene_Dungeon_LightCity", "Scene_Dungeon_DarkMine", "Scene_Dungeon_WindIsland", "Scene_Dungeon_Desert", "Scene_Hub" };
 
 	// Creates the boot objects and wakes them as a scene load does: the profile manager first.
 	public static void Start(string save_folder)
@@ -21,6 +24,11 @@ public static class BOOT
 		Engine.SceneBuilder = BuildLevel;
 		Engine.RegisterResource("Prefabs/TileAnimationTemplate", TileAnimationTemplate());
 		Engine.RegisterResource("Effects/fx_paw_hit", Node(null, "fx_paw_hit"));
+		foreach (string scene_name in LevelScenes)
+		{
+			// Missing art: a blank image
+			Engine.RegisterResource("CollectibleImages/" + scene_name.ToLower() + "_0", Sprite.Create(null, new Rect(0f, 0f, 1f, 1f), new Vector2(0f, 0f), 1f));
+		}
 
 		GameObject profile_manager = Node(null, "ProfileManager", typeof(PLAYER_PROFILE_MANAGER));
 		profile_manager.tag = "ProfileManager";
@@ -31,7 +39,7 @@ public static class BOOT
 			typeof(VOICEOVER_MANAGER), typeof(STATISTICS_MANAGER), typeof(AUDIO_MANAGER));
 		game_controller.GetComponent<GAME_CONTROLLER>().HeroLevelInformationFile = HeroLevelInformationFile;
 		game_controller.GetComponent<GAME_CONTROLLER>().DefaultScene = "Scene_main_menu";
-		game_controller.GetComponent<COLLECTIBLE_MANAGER>().SceneNameList = new string[0];
+		game_controller.GetComponent<COLLECTIBLE_MANAGER>().SceneNameList = LevelScenes;
 
 		GameObject main_parent = Node(null, "main_parent");
 		BuildHud(Node(main_parent, "HUDManager", typeof(HUD_MANAGER)));
@@ -42,9 +50,11 @@ public static class BOOT
 		GameObject main_camera = Node(null, "MainCamera", typeof(Camera), typeof(CAMERA_MAIN), typeof(Camera_Shaking), typeof(TiltShift), typeof(CC_Levels));
 		main_camera.tag = "MainCamera";
 		Node(main_camera, "ChapterTransitionCamera", typeof(Camera));
-		GameObject frustum_camera = Node(null, "FrustumCamera", typeof(Camera));
+		// Looking down at the player from the level's default camera offset (Map.CameraOffset)
+		main_camera.transform.rotation = Quaternion.LookRotation(new Vector3(-18f, -27f, 18f));
+		Node(main_camera, "FrustumCamera", typeof(Camera));
 
-		Engine.Activate(profile_manager, managers, main_parent, player, main_camera, frustum_camera);
+		Engine.Activate(profile_manager, managers, main_parent, player, main_camera);
 	}
 
 	// Runs the frames of that many seconds.
@@ -133,6 +143,13 @@ public static class BOOT
 	static void BuildHud(GameObject hud_manager)
 	{
 		Node(hud_manager, "FaderCanvas", typeof(Image), typeof(INTERFACE_FADER));
+
+		GameObject magic = Node(hud_manager, "MagicCanvas");
+		foreach (MAGIC_TYPE magic_type in new MAGIC_TYPE[] { MAGIC_TYPE.Fire, MAGIC_TYPE.Ice, MAGIC_TYPE.Lightning, MAGIC_TYPE.Wind })
+		{
+			// The skill's name of each magic
+			Word(magic, magic_type.ToString().ToLower()).GetComponent<Button>().onClick.AddListener(delegate { GAMEOBJECT_MANAGER.MagicManager.SelectMagic((int)magic_type); });
+		}
 
 		GameObject loading = Node(hud_manager, "LoadingScreen");
 		GameObject transition = Node(loading, "LoadingTransitionScreen");

@@ -6,6 +6,7 @@ public class HUD_MANAGER : MonoBehaviour
 
 	INTERFACE_HUD HudInterface;
 	INTERFACE_PAUSE PauseInterface;
+	GameObject MagicCanvas;
 	GameObject DisplayedText;
 	int PauseToggleFrame = -1;
 
@@ -48,6 +49,16 @@ public class HUD_MANAGER : MonoBehaviour
 	{
 		HudInterface = transform.Find("HudCanvas").GetComponent<INTERFACE_HUD>();
 		PauseInterface = GetComponentsInChildren<INTERFACE_PAUSE>(true)[0];
+		MagicCanvas = transform.Find("MagicCanvas").gameObject;
+	}
+	void Start()
+	{
+		GAMEOBJECT_MANAGER.GameController.OnGamePauseStateChanged += GameController_OnGamePauseStateChanged;
+	}
+	// The magic words are not typed while paused: the skill canvas uses the same names
+	void GameController_OnGamePauseStateChanged(bool new_value)
+	{
+		MagicCanvas.SetActive(!new_value);
 	}
 	void Update()
 	{

@@ -7,6 +7,8 @@ using Steamworks;
 public class INTERFACE_ARENA_DETAILS : INTERFACE_BASE 
 {
 
+    public string ArenaName = "Halloween";
+
     internal SteamLeaderboard_t CurrentLeaderboard;
     private TextMeshProUGUI ArenaNameText;
     private string CurrentArenaSceneName;
@@ -325,6 +327,13 @@ public class INTERFACE_ARENA_DETAILS : INTERFACE_BASE
 
 
         LowerBound = 1;
+        OnToggle += INTERFACE_ARENA_DETAILS_OnToggle;
+    }
+
+    void INTERFACE_ARENA_DETAILS_OnToggle()
+    {
+        if (ItIsActive)
+            UpdateInformations(ArenaName);
     }
 
     // Update is called once per frame

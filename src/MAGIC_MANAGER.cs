@@ -209,6 +209,13 @@ public class MAGIC_MANAGER : MonoBehaviour, ISaveable
 
     }
 
+    // Called by the HUD's magic words: selects that magic if it is available
+    public void SelectMagic(int magic_type)
+    {
+        if (IsMagicAvailable((MAGIC_TYPE)magic_type))
+            CurrentSelectedMagic = (MAGIC_TYPE)magic_type;
+    }
+
     public bool IsMagicAvailable(MAGIC_TYPE magic_type)
     {
         if (magic_type == MAGIC_TYPE.Neutral || magic_type == MAGIC_TYPE.None || GAMEOBJECT_MANAGER.GameController.GameIsInArenaMode)

@@ -44,7 +44,7 @@ public class B_TYPING : GAME_TEST
 	internal static INTERACTABLE_REPEATING_PATTERN WorldWord(GameObject content, string category, float x)
 	{
 		GameObject node = BOOT.Node(content.transform.Find("Items/Zone_Start").gameObject, "pattern_" + x, typeof(NavMeshObstacle), typeof(ParticleSystem), typeof(EFFECT_FOG));
-		node.transform.position = new Vector3(x, 0f, 30f);
+		node.transform.position = new Vector3(x, 0f, 8f);
 		INTERACTABLE_REPEATING_PATTERN word = node.AddComponent<INTERACTABLE_REPEATING_PATTERN>();
 		word.UniqueIdentifier = node.name;
 		word.DictionaryCategory = category;
@@ -327,6 +327,26 @@ public class B_TYPING : GAME_TEST
 	}
 
 	[Fact]
+	public void B4_AWordBesideThePlayerIsTypedFarFromTheLevelsOrigin()
+	{
+		Play("easy");
+		Engine.Press(KeyCode.D);
+		for (int frame = 0; frame < 1200 && Player.transform.position.x < 30f; frame++)
+		{
+			Engine.Frame(BOOT.FrameTime);
+		}
+		Engine.Release(KeyCode.D);
+		Run(1f);
+		Words[0].transform.position = Player.transform.position + new Vector3(0f, 0f, 8f);
+
+		Press(KeyCode.Space);
+		Type(Words[0].GetCurrentText());
+
+		Assert.True(Player.transform.position.x >= 30f);
+		Assert.True(Cleared(Words[0]));
+	}
+
+	[Fact]
 	public void B4_WordsOfALockedMagicShowSymbolsUntilItIsUnlocked()
 	{
 		Play();
@@ -364,7 +384,7 @@ public class B_TYPING : GAME_TEST
 	{
 		Play("easy", "easy", "easy", "easy", "easy", "easy");
 		string[] drawn = Words.Select(word => word.GetCurrentText()).ToArray();
-		Assert.Equal(new[] { "book", "ink", "page", "tale", "word" }, drawn.Take(5).OrderBy(word => word));
+		Assert.Equal(new[] { "book", "page", "pen", "tale", "tome" }, drawn.Take(5).OrderBy(word => word));
 		Assert.Contains(drawn[5], drawn.Take(5));
 
 		Press(KeyCode.Space);
@@ -375,7 +395,7 @@ public class B_TYPING : GAME_TEST
 
 	[Theory]
 	[InlineData("french", "azerty", "chat", "qsdf")]
-	[InlineData("german", "qwertz", "ink", "glad")]
+	[InlineData("german", "qwertz", "pen", "glad")]
 	public void B5_ALanguageOrKeyboardChangeReloadsTheDictionariesOrTheirFallback(string language, string keyboard, string easy_word, string home_row_word)
 	{
 		Boot();

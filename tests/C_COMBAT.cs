@@ -498,7 +498,6 @@ public class C_COMBAT : GAME_TEST
 	{
 		BootArena(BuildMenu);
 		Type("arena");
-		ArenaDetails.UpdateInformations("Halloween");
 		Run(0.5f);
 
 		Type("play");
@@ -542,9 +541,8 @@ public class C_COMBAT : GAME_TEST
 		}
 		Upload(Steamworks.SteamStore.LocalUser, 50);
 		Type("arena");
-
-		ArenaDetails.UpdateInformations("Halloween");
 		Run(0.1f);
+
 		Assert.Equal("Halloween", ArenaDetails.transform.Find("ArenaName/ArenaName").GetComponent<TextMeshProUGUI>().text);
 		Assert.Equal(new[] { "1 User 1 99", "2 User 2 98" }, Entries().Take(2));
 		Assert.Equal("15 Player 50", Entries()[9]);
@@ -570,7 +568,6 @@ public class C_COMBAT : GAME_TEST
 		Upload(new Steamworks.CSteamID(7UL), 60);
 		Upload(Steamworks.SteamStore.LocalUser, 70);
 		Type("arena");
-		ArenaDetails.UpdateInformations("Halloween");
 		Run(0.1f);
 
 		Browse(filter);

@@ -63,7 +63,7 @@ public class D_MAGIC : GAME_TEST
 	COMBAT_NORMAL_ENEMY Enemy(GameObject content, float x)
 	{
 		GameObject node = BOOT.Node(content, "enemy_" + x, typeof(Animator), typeof(MeshRenderer), typeof(SphereCollider));
-		node.transform.position = new Vector3(x, 0f, 30f);
+		node.transform.position = new Vector3(x, 0f, 8f);
 		COMBAT_NORMAL_ENEMY enemy = node.AddComponent<COMBAT_NORMAL_ENEMY>();
 		enemy.DictionaryCategory = "easy";
 		enemy.MagicType = MAGIC_TYPE.None;
@@ -312,7 +312,7 @@ public class D_MAGIC : GAME_TEST
 		cone.SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
 		Run(2.5f);
 
-		Assert.True(enemy.transform.position.z > 32f);
+		Assert.True(enemy.transform.position.z > 10f);
 		Assert.Equal(1, Stat("enemies_pushed"));
 		Run(1f);
 		Assert.True(cone == null);
@@ -330,14 +330,14 @@ public class D_MAGIC : GAME_TEST
 		Cast(Enemies[0], MAGIC_TYPE.Neutral);
 		Run(0.5f);
 
-		Assert.Equal(knockback_level == 1, Enemies[0].transform.position.z > 30.5f);
+		Assert.Equal(knockback_level == 1, Enemies[0].transform.position.z > 8.5f);
 	}
 
 	// A magic source: its ground model holds the source model, its effects and the word whose reward gives the magic.
 	static void MagicSource(GameObject content, MAGIC_TYPE magic)
 	{
 		GameObject ground = BOOT.Node(Zone(content), "magic_source", typeof(MeshRenderer));
-		ground.transform.position = new Vector3(-6f, 0f, 30f);
+		ground.transform.position = new Vector3(-6f, 0f, 8f);
 		foreach (string part in new[] { "a_magic_source", "fx_GetMagicSource", "fx_corruption_death" })
 		{
 			BOOT.Node(ground, part);
@@ -408,7 +408,8 @@ public class D_MAGIC : GAME_TEST
 		Assert.True(circle.enabled);
 		Assert.Equal(Color.black, circle.material.color);
 
-		Magic.CurrentSelectedMagic = MAGIC_TYPE.Ice;
+		Magic.UnlockMagic(MAGIC_TYPE.Ice);
+		Type("ice");
 
 		Assert.Equal(Color.blue, circle.material.color);
 		Assert.Contains(FMOD_StudioSystem.instance.OneShots, shot => shot.path == "event:/Sfx/Typing/SwitchtoIce");
@@ -425,6 +426,8 @@ public class D_MAGIC : GAME_TEST
 	public void D4_TenMagicSwitchesInCombatUnlockTheirAchievement(bool in_combat)
 	{
 		Play();
+		Magic.UnlockMagic(MAGIC_TYPE.Fire);
+		Magic.UnlockMagic(MAGIC_TYPE.Ice);
 		if (in_combat)
 		{
 			GAMEOBJECT_MANAGER.TypingManager.ToggleCombatMode(true);
@@ -432,10 +435,43 @@ public class D_MAGIC : GAME_TEST
 
 		for (int i = 0; i < 10; i++)
 		{
-			Magic.CurrentSelectedMagic = i % 2 == 0 ? MAGIC_TYPE.Fire : MAGIC_TYPE.Ice;
+			Type(i % 2 == 0 ? "ice" : "fire");
 		}
 
 		Assert.Equal(in_combat, Achieved("switch_magic_combat_10"));
+	}
+
+	[Fact]
+	public void D4_ALockedMagicsNameSelectsNothingAndAMagicWordIsTypedOnceItsMagicIsSelected()
+	{
+		Play(0f);
+		Enemies[0].MagicType = MAGIC_TYPE.Ice;
+		Magic.UnlockMagic(MAGIC_TYPE.Ice);
+		Press(KeyCode.Space);
+		Type("wind" + Enemies[0].GetCurrentText());
+		Assert.Equal(MAGIC_TYPE.Neutral, Magic.CurrentSelectedMagic);
+		Assert.NotEqual("", Enemies[0].GetCurrentText());
+
+		Type("ice" + Enemies[0].GetCurrentText());
+		Run(3f);
+
+		Assert.Equal(MAGIC_TYPE.Ice, Magic.CurrentSelectedMagic);
+		Assert.Equal(1, Killed);
+	}
+
+	[Fact]
+	public void D4_AMagicsNameTypedOnTheSkillCanvasLevelsItUpWithoutSelectingIt()
+	{
+		Play();
+		Magic.UnlockMagic(MAGIC_TYPE.Ice);
+		Game.LevelHeroUp();
+		Press(KeyCode.Escape);
+		Run(0.5f);
+
+		Type("ice");
+
+		Assert.Equal(1, Skills.GetSkillLevel(LEVELABLE_ATTRIBUTE.Ice));
+		Assert.Equal(MAGIC_TYPE.Neutral, Magic.CurrentSelectedMagic);
 	}
 
 	static Transform SkillCanvas

@@ -38,7 +38,7 @@ public class E_PROGRESSION : GAME_TEST
 			return;
 		}
 		GameObject torch = BOOT.Node(content, "Torch");
-		torch.transform.position = new Vector3(0f, 0f, 40f);
+		torch.transform.position = new Vector3(0f, 0f, 8f);
 		BOOT.Node(torch, "Fire", typeof(ParticleSystem), typeof(Light));
 		INTERACTABLE_EXTINGUISHABLE_TORCH text = torch.AddComponent<INTERACTABLE_EXTINGUISHABLE_TORCH>();
 		text.TextTemplate = BOOT.Node(torch, "Word", typeof(TextMeshPro), typeof(MeshRenderer)).GetComponent<TextMeshPro>();
@@ -335,24 +335,11 @@ public class E_PROGRESSION : GAME_TEST
 		Assert.Equal(expected, highest_wpm, 3);
 	}
 
-	// The collectible images of the hub (registered before the manager counts them, as its inspector lists the hub).
-	static COLLECTIBLE_MANAGER ListHubCollectibles(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			Engine.RegisterResource("CollectibleImages/scene_hub_" + i, Sprite.Create(null, new Rect(0f, 0f, 1f, 1f), new Vector2(0f, 0f), 1f));
-		}
-		COLLECTIBLE_MANAGER collectibles = GAMEOBJECT_MANAGER.CollectibleManager;
-		collectibles.SceneNameList = new string[] { "Scene_Hub" };
-		Engine.SendMessageTo(collectibles, "Awake", null);
-		return collectibles;
-	}
-
 	[Fact]
 	public void E5_FragmentIsCountedShownAndSaved()
 	{
 		Boot(BuildLevel);
-		COLLECTIBLE_MANAGER collectibles = ListHubCollectibles(3);
+		COLLECTIBLE_MANAGER collectibles = GAMEOBJECT_MANAGER.CollectibleManager;
 		LoadScene("Scene_Hub");
 
 		Reward<REWARD_COLLECTIBLE>().Activate(false);
@@ -361,7 +348,7 @@ public class E_PROGRESSION : GAME_TEST
 		Assert.True(Hud("fire_tuto_image").activeSelf);
 		Assert.Equal(1, collectibles.GetUnlockedCollectibleCount());
 		Assert.True(Hud("Collectible_InfoPopUp_parent/Collectible_InfoPopUp").GetComponent<Animation>().IsPlaying("level_up"));
-		Assert.Equal("1 / 3", Hud("Collectible_InfoPopUp_parent/Collectible_InfoPopUp/Text_collectible_nbr").GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal("1 / 1", Hud("Collectible_InfoPopUp_parent/Collectible_InfoPopUp/Text_collectible_nbr").GetComponent<TextMeshProUGUI>().text);
 		Assert.Equal(1, ES2.LoadDictionary<string, int>("collectible_manager.bin?tag=CollectibleUnlockedPerSceneArray")["scene_hub"]);
 		int found;
 		Assert.True(SteamUserStats.GetStat("fragment_found", out found) && found == 1);
@@ -377,12 +364,12 @@ public class E_PROGRESSION : GAME_TEST
 	}
 
 	[Theory]
-	[InlineData(4, false, 3)]
+	[InlineData(2, false, 1)]
 	[InlineData(1, true, 0)]
 	public void E5_FragmentsStopAtTheSceneImageCountAndNotAfterReload(int activations, bool after_reload, int expected)
 	{
 		Boot(BuildLevel);
-		COLLECTIBLE_MANAGER collectibles = ListHubCollectibles(3);
+		COLLECTIBLE_MANAGER collectibles = GAMEOBJECT_MANAGER.CollectibleManager;
 		LoadScene("Scene_Hub");
 
 		for (int i = 0; i < activations; i++)
