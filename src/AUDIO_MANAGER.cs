@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,23 +5,21 @@ using UnityEngine;
 /// </summary>
 public class AUDIO_MANAGER : MonoBehaviour
 {
-	#region Public Members
-
-	/// <summary>Names of the banks currently loaded</summary>
-	public List<string> LoadedBankArray = new List<string>();
-
-	#endregion
-
 	#region Public Methods
 
 	public void LoadBank(string bank_name)
 	{
-		LoadedBankArray.Add(bank_name);
+		FMOD.Studio.Bank bank;
+		FMOD_StudioSystem.instance.System.loadBankFile(bank_name, FMOD.Studio.LOAD_BANK_FLAGS.NORMAL, out bank);
 	}
 
 	public void UnloadBank(string bank_name)
 	{
-		LoadedBankArray.Remove(bank_name);
+		FMOD.Studio.Bank bank;
+		if (FMOD_StudioSystem.instance.System.getBank("bank:/" + System.IO.Path.GetFileNameWithoutExtension(bank_name), out bank) == FMOD.RESULT.OK)
+		{
+			bank.unload();
+		}
 	}
 
 	#endregion

@@ -63,7 +63,7 @@ public class HUD_MANAGER : MonoBehaviour
 	void Update()
 	{
 		// Opening; once opened, INTERFACE_PAUSE closes itself on the same control
-		if (!GAMEOBJECT_MANAGER.GameController.GameIsPaused && GAMEOBJECT_MANAGER.ControlsManager.IsControlJustReleased(CONTROL_NAME.PauseMenu))
+		if (!GAMEOBJECT_MANAGER.GameController.GameIsPaused && !GAMEOBJECT_MANAGER.GameController.GameIsInMenuMode && GAMEOBJECT_MANAGER.ControlsManager.IsControlJustReleased(CONTROL_NAME.PauseMenu))
 		{
 			TogglePauseInterface();
 		}

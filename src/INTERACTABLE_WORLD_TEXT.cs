@@ -512,7 +512,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 
 	protected override void UpdateLetters(int current_length, bool it_is_potential = false)
 	{
-		if (WordObjectIndex < WordObjectArray.Count)
+		if (WordObjectIndex < WordObjectArray.Count && WordIndex < WordArray.Count)
 		{
 			TextMeshPro tmp = WordObjectArray[WordObjectIndex] as TextMeshPro;
 

@@ -109,7 +109,7 @@ public class REWARD_FLOWER_GROWER : REWARD
         for (int idx_plant = 0; idx_plant < amount; ++idx_plant)
         {
             Vector3 clone_position = SpawnZone.bounds.center;
-            float completion_percentage = (idx_plant / (amount - 1.0f));
+            float completion_percentage = (idx_plant / Mathf.Max(amount - 1.0f, 1.0f));
             if (completion_percentage <= CentralFocusSize)
             {
                 completion_percentage = CentralFocusSize;

@@ -27,6 +27,7 @@ public class SCENE_MANAGER_COMPONENT : MonoBehaviour
 		}
 
 		yield return SceneManager.LoadSceneAsync(scene_to_load, LoadSceneMode.Additive);
+		SceneManager.SetActiveScene(SceneManager.GetSceneByName(scene_to_load));
 
 		LoadedLevelScene = scene_to_load;
 		BroadcastMessage("OnSceneFinishedLoading", scene_to_load);

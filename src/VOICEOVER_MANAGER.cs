@@ -50,6 +50,9 @@ public class VOICEOVER_MANAGER : MonoBehaviour
 
     private void Update()
     {
+        if (GAMEOBJECT_MANAGER.GameController.GameIsPaused)
+            return;
+
         if (NextVoiceOver.IsValid())
         {
             NextVoiceOver.Delay -= Time.deltaTime;

@@ -181,6 +181,16 @@ public class A_BOOT_AND_MENUS : GAME_TEST
 	}
 
 	[Fact]
+	public void A6_PauseIsNotOpenedOverTheMainMenu()
+	{
+		Boot();
+
+		Press(KeyCode.Escape);
+
+		Assert.False(Game.GameIsPaused);
+	}
+
+	[Fact]
 	public void A7_QuitToTheMainMenuSavesTheLevelAndLocksTyping()
 	{
 		Boot(BuildMenu);

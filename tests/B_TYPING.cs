@@ -327,6 +327,19 @@ public class B_TYPING : GAME_TEST
 	}
 
 	[Fact]
+	public void B4_ALastWordTypedWhileTheWordsStillMoveFinishesTheObject()
+	{
+		Play("twin");
+		Press(KeyCode.Space);
+
+		Type("sunmoon");
+		Run(0.5f);
+
+		Assert.True(Cleared(Words[0]));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void B4_AWordBesideThePlayerIsTypedFarFromTheLevelsOrigin()
 	{
 		Play("easy");

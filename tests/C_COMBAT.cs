@@ -454,6 +454,18 @@ public class C_COMBAT : GAME_TEST
 	}
 
 	[Fact]
+	public void C3_ALiveGuardianIsLeftWithItsLevel()
+	{
+		PlayZone();
+		Enter(FreeZone.transform.Find("Spawner"));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
+
+		LoadScene("Scene_Hub");
+
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<COMBAT_ENEMY>());
+	}
+
+	[Fact]
 	public void C4_TheArenaClimbsInDifficultyAndOnDeathUploadsTheScoreAndShowsTheResult()
 	{
 		PlayArena();

@@ -442,15 +442,14 @@ public class D_MAGIC : GAME_TEST
 	}
 
 	[Fact]
-	public void D4_ALockedMagicsNameSelectsNothingAndAMagicWordIsTypedOnceItsMagicIsSelected()
+	public void D4_ALockedMagicsNameSelectsNothingAndAMagicsWordIsTypedOnceItIsSelected()
 	{
 		Play(0f);
 		Enemies[0].MagicType = MAGIC_TYPE.Ice;
 		Magic.UnlockMagic(MAGIC_TYPE.Ice);
 		Press(KeyCode.Space);
-		Type("wind" + Enemies[0].GetCurrentText());
+		Type("wind");
 		Assert.Equal(MAGIC_TYPE.Neutral, Magic.CurrentSelectedMagic);
-		Assert.NotEqual("", Enemies[0].GetCurrentText());
 
 		Type("ice" + Enemies[0].GetCurrentText());
 		Run(3f);

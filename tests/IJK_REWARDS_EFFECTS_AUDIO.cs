@@ -425,6 +425,28 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 		Assert.True(second.GetComponent<AudioSource>().isPlaying);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void K4_TheVoiceQueueWaitsWhileTheGameIsPaused()
+	{
+		REWARD_SENTENCE_DISPLAYER first = null, second = null;
+		Level(content =>
+		{
+			first = Displayer(content, "First", "death_sentence_8");
+			second = Displayer(content, "Second", "death_sentence_9");
+		});
+		first.Activate(false);
+		second.Activate(false);
+		Run(1f);
+
+		Press(KeyCode.Escape);
+		Run(3f);
+		Assert.False(second.GetComponent<AudioSource>().isPlaying);
+		Press(KeyCode.Escape);
+
+		Assert.True(first.GetComponent<AudioSource>().isPlaying);
+		Assert.False(second.GetComponent<AudioSource>().isPlaying);
+	}
 	#endregion
 
 	#region I6, I7, I8
@@ -452,9 +474,10 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 	}
 
 	[Theory]
-	[InlineData(false, 2, 6)]
-	[InlineData(true, 3, 9)]
-	public void I7_FlowersAndGrassGrowOverTheRewardArea(bool sphere, int flowers, int grass)
+	[InlineData(false, 4f, 2, 6)]
+	[InlineData(false, 3.5f, 1, 6)]
+	[InlineData(true, 0f, 3, 9)]
+	public void I7_FlowersAndGrassGrowOverTheRewardArea(bool sphere, float width, int flowers, int grass)
 	{
 		REWARD_FLOWER_GROWER grower = null;
 		Level(content =>
@@ -467,7 +490,7 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 			}
 			else
 			{
-				grower.GetComponent<BoxCollider>().size = new Vector3(4f, 1f, 2f);
+				grower.GetComponent<BoxCollider>().size = new Vector3(width, 1f, 2f);
 			}
 			grower.GrowSpeed = 10f;
 			grower.FlowerArray = new GameObject[] { Inactive(content, "Flower") };
@@ -921,11 +944,11 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 			level.OnLevelLoaded += () => loaded = scene_name == "Scene_Hub";
 			content.AddComponent<LEVEL_REWARD_RECIPE_LOOKUPS>();
 		});
-		Assert.Equal(new[] { "Scene_main_menu.bank" }, GAMEOBJECT_MANAGER.AudioManager.LoadedBankArray);
+		Assert.Equal(new[] { "bank:/Scene_main_menu" }, FMOD_StudioSystem.instance.System.Banks.ConvertAll(bank => bank.Path));
 
 		LoadScene("Scene_Hub");
 		Assert.True(loaded);
-		Assert.Equal(new[] { "Scene_Hub.bank" }, GAMEOBJECT_MANAGER.AudioManager.LoadedBankArray);
+		Assert.Equal(new[] { "bank:/Scene_Hub" }, FMOD_StudioSystem.instance.System.Banks.ConvertAll(bank => bank.Path));
 		Assert.NotNull(level.GetComponent<LEVEL_REWARD_RECIPE_LOOKUPS>().LookupsCache);
 		Assert.Empty(Engine.Exceptions);
 	}

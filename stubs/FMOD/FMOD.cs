@@ -1,4 +1,4 @@
-// Stand-in for the FMOD Studio Unity integration: inert events that keep what the scripts set (no audio output).
+// Stand-in for the FMOD Studio Unity integration: inert events that keep what the scripts set, and the loaded banks (no audio output).
 using System.Collections.Generic;
 using UnityEngine;
 using FMOD.Studio;
@@ -8,7 +8,8 @@ namespace FMOD
 	public enum RESULT
 	{
 		OK,
-		ERR_INVALID_PARAM
+		ERR_INVALID_PARAM,
+		ERR_EVENT_NOTFOUND
 	}
 
 	public struct VECTOR
@@ -121,6 +122,45 @@ namespace FMOD.Studio
 			return RESULT.OK;
 		}
 	}
+
+	public enum LOAD_BANK_FLAGS
+	{
+		NORMAL
+	}
+
+	// A loaded bank: its path is "bank:/" and its file name without the extension (no file is read).
+	public class Bank
+	{
+		internal System Owner;
+		internal string Path;
+
+		public RESULT unload()
+		{
+			Owner.Banks.Remove(this);
+			return RESULT.OK;
+		}
+	}
+
+	// The Studio system: keeps the loaded banks.
+	public class System
+	{
+		internal readonly List<Bank> Banks = new List<Bank>();
+
+		public RESULT loadBankFile(string filename, LOAD_BANK_FLAGS flags, out Bank bank)
+		{
+			bank = new Bank();
+			bank.Owner = this;
+			bank.Path = "bank:/" + global::System.IO.Path.GetFileNameWithoutExtension(filename);
+			Banks.Add(bank);
+			return RESULT.OK;
+		}
+
+		public RESULT getBank(string path, out Bank bank)
+		{
+			bank = Banks.Find(loaded => loaded.Path == path);
+			return bank != null ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
+		}
+	}
 }
 
 public class FMOD_StudioSystem : MonoBehaviour
@@ -143,6 +183,7 @@ public class FMOD_StudioSystem : MonoBehaviour
 
 	public List<EventInstance> Events { get; } = new List<EventInstance>();
 	public List<OneShot> OneShots { get; } = new List<OneShot>();
+	public FMOD.Studio.System System { get; } = new FMOD.Studio.System();
 
 	public static FMOD_StudioSystem instance
 	{

@@ -21,6 +21,11 @@ namespace UnityEngine.SceneManagement
 		Additive
 	}
 
+	public struct Scene
+	{
+		public string name { get; internal set; }
+	}
+
 	public static class SceneManager
 	{
 		internal static readonly List<string> LoadedScenes = new List<string>();
@@ -41,6 +46,24 @@ namespace UnityEngine.SceneManagement
 			operation.Mode = mode;
 			Engine.QueueSceneLoad(sceneName, operation);
 			return operation;
+		}
+
+		public static Scene GetSceneByName(string name)
+		{
+			Scene scene = new Scene();
+			scene.name = name;
+			return scene;
+		}
+
+		// The scene that Instantiate and new GameObject put their objects in.
+		public static bool SetActiveScene(Scene scene)
+		{
+			if (!LoadedScenes.Contains(scene.name))
+			{
+				return false;
+			}
+			Engine.ActiveScene = scene.name;
+			return true;
 		}
 
 		public static bool UnloadScene(string sceneName)
