@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are not written, so a load asks the builder that the host registers
 // (Engine.SceneBuilder) for the scene's objects, at the start of the next frame; a single load first destroys the objects
-// of the scenes before (not those kept with DontDestroyOnLoad).
+// of the scenes before (not those kept with DontDestroyOnLoad). New objects go to the active scene; an unload destroys
+// the objects of its scene.
 using System.Collections.Generic;
 
 namespace UnityEngine
