@@ -401,8 +401,8 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact]
-	public void K4_VoicesPlayOneAtATimeAndPauseWithTheGame()
+	// A level with two voiced sentences, both shown: their voices are queued, and the first one plays.
+	REWARD_SENTENCE_DISPLAYER[] QueueTwoVoices()
 	{
 		REWARD_SENTENCE_DISPLAYER first = null, second = null;
 		Level(content =>
@@ -410,10 +410,17 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 			first = Displayer(content, "First", "death_sentence_8");
 			second = Displayer(content, "Second", "death_sentence_9");
 		});
-
 		first.Activate(false);
 		second.Activate(false);
 		Run(1f);
+		return new[] { first, second };
+	}
+
+	[Fact]
+	public void K4_VoicesPlayOneAtATimeAndPauseWithTheGame()
+	{
+		REWARD_SENTENCE_DISPLAYER[] voices = QueueTwoVoices();
+		REWARD_SENTENCE_DISPLAYER first = voices[0], second = voices[1];
 		Assert.True(first.GetComponent<AudioSource>().isPlaying);
 		Assert.False(second.GetComponent<AudioSource>().isPlaying);
 		Run(2.5f);
@@ -429,15 +436,8 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 	[Fact]
 	public void K4_TheVoiceQueueWaitsWhileTheGameIsPaused()
 	{
-		REWARD_SENTENCE_DISPLAYER first = null, second = null;
-		Level(content =>
-		{
-			first = Displayer(content, "First", "death_sentence_8");
-			second = Displayer(content, "Second", "death_sentence_9");
-		});
-		first.Activate(false);
-		second.Activate(false);
-		Run(1f);
+		REWARD_SENTENCE_DISPLAYER[] voices = QueueTwoVoices();
+		REWARD_SENTENCE_DISPLAYER first = voices[0], second = voices[1];
 
 		Press(KeyCode.Escape);
 		Run(3f);

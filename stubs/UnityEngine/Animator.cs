@@ -51,9 +51,9 @@ namespace UnityEngine
 			public float TimeLeft;
 		}
 
-		// Lists of structs, so that Instantiate gives each copy its own parameters, states and events.
+		// Lists of structs, so that Instantiate gives each copy its own parameters and events; Play sets the base layer's state.
 		List<Parameter> Parameters = new List<Parameter>();
-		List<string> LayerStates = new List<string>();
+		string BaseLayerState = "";
 		List<RegisteredEvent> Events = new List<RegisteredEvent>();
 		List<PendingEvent> Pending = new List<PendingEvent>();
 
@@ -146,17 +146,13 @@ namespace UnityEngine
 		#region states
 		public void Play(string stateName)
 		{
-			if (LayerStates.Count == 0)
-			{
-				LayerStates.Add("");
-			}
-			LayerStates[0] = stateName;
+			BaseLayerState = stateName;
 			Schedule(stateName);
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo(layerIndex < LayerStates.Count ? LayerStates[layerIndex] : "");
+			return new AnimatorStateInfo(layerIndex == 0 ? BaseLayerState : "");
 		}
 		#endregion
 
