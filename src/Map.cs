@@ -76,6 +76,10 @@ public class Map : MonoBehaviour, ISaveable
 
                 parameter.setValue(value);
             }
+            else
+            {
+                return;
+            }
 
             if (ParameterValueArray.ContainsKey(parameter_name))
             {
@@ -127,7 +131,10 @@ public class Map : MonoBehaviour, ISaveable
                 foreach (var value in ParameterValueArray)
                 {
                     EventInstance.getParameter(value.Key, out current_parameter);
-                    current_parameter.setValue(value.Value);
+                    if (current_parameter != null)
+                    {
+                        current_parameter.setValue(value.Value);
+                    }
                 }
 
                 EventInstance.start();

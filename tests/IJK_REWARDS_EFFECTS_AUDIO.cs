@@ -881,6 +881,20 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 	}
 
 	[Fact]
+	public void K1_AParameterTheMusicLacksIsNotSavedAndASavedOneDoesNotStopTheMusic()
+	{
+		Boot((scene_name, content) => content.AddComponent<FMOD_StudioEventEmitter>().path = "event:/Music/" + scene_name);
+		FMOD_StudioSystem.instance.EventParameters["event:/Music/Scene_Hub"] = new string[] { "Tension" };
+		ES2.Save(new System.Collections.Generic.Dictionary<string, float> { { "Storm", 1f } }, "Scene_Hub_map_parameters.bin?tag=ParameterValueArray");
+		LoadScene("Scene_Hub");
+		Assert.True(Sound("event:/Music/Scene_Hub").Started);
+
+		GAMEOBJECT_MANAGER.CurrentLevel.SetSoundParameterValue("Rain", 1f, false, true);
+		Assert.False(ES2.LoadDictionary<string, float>("Scene_Hub_map_parameters.bin?tag=ParameterValueArray").ContainsKey("Rain"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void K2_AmbianceFadesInWhileThePlayerIsInsideAndOutAfter()
 	{
 		GameObject zone = null;

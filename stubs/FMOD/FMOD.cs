@@ -66,6 +66,7 @@ namespace FMOD.Studio
 		public bool Released { get; private set; }
 		public float Volume { get; private set; } = 1f;
 		public IReadOnlyDictionary<string, ParameterInstance> Parameters { get { return _parameters; } }
+		internal string[] DefinedParameters;
 
 		public EventInstance(string path)
 		{
@@ -113,6 +114,11 @@ namespace FMOD.Studio
 			{
 				instance = null;
 				return RESULT.ERR_INVALID_PARAM;
+			}
+			if (DefinedParameters != null && global::System.Array.IndexOf(DefinedParameters, name) < 0)
+			{
+				instance = null;
+				return RESULT.ERR_EVENT_NOTFOUND;
 			}
 			if (!_parameters.TryGetValue(name, out instance))
 			{
@@ -184,6 +190,8 @@ public class FMOD_StudioSystem : MonoBehaviour
 	public List<EventInstance> Events { get; } = new List<EventInstance>();
 	public List<OneShot> OneShots { get; } = new List<OneShot>();
 	public FMOD.Studio.System System { get; } = new FMOD.Studio.System();
+	// The parameters that the banks define for an event path (an event whose path is not here takes any name).
+	public Dictionary<string, string[]> EventParameters { get; } = new Dictionary<string, string[]>();
 
 	public static FMOD_StudioSystem instance
 	{
@@ -202,6 +210,7 @@ public class FMOD_StudioSystem : MonoBehaviour
 	public EventInstance GetEvent(string path)
 	{
 		EventInstance created = new EventInstance(path);
+		EventParameters.TryGetValue(path, out created.DefinedParameters);
 		Events.Add(created);
 		return created;
 	}
