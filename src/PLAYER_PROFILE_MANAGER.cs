@@ -148,6 +148,10 @@ public class PLAYER_PROFILE_MANAGER : MonoBehaviour, ISaveable
             {
                 filesArray[i].CopyTo(Application.persistentDataPath + "/" + filesArray[i].Name, true);
             }
+            if (OnSaveProfileChanged != null)
+            {
+                OnSaveProfileChanged();
+            }
         }
     }
 

@@ -107,7 +107,7 @@ public class F_SAVE_AND_OPTIONS : GAME_TEST
 	}
 
 	[Fact]
-	public void F1_AnEmptyProfileListStartsAFreshProfileFromTheLastBackup()
+	public void F1_AnEmptyProfileListIsRecoveredFromTheLastBackup()
 	{
 		Boot();
 		Profiles.SetTutorialIsComplete(true);
@@ -119,7 +119,7 @@ public class F_SAVE_AND_OPTIONS : GAME_TEST
 		Boot();
 
 		Assert.Equal(1, Game.GetHeroLevel());
-		Assert.False(Profiles.GetTutorialIsComplete());
+		Assert.True(Profiles.GetTutorialIsComplete());
 		Assert.Empty(Engine.Exceptions);
 	}
 
