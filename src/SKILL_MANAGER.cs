@@ -733,7 +733,7 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
             if (skill_level_array is float[])
             {
                 float[] skill_level_array_w_float = skill_level_array as float[];
-                skill_level_array_w_float[index] = float.Parse(level_node.Value);
+                skill_level_array_w_float[index] = float.Parse(level_node.Value, System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (skill_level_array is int[])
             {

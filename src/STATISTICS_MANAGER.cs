@@ -362,6 +362,10 @@ public class STATISTICS_MANAGER : MonoBehaviour, ISaveable
         else
         {
             UnlockedAchievementArray = new HashSet<string>();
+            CharacterPerSecondArray.Clear();
+            CombatPlayerDeathCount = OverallPlayerDeathCount = CombatWon = TotalMissedKey = HighestNoMissStreak = TypedWordCount = TotalTypedCharacterCount = 0;
+            StepCount = EnemyKilledCount = _HighestComboCount = EnemyBurnedCount = EnemyZappedCount = EnemyStoppedCount = EnemyPushedCount = NestClearedCount = OpenenedChestCount = 0;
+            HighestWPM = 0f;
         }
     }
 
@@ -370,6 +374,7 @@ public class STATISTICS_MANAGER : MonoBehaviour, ISaveable
         if (ES2.Exists(SaveFileName + "?tag=CharacterPerSecondArray"))
         {
             var array = ES2.LoadArray<int>(SaveFileName + "?tag=CharacterPerSecondArray");
+            CharacterPerSecondArray.Clear();
             foreach (var item in array)
             {
                 CharacterPerSecondArray.AddLast(item);

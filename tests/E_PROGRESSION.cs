@@ -2,6 +2,7 @@
 // fragments, completed dungeons and tutorial. Typed words go to a torch of the level; a won combat, an arena enemy's defeat
 // and a death in combat are raised through the static events the combat classes raise (combats are out of these jobs).
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -166,6 +167,23 @@ public class E_PROGRESSION : GAME_TEST
 	}
 
 	[Fact]
+	public void E2_SkillValuesLoadUnderACommaDecimalLocale()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		try
+		{
+			Boot();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(1.25f, GAMEOBJECT_MANAGER.SkillManager.GetAgility());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void E2_InCombatPointsWaitForTheWonCombatAndEachEventGivesOneLevel()
 	{
 		Boot(BuildLevel);
@@ -312,6 +330,19 @@ public class E_PROGRESSION : GAME_TEST
 		SteamStore.Achievements.Clear();
 		Reward<REWARD_ACHIEVEMENT_UNLOCKED>().Activate(false);
 		Assert.False(SteamUserStats.GetAchievement("first_light", out achieved));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void E4_AResetStartsTheStatisticsAfresh()
+	{
+		Boot();
+		Raise(typeof(COMBAT_TRIGGER), "OnCombatWon");
+		Raise(typeof(COMBAT_TRIGGER), "OnPlayerDeath");
+
+		GAMEOBJECT_MANAGER.ProfileManager.RemoveSave();
+
+		Assert.Equal(new int[] { 0, 0 }, new int[] { Stats.CombatWon, Stats.CombatPlayerDeathCount });
 		Assert.Empty(Engine.Exceptions);
 	}
 
