@@ -78,11 +78,11 @@ public class COLLECTIBLE_MANAGER : MonoBehaviour, ISaveable
 		}
 
 		//Only add the trophy if the max wasn't already reached
-		if (CollectibleUnlockedPerSceneArray[lower_case_scene_name] < CollectibleCountPerSceneArray[lower_case_scene_name])
+		if (GetUnlockedCollectibleCount(scene_name) < CollectibleCountPerSceneArray[lower_case_scene_name])
 		{
 			ItHasNewUnlock = true;
 
-			CollectibleUnlockedPerSceneArray[lower_case_scene_name]++;
+			CollectibleUnlockedPerSceneArray[lower_case_scene_name] = GetUnlockedCollectibleCount(scene_name) + 1;
 
 			//Save scene data
 			Save();

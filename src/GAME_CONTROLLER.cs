@@ -156,6 +156,10 @@ public class GAME_CONTROLLER : MonoBehaviour, ISaveable
         {
             GameIsCompleted = ES2.Load<bool>(SaveFileName + "?tag=GameIsCompleted");
         }
+        else
+        {
+            GameIsCompleted = false;
+        }
         
     }
 
@@ -306,7 +310,7 @@ public class GAME_CONTROLLER : MonoBehaviour, ISaveable
 
     private void COMBAT_TRIGGER_OnCombatWon()
     {
-        if(GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal >= GetInspirationRequiredForLevelUp() && GameIsInArenaMode == false)
+        if(GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal >= GetInspirationRequiredForLevelUp() && GameIsInArenaMode == false && HeroLevel < InspirationLevelArray.Length)
         {
             LevelHeroUp();
         }
@@ -377,7 +381,7 @@ public class GAME_CONTROLLER : MonoBehaviour, ISaveable
             return;
         }
 
-        if (new_value >= GetInspirationRequiredForLevelUp() && GameIsInArenaMode == false)
+        if (new_value >= GetInspirationRequiredForLevelUp() && GameIsInArenaMode == false && HeroLevel < InspirationLevelArray.Length)
         {
             LevelHeroUp();
         }
