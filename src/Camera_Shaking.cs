@@ -17,7 +17,8 @@ public class Camera_Shaking : MonoBehaviour
 
 		ShakeIntensity = intensity;
 
-		OriginalCameraPosition = transform.localPosition;
+		if (ItIsShaking == false)
+			OriginalCameraPosition = transform.localPosition;
 		ItIsShaking = true;
 	}
 

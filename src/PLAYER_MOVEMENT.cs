@@ -100,7 +100,7 @@ public class PLAYER_MOVEMENT : MonoBehaviour {
 	}
 
 	public bool CanMove() {
-		return MovementLockCount == 0 && PlayerIsWriting;
+		return MovementLockCount == 0 && !PlayerIsWriting;
 	}
 
 	public void FinalizeRespawnArena() {
@@ -433,7 +433,7 @@ public class PLAYER_MOVEMENT : MonoBehaviour {
 			return;
 		}
 
-		if (GAMEOBJECT_MANAGER.GameController.GameIsInMenuMode) {
+		if (GAMEOBJECT_MANAGER.GameController != null && GAMEOBJECT_MANAGER.GameController.GameIsInMenuMode) {
 			return;
 		}
 

@@ -8,8 +8,9 @@ public class TILE_DUNGEON : INTERACTABLE_OBJECT
         public GameObject MapIcon;
         private int MapIconKnowledgeLevel = 1;
 
-        void Awake()
+        protected override void Awake()
         {
+                base.Awake();
                 if(!Application.isPlaying)
                 {
                         return;
@@ -45,6 +46,10 @@ public class TILE_DUNGEON : INTERACTABLE_OBJECT
 
         void UpdateMapIcon()
         {
+                if(MapIcon == null)
+                {
+                        return;
+                }
                 MapIcon.SetActive(ItIsRevealed && gameObject.activeInHierarchy && !(GAMEOBJECT_MANAGER.SkillManager.GetKnowledgeLevel() < MapIconKnowledgeLevel));
 
                 if(GAMEOBJECT_MANAGER.ProfileManager.GetDungeonIsCompleted(Dungeon))
@@ -99,7 +104,7 @@ public class TILE_DUNGEON : INTERACTABLE_OBJECT
                 {
                         return;
                 }
-                if(attribute == LEVELABLE_ATTRIBUTE.Knowledge && new_value >= MapIconKnowledgeLevel && gameObject.activeInHierarchy)
+                if(attribute == LEVELABLE_ATTRIBUTE.Knowledge && new_value >= MapIconKnowledgeLevel && ItIsRevealed && gameObject.activeInHierarchy)
                 {
                         MapIcon.SetActive(true);
                 }

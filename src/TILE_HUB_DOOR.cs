@@ -121,7 +121,10 @@ public class TILE_HUB_DOOR : INTERACTABLE_OBJECT
             GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().MoveToLocation(transform.position);
             GAMEOBJECT_MANAGER.TileManagerLayer.RegisterUsedInteractable(UniqueIdentifier);
             GAMEOBJECT_MANAGER.TileManagerLayer.UnlockLayer(LayerIndex);
-            HudInfo.SetActive(false);
+            if (HudInfo != null)
+            {
+                HudInfo.SetActive(false);
+            }
             SetMode(INTERACTION_MODE.Dead, false);
             DoorEffect.Die(false);
         }
@@ -192,7 +195,7 @@ public class TILE_HUB_DOOR : INTERACTABLE_OBJECT
             return;
         }
 
-        if (PointsRequiredCount > 0 && Vector3.SqrMagnitude(GAMEOBJECT_MANAGER.Player.transform.position - transform.position) < SquaredDistanceToPlayerForInformation)
+        if (HudInfo != null && PointsRequiredCount > 0 && Vector3.SqrMagnitude(GAMEOBJECT_MANAGER.Player.transform.position - transform.position) < SquaredDistanceToPlayerForInformation)
         {
             if (!ItWasDisplayed && CurrentMode != INTERACTION_MODE.Dead)
             {

@@ -290,13 +290,13 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
     /// <param name="tile_loader_object">New parented objects</param>
     private void CompleteSpecialInformation(GameObject tile_loader_object)
     {
+        InteractableIdArray = new Dictionary<string, INTERACTABLE_OBJECT>();
         if (tile_loader_object == null)
         {
             return;
         }
 
         Transform special_object_parent = tile_loader_object.transform;
-        InteractableIdArray = new Dictionary<string, INTERACTABLE_OBJECT>();
         foreach (Transform individual_parent in special_object_parent)
         {
             List<INTERACTABLE_APPEARING_ANIMATOR> animator_for_layer = new List<INTERACTABLE_APPEARING_ANIMATOR>();
@@ -505,6 +505,12 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
             INTERACTABLE_OBJECT[] array_interactable = t.GetComponentsInChildren<INTERACTABLE_OBJECT>(true);
             foreach (INTERACTABLE_OBJECT interactable in array_interactable)
             {
+                if (interactable.UniqueIdentifier == null)
+                {
+                    Debug.LogError("ID Null : ", interactable);
+                    continue;
+                }
+
                 if (InteractableIdArray.ContainsKey(interactable.UniqueIdentifier))
                 {
                     Debug.LogError(interactable.name + " has a duplicate unique key(" + interactable.UniqueIdentifier + ") with " + InteractableIdArray[interactable.UniqueIdentifier].name);
@@ -734,11 +740,17 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
         if (KeepTilesWhite == true && ItShouldUpdateTileSolidity)
         {
             TileSolidityTimer += Time.deltaTime;
-            MaterialToChange.SetFloat("_Solidity", Mathf.Lerp(0.0f, 1.0f, TileSolidityTimer / TimeToColorTiles));
+            if (MaterialToChange != null)
+            {
+                MaterialToChange.SetFloat("_Solidity", Mathf.Lerp(0.0f, 1.0f, TileSolidityTimer / TimeToColorTiles));
+            }
             if (TileSolidityTimer >= TimeToColorTiles)
             {
                 KeepTilesWhite = false;
-                MaterialToChange.SetFloat("_Solidity", 1.0f);
+                if (MaterialToChange != null)
+                {
+                    MaterialToChange.SetFloat("_Solidity", 1.0f);
+                }
                 Save();
             }
         }

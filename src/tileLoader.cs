@@ -130,6 +130,7 @@ public class tileLoader : MonoBehaviour
         // Load objects for every object layer
         XmlNodeList allObjectLayers = doc.GetElementsByTagName("objectgroup");
         for (int i = 0; i < allObjectLayers.Count; i++) {
+            newTiles = new GameObject[0];
             if (!loadTMXObjectLayer(_pathToMap, allObjectLayers[i].Attributes["name"].Value, _tileSize, ref newTiles)) {
                 return false;
             }
@@ -182,6 +183,9 @@ public class tileLoader : MonoBehaviour
         if (!loadDoc(_pathToMap))
             return false;
 
+        if (outObjects == null)
+            outObjects = new GameObject[0];
+
         try {
             XmlNode objectLayerNode = null;
             if (!getNamedType(_layerName, "objectgroup", ref objectLayerNode)) {
@@ -221,6 +225,7 @@ public class tileLoader : MonoBehaviour
                     XmlNode tileset = null;
                     if (!getNamedType(objectTa.tileset, "tileset", ref tileset)) {
                         Debug.LogError("Could not retrieve the tileset '" + objectTa.tileset + "' for placed object: " + objectTa.displayName + " id:" + objectTa.id + " gid:" + objectTa.gid + ". Was the map changed? Suggest running step 2 on the tileLoader again.");
+                        continue;
                     }
                     float tileSize = conversion * Convert.ToSingle(tileset.Attributes["tilewidth"].Value);
 
@@ -246,7 +251,7 @@ public class tileLoader : MonoBehaviour
                         rotZ = Convert.ToSingle(tileNode.Attributes["rotation"].Value);
                     }
                     
-                    newObject.transform.localRotation = Quaternion.Euler(objectTa.prefab.transform.localRotation.x * 180, rotZ, objectTa.prefab.transform.localRotation.z * 180);
+                    newObject.transform.localRotation = Quaternion.Euler(objectTa.prefab.transform.localEulerAngles.x, rotZ, objectTa.prefab.transform.localEulerAngles.z);
 
                     // Apply position
                     Vector2 pos = getObjectCenter(givenX, givenY, rotZ, tileSize);
@@ -269,6 +274,8 @@ public class tileLoader : MonoBehaviour
                     }
 
                     tiledObjectProperties property_o = newObject.GetComponent<tiledObjectProperties>();
+                    if (property_o == null)
+                        property_o = newObject.AddComponent<tiledObjectProperties>();
 
                     int index_map = (int)((pos.y / this.tileSize) * mapWidth + (pos.x / this.tileSize));
                     property_o.SetIndex(index_map);
@@ -318,7 +325,7 @@ public class tileLoader : MonoBehaviour
             return false;
         }
 
-        if (node.FirstChild.Attributes["encoding"].Value != "base64") {
+        if (node.FirstChild.Attributes["encoding"] == null || node.FirstChild.Attributes["encoding"].Value != "base64") {
             Debug.LogError("Could not place tiles because the map was not saved with base64 encoding.");
             return false;
         }
@@ -580,12 +587,11 @@ public class tileLoader : MonoBehaviour
         }
 
         // retrieve the tile element we're looking for
-        if (tileID >= tileset.ChildNodes.Count || tileID < 0) {
+        XmlNode tileNode = tileset.SelectSingleNode("tile[@id='" + tileID + "']");
+        if (tileNode == null) {
             Debug.LogError("Could not get tile property because the tileID is out of range.");
             return false;
         }
-
-        XmlNode tileNode = tileset.ChildNodes[tileID];
 
         if (getNodeProperty(tileNode, property, ref value)) {
             return true;

@@ -46,7 +46,7 @@ public class tileVariant : MonoBehaviour
                 Debug.LogWarning("Found empty variant entry in tileVariant " + gameObject.name + ". Cleaning up...");
                 emptyFound = true;
             }
-            if (v.v == this) { 
+            if (v.v == gameObject) { 
                 Debug.LogWarning("tileVariant in " + gameObject.name + ". has itself as a variant. Cleaning up...");
                 v.v = null;
                 emptyFound = true;
@@ -242,7 +242,7 @@ public class tileVariant : MonoBehaviour
         int chosenChance = UnityEngine.Random.Range(1, totalChance + 1);
         
         // Check if we should use the "main" tile, also known as, this one.
-        if (chosenChance <= chance) {
+        if (chosenChance <= chance || totalChance == 0) {
             return this.gameObject;
         }
         
