@@ -198,11 +198,13 @@ public class G_WORLD : GAME_TEST
 		PLAYER_MOVEMENT movement = Player.GetComponent<PLAYER_MOVEMENT>();
 
 		Press(KeyCode.Space);
+		Assert.False(movement.CanMove());
 		Assert.Equal(Vector3.zero, Hold(KeyCode.D, 0.5f));
 		Press(KeyCode.Space);
 		Assert.True(Hold(KeyCode.D, 0.5f).x > 1f);
 
 		Run(0.5f);
+		Assert.True(movement.CanMove());
 		movement.ForbidMovement();
 		Assert.Equal(Vector3.zero, Hold(KeyCode.D, 0.5f));
 		movement.AllowMovement();
@@ -308,6 +310,25 @@ public class G_WORLD : GAME_TEST
 	}
 
 	[Fact]
+	public void G2_ALevelWithoutItemsStillReactivatesItsPlacedInteractablesSkippingOnesWithoutId()
+	{
+		Boot((scene_name, content) =>
+		{
+			BuildDoor(scene_name, content);
+			UnityEngine.Object.DestroyImmediate(Child(content, "Items"));
+			BOOT.Node(content, "interactable_gate", typeof(TILE_DOOR));
+		});
+		LoadScene("Scene_Hub");
+		GAMEOBJECT_MANAGER.TileManagerLayer.RegisterUsedInteractable("door");
+
+		LoadScene("Scene_Hub");
+
+		Assert.True(GAMEOBJECT_MANAGER.TileManagerLayer.MapIsLoaded);
+		Assert.Null(Find("CONTENT/interactable_door/a_collectables_light2"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void G3_RevealRewardShowsTheLayerThenItsWordsAndSavesIt()
 	{
 		Boot(BuildHub);
@@ -375,7 +396,8 @@ public class G_WORLD : GAME_TEST
 	#endregion
 
 	#region G5 import a Tiled map
-	// A 2 x 2 layer (gids 1, 2, empty, 1) and an object of gid 2 with a property; written in data_text when given.
+	// A tileset (its image, then tile 0 with a property), a 2 x 2 layer (gids 1, 2, empty, 1) and an object of gid 2 with a
+	// property; written in data_text when given, with no encoding attribute when encoding is null.
 	string WriteMap(string data_text = null, string encoding = "base64")
 	{
 		byte[] data = new byte[16];
@@ -383,8 +405,8 @@ public class G_WORLD : GAME_TEST
 		data[4] = 2;
 		data[12] = 1;
 		string path = Path.Combine(SaveFolder, "hub.tmx");
-		File.WriteAllText(path, "<map tilewidth='32'><tileset name='ground' tilewidth='32'/><layer name='Ground' width='2' height='2'><data encoding='"
-			+ encoding + "'>" + (data_text ?? Convert.ToBase64String(data)) + "</data></layer><objectgroup name='Props'><object gid='2' x='32' y='32' name='chest'>"
+		File.WriteAllText(path, "<map tilewidth='32'><tileset name='ground' tilewidth='32'><image source='ground.png'/><tile id='0'><properties><property name='kind' value='grass'/></properties></tile></tileset>"
+			+ "<layer name='Ground' width='2' height='2'><data" + (encoding == null ? "" : " encoding='" + encoding + "'") + ">" + (data_text ?? Convert.ToBase64String(data)) + "</data></layer><objectgroup name='Props'><object gid='2' x='32' y='32' name='chest'>"
 			+ "<properties><property name='word' value='gold'/></properties></object></objectgroup></map>");
 		return path;
 	}
@@ -433,11 +455,31 @@ public class G_WORLD : GAME_TEST
 		Assert.Same(decors.transform.GetChild(2).gameObject, organizer.TileValueArray[1].ObjectGameObjectArray[0]);
 	}
 
+	[Fact]
+	public void G5_ObjectLayersLoadAloneOrAfterTheTilesWithTheirPrefabRotationAndTilesetTileProperties()
+	{
+		Boot();
+		tileLoader loader = NewLoader(2);
+		loader.tiles[1].prefab.transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
+		string path = WriteMap();
+		File.WriteAllText(path, File.ReadAllText(path).Replace("<properties><property name='word' value='gold'/></properties>", ""));
+		GameObject[] created = null;
+		string kind = null;
+
+		Assert.True(loader.loadTMX(path, ref created));
+		Assert.Equal(5, created.Length);
+		Assert.Equal(30f, loader.transform.Find("chest").localEulerAngles.x, 3);
+		Assert.True(loader.loadTMXObjectLayer(path, "Props"));
+		Assert.True(loader.getTileProperty("ground", 0, "kind", ref kind));
+		Assert.Equal("grass", kind);
+	}
+
 	[Theory]
 	[InlineData("missing", "AQAAAA==", "base64", 2)]
 	[InlineData("hub.tmx", "AQAAAA==", "base64", 2)]
 	[InlineData("hub.tmx", null, "csv", 2)]
 	[InlineData("hub.tmx", null, "base64", 1)]
+	[InlineData("hub.tmx", "<tile gid='1'/>", null, 2)]
 	public void G5_MapsThatCannotBeBuiltAreRefused(string file, string data, string encoding, int association_count)
 	{
 		Boot();
@@ -508,6 +550,21 @@ public class G_WORLD : GAME_TEST
 		Run(1.5f);
 		Assert.False(camera.GetComponent<Camera_Shaking>().ItIsShaking);
 		Near(resting, camera.localPosition);
+	}
+
+	[Fact]
+	public void G6_ASecondShakeDuringTheFirstStillEndsInPlace()
+	{
+		Boot();
+		GameObject shaken = BOOT.Node(null, "shaken", typeof(Camera_Shaking));
+		Engine.Activate(shaken);
+
+		shaken.GetComponent<Camera_Shaking>().CameraShake(0.5f, 1f);
+		Run(0.2f);
+		shaken.GetComponent<Camera_Shaking>().CameraShake(0.5f, 1f);
+		Run(1f);
+
+		Assert.Equal(Vector3.zero, shaken.transform.localPosition);
 	}
 
 	[Theory]
@@ -589,21 +646,29 @@ public class G_WORLD : GAME_TEST
 	{
 		Boot((scene_name, content) =>
 		{
-			GameObject dungeon = BOOT.Node(Child(content, "Items/Zone_Start"), "dungeon", typeof(PLAYER_INTEREST));
+			GameObject dungeon = BOOT.Node(Child(content, "Items/Zone_Start"), "dungeon", typeof(PLAYER_INTEREST), typeof(NavMeshObstacle));
 			BOOT.Node(dungeon, "MapIcon_chapter", typeof(SpriteRenderer));
 			dungeon.AddComponent<TILE_DUNGEON>().UniqueIdentifier = "fire";
+			BOOT.Node(Child(content, "Items/Zone_Start"), "no_icon", typeof(PLAYER_INTEREST)).AddComponent<TILE_DUNGEON>().UniqueIdentifier = "no_icon";
+			NewOrganizer().SpecialObjectAnimation = Clip("special_appear");
+			GameObject hidden = BOOT.Node(BOOT.Node(Child(content, "Items"), "Zone_1"), "hidden", typeof(PLAYER_INTEREST));
+			BOOT.Node(hidden, "MapIcon_chapter", typeof(SpriteRenderer));
+			hidden.AddComponent<TILE_DUNGEON>().UniqueIdentifier = "hidden";
 		});
 		if (it_is_completed)
 		{
 			GAMEOBJECT_MANAGER.ProfileManager.CompleteDungeon(COMPLETABLE_DUNGEON.FireCave);
 		}
 		LoadScene("Scene_Hub");
-		GameObject icon = Live("MapIcon_chapter");
+		GameObject icon = Live("dungeon").transform.Find("MapIcon_chapter").gameObject;
 		Assert.False(icon.activeSelf);
 
 		GAMEOBJECT_MANAGER.SkillManager.LevelSkillUp(LEVELABLE_ATTRIBUTE.Knowledge, true);
 
 		Assert.True(icon.activeSelf);
+		Assert.False(Live("hidden").transform.Find("MapIcon_chapter").gameObject.activeSelf);
+		Assert.True(Live("dungeon").GetComponent<NavMeshObstacle>().carving);
+		Assert.Empty(Engine.Exceptions);
 		Assert.Equal(sprite, icon.GetComponent<SpriteRenderer>().sprite == null ? null : icon.GetComponent<SpriteRenderer>().sprite.name);
 	}
 
