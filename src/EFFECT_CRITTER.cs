@@ -181,7 +181,7 @@ public class EFFECT_CRITTER : MonoBehaviour, ISpawnedEffect
 	private void UpdateRoaming()
 	{
 		RoamingTimer += Time.deltaTime;
-		if(RoamingTimer >= RoamingWaitTime)
+		if(!ItIsRoaming && RoamingTimer >= RoamingWaitTime)
 		{
 			Vector2 direction_random = Random.insideUnitCircle / 2f;
 			ItIsRoaming = true;
@@ -189,6 +189,7 @@ public class EFFECT_CRITTER : MonoBehaviour, ISpawnedEffect
 			DesiredDirection.x += direction_random.x;
 			DesiredDirection.y = 0f;
 			DesiredDirection.z += direction_random.y;
+			DesiredDirection.Normalize();
 			FinalRoamingTimer = RoamingWaitTime + RoamingDuration + Random.Range(-RoamingVariation, RoamingVariation);
 		}
 		if(ItIsRoaming)

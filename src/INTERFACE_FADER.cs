@@ -33,6 +33,10 @@ public class INTERFACE_FADER : INTERFACE_BASE, ICanvasRaycastFilter
 
 	public void StartFadeIn(float time)
 	{
+		if (CurrentState == TRANSITION_STATE.FadeIn && NextState == TRANSITION_STATE.FadeOut)
+		{
+			CurrentState = TRANSITION_STATE.FadeOut;
+		}
 		NextState = TRANSITION_STATE.FadeIn;
 		FadeTimer = 0.0f;
 		TransitionTime = time;
@@ -40,6 +44,10 @@ public class INTERFACE_FADER : INTERFACE_BASE, ICanvasRaycastFilter
 
 	public void StartFadeOut(float time)
 	{
+		if (CurrentState == TRANSITION_STATE.FadeOut && NextState == TRANSITION_STATE.FadeIn)
+		{
+			CurrentState = TRANSITION_STATE.FadeIn;
+		}
 		NextState = TRANSITION_STATE.FadeOut;
 		FadeTimer = 0.0f;
 		TransitionTime = time;

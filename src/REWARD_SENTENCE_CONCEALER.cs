@@ -67,7 +67,7 @@ public class REWARD_SENTENCE_CONCEALER : REWARD
 					CharacterDisparitionTimer -= Time.deltaTime;
 					if(CharacterDisparitionTimer <= 0.0f)
 					{
-						while(CharacterDisparitionTimer <= 0.0f)
+						while(CharacterDisparitionTimer <= 0.0f && TextToUse.maxVisibleCharacters > 0)
 						{
 							TextToUse.maxVisibleCharacters = TextToUse.maxVisibleCharacters - 1;
 							CharacterDisparitionTimer = timer_to_apply + CharacterDisparitionTimer;

@@ -104,6 +104,8 @@ public class REWARD_SENTENCE_DISPLAYER : REWARD
 		}
 		
 		GAMEOBJECT_MANAGER.GameController.OnGamePauseStateChanged -= GameController_OnGamePauseStateChanged;
+		GAMEOBJECT_MANAGER.VoiceOverManager.OnVoiceStarted -= VoiceOverManager_OnVoiceStarted;
+		TEXT_SENTENCE_MANAGER.OnSentencesLoaded -= TEXT_SENTENCE_MANAGER_OnSentencesLoaded;
 	}
 	
 //-------------------------------------------------------------------------------
@@ -132,7 +134,7 @@ public class REWARD_SENTENCE_DISPLAYER : REWARD
 					CharacterApparitionTimer -= Time.deltaTime;
 					if(CharacterApparitionTimer <= 0.0f)
 					{
-						while(CharacterApparitionTimer <= 0.0f)
+						while(CharacterApparitionTimer <= 0.0f && TextToUse.maxVisibleCharacters < TextToUse.text.Length)
 						{
 							TextToUse.maxVisibleCharacters = TextToUse.maxVisibleCharacters + 1;
 							CharacterApparitionTimer = timer_to_apply + CharacterApparitionTimer;

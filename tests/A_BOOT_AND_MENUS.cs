@@ -224,6 +224,22 @@ public class A_BOOT_AND_MENUS : GAME_TEST
 	}
 
 	[Fact]
+	public void A8_FaderTurnedBackMidFadeEndsItsFade()
+	{
+		Boot();
+		INTERFACE_FADER fader = GAMEOBJECT_MANAGER.InterfaceFader;
+		int finished = 0;
+		fader.OnTransitionFinished += () => finished++;
+
+		fader.StartFadeIn(1f);
+		Run(0.5f);
+		fader.StartFadeOut(1f);
+		Run(1.1f);
+		Assert.Equal(0f, fader.GetComponent<Image>().color.a);
+		Assert.Equal(1, finished);
+	}
+
+	[Fact]
 	public void A9_EndingMovieThenCreditsCompleteTheGameAndReturnToTheMenu()
 	{
 		Boot((scene_name, content) =>

@@ -1,5 +1,8 @@
 // Jobs I1-I8, J1-J3, K1-K5: rewards, set-piece effects, critters and ambient life, the magic circle, music, sounds and voices.
 using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -401,6 +404,57 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// Runs the frames on another thread, so that a frame that never ends fails the test instead of the whole run.
+	static bool RunsWithin(float seconds)
+	{
+		Thread frames = new Thread(() => Run(seconds)) { IsBackground = true };
+		frames.Start();
+		return frames.Join(10000);
+	}
+
+	[Fact]
+	public void I5_ZeroTimeShowsAndHidesTheSentenceAtOnce()
+	{
+		REWARD_SENTENCE_DISPLAYER displayer = null;
+		REWARD_SENTENCE_CONCEALER concealer = null;
+		Level(content =>
+		{
+			displayer = Displayer(content, "Sign", "death_sentence_8");
+			displayer.IgnoreAudioClipLength = true;
+			displayer.TimeToAppear = 0f;
+			concealer = Add<REWARD_SENTENCE_CONCEALER>(displayer.transform.parent.gameObject, "Concealer");
+			concealer.TimeToDisappear = 0f;
+		});
+		TextMeshPro text = displayer.transform.parent.GetComponentInChildren<TextMeshPro>();
+
+		displayer.Activate(false);
+		Assert.True(RunsWithin(0.5f));
+		Assert.Equal(17, text.maxVisibleCharacters);
+		concealer.Activate(false);
+		Assert.True(RunsWithin(0.5f));
+		Assert.Equal(0, text.maxVisibleCharacters);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static Delegate[] Handlers(Type type, string name, object owner)
+	{
+		Delegate handlers = (Delegate)type.GetField(name, BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		return handlers == null ? new Delegate[0] : handlers.GetInvocationList();
+	}
+
+	[Fact]
+	public void I5_SignLeftBeforeItsVoiceStartsIsNoLongerCalled()
+	{
+		REWARD_SENTENCE_DISPLAYER displayer = null;
+		Level(content => displayer = Displayer(content, "Sign", "death_sentence_8"));
+
+		displayer.Activate(false);
+		LoadScene("Scene_Dungeon_Fire");
+		Delegate[] handlers = Handlers(typeof(TEXT_SENTENCE_MANAGER), "OnSentencesLoaded", null).Concat(Handlers(typeof(VOICEOVER_MANAGER), "OnVoiceStarted", GAMEOBJECT_MANAGER.VoiceOverManager)).ToArray();
+		Assert.DoesNotContain(handlers, handler => handler.Target is REWARD_SENTENCE_DISPLAYER);
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// A level with two voiced sentences, both shown: their voices are queued, and the first one plays.
 	REWARD_SENTENCE_DISPLAYER[] QueueTwoVoices()
 	{
@@ -735,6 +789,34 @@ public class IJK_REWARDS_EFFECTS_AUDIO : GAME_TEST
 		Run(5f);
 		Assert.InRange(Vector3.Distance(frogs[0].position, home), 0f, 2.5f);
 		Assert.False(frogs[0].GetComponent<Animator>().GetBool("IsRunning"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void J1_RoamingCritterWalksStraightAtItsSpeed()
+	{
+		Vector3 home = new Vector3(10f, 0f, 10f);
+		Level(content =>
+		{
+			GameObject frog = Critter("Frog", typeof(EFFECT_CRITTER_FROG));
+			EFFECT_CRITTER roamer = frog.GetComponent<EFFECT_CRITTER>();
+			roamer.MovementSpeed = roamer.RoamingDuration = 1f;
+			roamer.RoamingWaitTime = 4f;
+			roamer.RoamingVariation = 0f;
+			Spawner(content, frog, 1, home);
+		});
+		Transform frog = Find("CONTENT/FrogSpawner").GetComponentInChildren<EFFECT_CRITTER_FROG>().transform;
+		frog.position = home;
+
+		Vector3 previous = home;
+		for (int frame = 0; frame < 360; frame++)
+		{
+			Engine.Frame(BOOT.FrameTime);
+			float step = Vector3.Distance(previous, frog.position);
+			Assert.True(step == 0f || Mathf.Abs(step - BOOT.FrameTime) < 0.0001f);
+			previous = frog.position;
+		}
+		Assert.InRange(Vector3.Distance(frog.position, home), 0.95f, 1.05f);
 		Assert.Empty(Engine.Exceptions);
 	}
 
