@@ -52,14 +52,14 @@ public class EFFECT_DESERT : EFFECT_BASE
 			
 			if(DyingTimer > 1.0f)
 			{
-				ChangeAlpha(Mathf.Lerp (1.0f, 0.0f, DyingTimer - 0.5f / DyingTime));
+				ChangeAlpha(Mathf.Lerp (1.0f, 0.0f, (DyingTimer - 1.0f) / DyingTime));
 				
-				// 0.5 Because it's the middle of the frame and what we want is to detach the particles when there's no model
+				// 1.0 Because it's the middle of the frame and what we want is to detach the particles when there's no model
 				
 				if((DyingTimer - 1.0f) >= DyingTime)
 				{
 					Particles.transform.SetParent (GAMEOBJECT_MANAGER.RootObject.transform);
-					Destroy (Particles, 1.0f);
+					Destroy (Particles.gameObject, 1.0f);
 					Destroy (gameObject);
 				}
 			}

@@ -56,13 +56,13 @@ public class EFFECT_JAR : EFFECT_BASE {
 			DyingTimer+=Time.deltaTime;
 			if(DyingTimer>1f)
 			{
-				ChangeAlpha(Mathf.Lerp(1f,0f,DyingTimer-(1f/DyingTime)));
+				ChangeAlpha(Mathf.Lerp(1f,0f,(DyingTimer-1f)/DyingTime));
 				if(DyingTimer-1f >= DyingTime)
 				{
 					if(Particles!=null)
 					{
 						Particles.transform.SetParent(GAMEOBJECT_MANAGER.RootObject.transform);
-						Destroy(Particles,1f);
+						Destroy(Particles.gameObject,1f);
 					}
 					Destroy(this.gameObject);
 				}

@@ -53,11 +53,11 @@ public class EFFECT_ROCK : EFFECT_BASE {
 			DyingTimer+=Time.deltaTime;
 			if(DyingTimer>0.5f)
 			{
-				ChangeAlpha(Mathf.Lerp(1f,0f,DyingTimer-(0.5f/DyingTime)));
+				ChangeAlpha(Mathf.Lerp(1f,0f,(DyingTimer-0.5f)/DyingTime));
 				if(DyingTimer-0.5f >= DyingTime)
 				{
 					Particles.transform.SetParent(GAMEOBJECT_MANAGER.RootObject.transform);
-					Destroy(Particles,1f);
+					Destroy(Particles.gameObject,1f);
 					Destroy(this.gameObject);
 				}
 			}

@@ -59,7 +59,7 @@ public class EFFECT_TRUNK : EFFECT_BASE
 					if (DyingTimer - 0.5f >= DyingTime)
 					{
 						Particles.transform.SetParent( GAMEOBJECT_MANAGER.RootObject.transform );
-						Destroy(Particles, 1.0f);
+						Destroy(Particles.gameObject, 1.0f);
 						
 						Destroy(gameObject);
 					}

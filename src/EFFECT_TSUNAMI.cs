@@ -47,12 +47,11 @@ public class EFFECT_TSUNAMI : EFFECT_BASE
 				{
 					TsunamiImpactGameObjects [i].SetActive (true);
 				}
-				if(Timer >= EndTime)
-				{
-					ItIsActive = false;
-					gameObject.SetActive (false);
-				}
-
+			}
+			if(Timer >= EndTime)
+			{
+				ItIsActive = false;
+				gameObject.SetActive (false);
 			}
 
 		}

@@ -15,6 +15,7 @@ public class INTERFACE_BASE : MonoBehaviour
     {
         if (ItMustCrossFade)
         {
+            StopAllCoroutines();
             if (!ItIsActive)
             {
                 gameObject.SetActive(true);

@@ -40,6 +40,7 @@ public class REWARD_PICKUP : REWARD
 			
 			if(Timer > 3.0f)
 			{
+				GAMEOBJECT_MANAGER.GameController.OnSceneWillLoad -= GameController_OnSceneWillLoad;
 				Destroy(gameObject);
 			}
 		}	
@@ -68,6 +69,7 @@ public class REWARD_PICKUP : REWARD
 //-----------------------------------------------------------------------------
 	void GameController_OnSceneWillLoad (string scene_name)
 	{
+		GAMEOBJECT_MANAGER.GameController.OnSceneWillLoad -= GameController_OnSceneWillLoad;
 		BeforeUnloadProcess();
 	}
 //-----------------------------------------------------------------------------

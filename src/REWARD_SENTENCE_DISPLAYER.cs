@@ -33,7 +33,7 @@ public class REWARD_SENTENCE_DISPLAYER : REWARD
 	{
 		if(it_is_after_reload == false)
 		{
-			if(AudioClipSource != null)
+			if(AudioClipSource.clip != null)
 			{
 				GAMEOBJECT_MANAGER.VoiceOverManager.OnVoiceStarted += VoiceOverManager_OnVoiceStarted;
 				GAMEOBJECT_MANAGER.VoiceOverManager.EnqueueVoiceOver(AudioClipSource, AudioDelay, VoiceGuid);
@@ -240,6 +240,7 @@ public class REWARD_SENTENCE_DISPLAYER : REWARD
 		if(WritingSound != null)
 		{
 			WritingSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+			WritingSound.release();
 			WritingSound = null;
 		}
 	}

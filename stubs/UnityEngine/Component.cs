@@ -140,6 +140,11 @@ namespace UnityEngine
 			Engine.StopCoroutines(this, routine);
 		}
 
+		public void StopAllCoroutines()
+		{
+			Engine.StopCoroutines(this, null);
+		}
+
 		public void StopCoroutine(Coroutine routine)
 		{
 			if (routine != null)
