@@ -79,6 +79,11 @@ public class DictionaryList : MonoBehaviour {
 		
 		ParseDictionaries(GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().Language, "english");
 		ParseDictionaries(GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().KeyboardLayout, "qwerty");
+		if (OnDictionaryLoaded != null)
+		{
+			Debug.Log("Sending DictionaryLoaded Event");
+			OnDictionaryLoaded();
+		}
 	}
 	void ParseDictionaries(string dictionary_suffix, string fallback_suffix)
 	{		
@@ -129,11 +134,6 @@ public class DictionaryList : MonoBehaviour {
 			{
 				DictionaryCopyArray[kvp.Key].Add(word);
 			}
-		}
-		if (OnDictionaryLoaded != null)
-		{
-			Debug.Log("Sending DictionaryLoaded Event");
-			OnDictionaryLoaded();
 		}
 	}
 	#endregion

@@ -37,6 +37,7 @@ public class INTERACTABLE_BIG_CRYSTAL : INTERACTABLE_WORLD_TEXT
 		IsEffect = false;
 		IsEffectDone = true;
 		Activate();
+		ActivationEffectLoop.SetActive(true);
 		GAMEOBJECT_MANAGER.TypingManager.RemoveWorldText(this);
 		GAMEOBJECT_MANAGER.TypingManager.RemoveActiveText(this);
 		ChangeRenderer(false);
@@ -372,8 +373,9 @@ public class INTERACTABLE_BIG_CRYSTAL : INTERACTABLE_WORLD_TEXT
 		}
 	}
 
-	void OnDestroy()
+	protected override void OnDestroy()
 	{
+		base.OnDestroy();
 		ZoneInteractableObjectArray = null;
 		ZoneEmissiveTileArray = null;
 		OriginalEmissiveSettingArray = null;

@@ -143,7 +143,7 @@ public class INTERACTABLE_GROUP_LEADER : INTERACTABLE_WORLD_TEXT
         {
             Timer += Time.deltaTime;
 
-            CurrentSolidity = Mathf.Lerp(StartingSolidity, TargetSolidity, TimeToChange * Timer);
+            CurrentSolidity = Mathf.Lerp(StartingSolidity, TargetSolidity, Timer / TimeToChange);
 
             UpdateObjectsSolidity();
 

@@ -287,7 +287,7 @@ public class INTERACTABLE_SMALL_CRYSTAL : INTERACTABLE_WORLD_TEXT
         }
     }
 
-    void OnDestroy() { CrystalArray = null; }
+    protected override void OnDestroy() { base.OnDestroy(); CrystalArray = null; }
 
 
     void OnTriggerEnter(Collider other)
@@ -296,7 +296,7 @@ public class INTERACTABLE_SMALL_CRYSTAL : INTERACTABLE_WORLD_TEXT
         
         if (enemy != null)
         {
-            if (PowerIsUp || !PowerIsUp && (CurrentMode == INTERACTION_MODE.Changing || CurrentMode == INTERACTION_MODE.WaitingForHit))
+            if (PowerIsUp && CurrentMode == INTERACTION_MODE.Active || !PowerIsUp && (CurrentMode == INTERACTION_MODE.Changing || CurrentMode == INTERACTION_MODE.WaitingForHit))
             { enemy.LightCount ++; }
             EnemyInsideArray.Add(enemy);
         }
@@ -311,7 +311,7 @@ public class INTERACTABLE_SMALL_CRYSTAL : INTERACTABLE_WORLD_TEXT
 
         if (enemy != null)
         {
-            if ( PowerIsUp || (!PowerIsUp && (CurrentMode == INTERACTION_MODE.Changing || CurrentMode == INTERACTION_MODE.WaitingForHit)))
+            if ( (PowerIsUp && CurrentMode == INTERACTION_MODE.Active) || (!PowerIsUp && (CurrentMode == INTERACTION_MODE.Changing || CurrentMode == INTERACTION_MODE.WaitingForHit)))
             { enemy.LightCount--; }
             EnemyInsideArray.Remove(enemy); 
         }            

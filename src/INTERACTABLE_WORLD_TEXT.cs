@@ -313,6 +313,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 			if (!GAMEOBJECT_MANAGER.MagicManager.IsMagicAvailable(MagicType))
 			{
 				tmp_type_word.text = GAMEOBJECT_MANAGER.MagicManager.GetRandomizedSymbolsWord(MagicType, WordArray[i].Length);
+				GAMEOBJECT_MANAGER.MagicManager.OnMagicUnlocked -= MagicManager_OnMagicUnlocked;
 				GAMEOBJECT_MANAGER.MagicManager.OnMagicUnlocked += MagicManager_OnMagicUnlocked;
 			}
 			else
@@ -332,7 +333,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 	{
 		if (text_mesh != null)
 		{
-			TextMeshPro tmp = WordObjectArray[WordObjectIndex] as TextMeshPro;
+			TextMeshPro tmp = text_mesh as TextMeshPro;
 
 			Color32[] colors = tmp.mesh.colors32;
 
@@ -344,7 +345,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 
 				if (TextEffect == TEXT_EFFECT.Letter)
 				{
-					float perc = (float)i / (WordArray[WordIndex].Length - 1);
+					float perc = (float)i / (WordArray[word_index].Length - 1);
 					float visibility = Mathf.Max(1 - perc / LetterEffectVisibilityFalloff, 0);
 					final_color.a = (byte)(255 * visibility);
 				}
@@ -632,7 +633,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 	}
 
 
-	~INTERACTABLE_WORLD_TEXT()
+	private void RemoveFromManagers()
 	{
 		if (GAMEOBJECT_MANAGER.HasTileManagerLayer())
 		{
@@ -694,6 +695,24 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
+		RemoveFromManagers();
+		DictionaryList.OnDictionaryLoaded -= DictionaryList_OnDictionaryLoaded;
+
+		if (INTERACTABLE_SMALL_CRYSTAL.CrystalArray != null)
+		{
+			foreach (INTERACTABLE_SMALL_CRYSTAL crystal in INTERACTABLE_SMALL_CRYSTAL.CrystalArray)
+			{
+				crystal.OnLightChanged -= light_crystal_OnLightChanged;
+			}
+		}
+
+		if (REWARD_LIGHT.LightArray != null)
+		{
+			foreach (REWARD_LIGHT light in REWARD_LIGHT.LightArray)
+			{
+				light.OnLightChanged -= light_crystal_OnLightChanged;
+			}
+		}
 
 		if (GAMEOBJECT_MANAGER.MagicManager != null)
 		{

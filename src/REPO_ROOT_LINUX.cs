@@ -384,7 +384,7 @@ public class PLAYER_INSTINCT_TRAIL : UnityEngine.MonoBehaviour {
             CurrentLookAhead = UnityEngine.Mathf.Min(CurrentLookAhead, 1f);
             segment = CurrentLookAhead * (ControlPointArray.Count - 4);
             CurrentControlPoint = 1 + UnityEngine.Mathf.FloorToInt(segment);
-            UnityEngine.Vector3 target_position = CatmulRomInterpolation(ControlPointArray[CurrentControlPoint - 1], ControlPointArray[CurrentControlPoint], ControlPointArray[CurrentControlPoint + 1], ControlPointArray[CurrentControlPoint + 2], CurrentLookAhead);
+            UnityEngine.Vector3 target_position = CatmulRomInterpolation(ControlPointArray[CurrentControlPoint - 1], ControlPointArray[CurrentControlPoint], ControlPointArray[CurrentControlPoint + 1], ControlPointArray[CurrentControlPoint + 2], segment - (CurrentControlPoint - 1));
             float distance_to_target = UnityEngine.Vector3.Distance(target_position, transform.position);
             float partial_distance = UnityEngine.Mathf.Min(distance_to_target, total_distance);
             if (partial_distance > 0f) {

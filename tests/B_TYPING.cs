@@ -414,6 +414,8 @@ public class B_TYPING : GAME_TEST
 		Boot();
 		Engine.RegisterResource("TextAsset/dictionaries_french", new TextAsset("{\"dictionaries\":[{\"name\":\"easy\",\"words\":[\" Chat \"]}]}"));
 		Engine.RegisterResource("TextAsset/dictionaries_azerty", new TextAsset("{\"dictionaries\":[{\"name\":\"home_row\",\"words\":[\"QSDF\"]}]}"));
+		List<bool> complete = new List<bool>();
+		DictionaryList.OnDictionaryLoaded += () => complete.Add(DictionaryList.HasCategory("easy") && DictionaryList.HasCategory("home_row"));
 
 		GAMEOBJECT_MANAGER.ProfileManager.ChangeLanguage(language);
 		GAMEOBJECT_MANAGER.ProfileManager.ChangeKeyboard(keyboard);
@@ -421,6 +423,7 @@ public class B_TYPING : GAME_TEST
 		Assert.Contains(easy_word, Enumerable.Range(0, 5).Select(i => DictionaryList.GetRandomizedWord("easy")));
 		Assert.Contains(home_row_word, Enumerable.Range(0, 5).Select(i => DictionaryList.GetRandomizedWord("home_row")));
 		Assert.Equal("NO_WORD", DictionaryList.GetRandomizedWord("unknown"));
+		Assert.Equal(new[] { true, true }, complete);
 	}
 
 	[Fact]

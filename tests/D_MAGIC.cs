@@ -642,4 +642,24 @@ public class D_MAGIC : GAME_TEST
 			Assert.True(expected == "near" ? trail.transform.position.x < -3f : trail.transform.position.x > 3f);
 		}
 	}
+
+	[Fact]
+	public void D7_TheInstinctTrailFliesThroughEachCornerOfALongPath()
+	{
+		Boot();
+		PLAYER_INSTINCT_TRAIL trail = new GameObject("WorldDirection").AddComponent<PLAYER_INSTINCT_TRAIL>();
+		trail.SplineDistortion = 0f;
+		trail.Speed = 40f;
+		List<Vector3> corners = Enumerable.Range(0, 6).Select(i => new Vector3(i * 5f, 0f, i % 2 * 5f)).ToList();
+		trail.transform.position = corners[1] + Vector3.up;
+		trail.Activate(corners);
+		List<Vector3> flight = new List<Vector3>();
+		for (int frame = 0; frame < 120; frame++)
+		{
+			Engine.Frame(BOOT.FrameTime);
+			flight.Add(trail.transform.position);
+		}
+
+		Assert.All(corners.GetRange(2, 3), corner => Assert.InRange(flight.Min(position => Vector3.Distance(position, corner + Vector3.up)), 0f, 0.5f));
+	}
 }

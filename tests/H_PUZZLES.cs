@@ -238,6 +238,76 @@ public class H_PUZZLES : GAME_TEST
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	[Fact]
+	public void H2_AnEnemyEnteringTheSphereWhileTheLightFadesStaysHidden()
+	{
+		INTERACTABLE_SMALL_CRYSTAL crystal = null;
+		COMBAT_ENEMY enemy = null;
+		Play(content =>
+		{
+			crystal = SmallCrystal(Zone(content), "crystal", 0f);
+			enemy = Word<COMBAT_ENEMY>(content, "enemy", -3f, typeof(SphereCollider));
+		});
+		crystal.OnCurrentModeChanged += (new_mode, previous_mode) =>
+		{
+			if (crystal.PowerIsUp && new_mode == INTERACTABLE_OBJECT.INTERACTION_MODE.Changing)
+			{
+				crystal.SendMessage("OnTriggerEnter", enemy.GetComponent<Collider>());
+			}
+		};
+
+		TypeWord(crystal);
+		Run(5f);
+
+		Assert.False(enemy.ItIsRevealed);
+	}
+
+	[Fact]
+	public void H2_AWordGoneFromTheSphereHearsNoMoreOfTheCrystalsLight()
+	{
+		INTERACTABLE_SMALL_CRYSTAL crystal = null;
+		INTERACTABLE_REPEATING_PATTERN hidden = null;
+		Play(content =>
+		{
+			crystal = SmallCrystal(Zone(content), "crystal", 0f);
+			hidden = Fog(content, "hidden", 3f);
+		});
+		UnityEngine.Object.Destroy(hidden.gameObject);
+
+		TypeWord(crystal);
+		Run(1f);
+
+		Assert.False(hidden.ItIsRevealed);
+	}
+
+	// Once gone, a word object hears no more magic unlocks or dictionary loads.
+	[Theory]
+	[InlineData("leader")]
+	[InlineData("crystal")]
+	public void H9_AGoneWordKeepsItsLetters(string kind)
+	{
+		INTERACTABLE_WORLD_TEXT word = null;
+		Play(content =>
+		{
+			word = kind == "crystal" ? SmallCrystal(Zone(content), kind, 0f) : Group(Zone(content), MAGIC_TYPE.Fire);
+			word.MagicType = MAGIC_TYPE.Fire;
+			if (kind == "leader")
+			{
+				((INTERACTABLE_GROUP_LEADER)word).WordCount = 2;
+			}
+		});
+		TextMeshPro[] letters = word.GetComponentsInChildren<TextMeshPro>();
+		string[] texts = letters.Select(text => text.text).ToArray();
+		UnityEngine.Object.Destroy(word.gameObject);
+		Run(0.1f);
+
+		GAMEOBJECT_MANAGER.MagicManager.UnlockMagic(MAGIC_TYPE.Fire);
+		GAMEOBJECT_MANAGER.ProfileManager.ChangeLanguage("german");
+
+		Assert.Equal(texts, letters.Select(text => text.text));
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// A part of the level named after its zone or stage: "<name> (n)".
 	static GameObject Part(GameObject content, string path, int zone)
 	{
@@ -505,6 +575,22 @@ public class H_PUZZLES : GAME_TEST
 		Assert.All(followers, follower => Assert.True(follower == null));
 		Assert.True(magic != MAGIC_TYPE.Ice || ice.GetComponent<Renderer>().sharedMaterial.name == "freezing_mat_end");
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void H9_TheFollowersSolidityChangesOverTheChangeTime()
+	{
+		INTERACTABLE_GROUP_LEADER leader = null;
+		Play(content => leader = Group(Zone(content), MAGIC_TYPE.Ice));
+		leader.TimeToChange = 4f;
+		leader.TargetSolidity = 1f;
+		Material material = leader.InteractableGroupArray[0].GetComponent<Renderer>().material;
+		GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic = MAGIC_TYPE.Ice;
+
+		TypeWord(leader);
+		Run(1f);
+
+		Assert.InRange(material.GetFloat("_Solidity"), 0.1f, 0.4f);
 	}
 
 	[Theory]
