@@ -109,7 +109,7 @@ public class INTERACTABLE_EXQUISITE_CORPSE : INTERACTABLE_WORLD_TEXT
 		
 		Sentence = new List<string>(WordCount);
 		
-		if(linker_use_count == 0)
+		if(linker_use_count <= 0)
 		   linker_use_count++;
 		
 		while(linker_use_count > 0)

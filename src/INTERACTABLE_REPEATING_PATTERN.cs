@@ -47,6 +47,18 @@ public class INTERACTABLE_REPEATING_PATTERN : INTERACTABLE_WORLD_TEXT
 
 
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (GAMEOBJECT_MANAGER.SkillManager != null)
+        {
+            GAMEOBJECT_MANAGER.SkillManager.OnSkillLevelChanged -= SkillManager_OnSkillLevelChanged;
+        }
+        DictionaryList.OnDictionaryLoaded -= DictionaryList_OnDictionaryLoaded;
+    }
+
+
+
     void INTERACTABLE_REPEATING_PATTERN_OnItIsRevealedChanged(bool new_value)
     {
         if (MapIcon != null)

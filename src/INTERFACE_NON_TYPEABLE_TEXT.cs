@@ -17,6 +17,10 @@ public class INTERFACE_NON_TYPEABLE_TEXT : MonoBehaviour
         TEXT_SENTENCE_MANAGER.OnSentencesLoaded += TEXT_SENTENCE_MANAGER_OnSentencesLoaded;
     }
 
+    private void OnDestroy() {
+        TEXT_SENTENCE_MANAGER.OnSentencesLoaded -= TEXT_SENTENCE_MANAGER_OnSentencesLoaded;
+    }
+
     private void OnEnable() {
         this.Text.text = TEXT_SENTENCE_MANAGER.GetSentence(LocalizationTag);
     }

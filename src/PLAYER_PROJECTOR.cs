@@ -124,7 +124,8 @@ public class PLAYER_PROJECTOR : MonoBehaviour {
 			MagicChangedUpTimer += Time.deltaTime;
 
 			if (transform.name == "MagicCircle") {
-				MagicCircle.orthographicSize = Mathf.Lerp(OrthographicSizeBase, OrthographicSizeBase * MagicChangedBouncePercent, MagicChangedUpTimer / MagicChangedUpTime);
+				float size = ItReactsToCombo ? OrthographicSizeBase + (GAMEOBJECT_MANAGER.ComboManager.CurrentCombo * ComboSizeInfluence) : OrthographicSizeBase;
+				MagicCircle.orthographicSize = Mathf.Lerp(size, size * MagicChangedBouncePercent, MagicChangedUpTimer / MagicChangedUpTime);
 
 				if (MagicChangedUpTimer >= MagicChangedUpTime) {
 					if (ItReactsToCombo) {
