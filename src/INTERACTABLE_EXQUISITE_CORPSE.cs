@@ -174,7 +174,7 @@ public class INTERACTABLE_EXQUISITE_CORPSE : INTERACTABLE_WORLD_TEXT
 		if(ruleset.LeftWord != null)
 			ResolveRuleset(ruleset.LeftWord, ref word_index, ref optional_use_count, ref linker_use_count);
 
-		if(ruleset.ItIsOptional && optional_use_count > 0 && Random.Range(0,1) == 0)
+		if(ruleset.ItIsOptional && optional_use_count > 0 && Random.Range(0,2) == 0)
 		{
 			optional_use_count--;
 			return;

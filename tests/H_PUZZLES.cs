@@ -594,9 +594,9 @@ public class H_PUZZLES : GAME_TEST
 	}
 
 	[Theory]
-	[InlineData(16, EXQUISITE_CORPSE_WORD_SIZE.Short, "the (fox|owl) (slowly|boldly) (eats|sees) the (red|big) (hat|cup) and")]
-	[InlineData(24, EXQUISITE_CORPSE_WORD_SIZE.Long, "the (dragon|lizard) (slowly|boldly) (devours|admires) the (golden|broken) (lantern|compass) and "
-		+ "the (ancient|gentle) (dragon|lizard) (slowly|boldly) (devours|admires) the (golden|broken) (lantern|compass) and")]
+	[InlineData(16, EXQUISITE_CORPSE_WORD_SIZE.Short, "the ((old|shy) )?(fox|owl) (slowly|boldly) (eats|sees) the ((red|big) )?(hat|cup) and")]
+	[InlineData(24, EXQUISITE_CORPSE_WORD_SIZE.Long, "the ((ancient|gentle) )?(dragon|lizard) (slowly|boldly) (devours|admires) the ((golden|broken) )?(lantern|compass) and "
+		+ "the ((ancient|gentle) )?(dragon|lizard) (slowly|boldly) (devours|admires) the ((golden|broken) )?(lantern|compass) and")]
 	public void H10_ExquisiteCorpseSentenceDropsAPiecePerWordAndGoesWhenAllIsTyped(int word_count, EXQUISITE_CORPSE_WORD_SIZE word_length, string pattern)
 	{
 		INTERACTABLE_EXQUISITE_CORPSE corpse = null;
