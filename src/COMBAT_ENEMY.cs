@@ -64,6 +64,8 @@ public class COMBAT_ENEMY : INTERACTABLE_WORLD_TEXT
 
     #region Members
 
+    private float AgentSpeed;
+
     private int _LightCount = 0;
 
     private FMOD.Studio.EventInstance MovingSound;
@@ -617,7 +619,11 @@ public class COMBAT_ENEMY : INTERACTABLE_WORLD_TEXT
 
         if (NavAgent != null)
         {
-            previous_speed = NavAgent.speed;
+            if (AgentSpeed == 0f)
+            {
+                AgentSpeed = NavAgent.speed;
+            } // if ()
+            previous_speed = AgentSpeed;
             NavAgent.enabled = false;
             NavAgent.speed = 0f;
             EnemyAnimator.speed = 0f;
@@ -672,7 +678,7 @@ public class COMBAT_ENEMY : INTERACTABLE_WORLD_TEXT
         while (travel_time > 0f)
         {
             transform.position -= hit_direction * knockback_speed * Time.deltaTime;
-            knockback_speed = Mathf.Lerp(knockback_strengh, 0f, travel_time/knockback_duration);
+            knockback_speed = Mathf.Lerp(0f, knockback_strengh, travel_time/knockback_duration);
             travel_time -= Time.deltaTime;
             yield return null;
         } // while ()

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public interface ICombatSequencer
 {
@@ -215,9 +216,18 @@ public class COMBAT_TRIGGER : INTERACTABLE_OBJECT, ICombatSequencer
         }
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if(GAMEOBJECT_MANAGER.Player != null)
+        {
+            GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerWillRespawn -= COMBAT_TRIGGER_OnPlayerWillRespawn;
+        }
+    }
+
     void OnTriggerEnter(Collider other)
     {
-        if(!ItIsComplete && other.CompareTag("Player"))
+        if(!ItIsActive && !ItIsComplete && other.CompareTag("Player"))
         {
             Activate();
         }
@@ -282,7 +292,7 @@ public class COMBAT_TRIGGER : INTERACTABLE_OBJECT, ICombatSequencer
         TotalEventCount = 0;
         foreach(XML_NODE node in SequenceArray)
         {
-            TotalEventCount += node.GetChildTable().Count;
+            TotalEventCount += node.GetChildTable().Count - node.GetChildernByName("timer").Count;
             foreach(XML_NODE event_node in node.GetChildTable())
             {
                 if(event_node.Name == "enemy")
@@ -374,7 +384,7 @@ public class COMBAT_TRIGGER : INTERACTABLE_OBJECT, ICombatSequencer
         if(ItIsActive && !ItIsComplete)
         {
             SequenceTimer += Time.deltaTime * GAMEOBJECT_MANAGER.DifficultyManager.GetCombatSequenceTimeScaling();
-            if(SequenceTimer >= float.Parse(SequenceArray[SequenceIndex].GetChildNodeByName("timer").Value))
+            if(SequenceTimer >= float.Parse(SequenceArray[SequenceIndex].GetChildNodeByName("timer").Value, CultureInfo.InvariantCulture))
             {
                 UpdateSequence();
             }
@@ -391,7 +401,7 @@ public class COMBAT_TRIGGER : INTERACTABLE_OBJECT, ICombatSequencer
             need_to_activate_event = false;
             if (EventArray.Count > 0)
             {
-                if (EventTimer >= float.Parse(EventArray.Peek().GetChildNodeByName("timer").Value) || GetCurrentEnemyCount() == 0)
+                if (EventTimer >= float.Parse(EventArray.Peek().GetChildNodeByName("timer").Value, CultureInfo.InvariantCulture) || GetCurrentEnemyCount() == 0)
                 {
                     XML_NODE current_node = EventArray.Dequeue();
 

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class COMBAT_TRIGGER_INFINITE : INTERACTABLE_OBJECT, ICombatSequencer
 {
@@ -202,7 +203,7 @@ public class COMBAT_TRIGGER_INFINITE : INTERACTABLE_OBJECT, ICombatSequencer
 
     void OnTriggerEnter(Collider other)
     {
-        if(other.CompareTag("Player"))
+        if(!ItIsActive && other.CompareTag("Player"))
         {
             Activate();
         }
@@ -225,10 +226,12 @@ public class COMBAT_TRIGGER_INFINITE : INTERACTABLE_OBJECT, ICombatSequencer
                 {
                     break;
                 }
+                difficulty = -1;
             }
             if(difficulty == -1)
             {
                 Debug.LogError("Could not deduce difficulty level for file: " + file.name);
+                continue;
             }
 
             List<TextAsset> result;
@@ -305,7 +308,7 @@ public class COMBAT_TRIGGER_INFINITE : INTERACTABLE_OBJECT, ICombatSequencer
         if(ItIsActive)
         {
             SequenceTimer += Time.deltaTime * GAMEOBJECT_MANAGER.DifficultyManager.GetCombatSequenceTimeScaling();
-            if(SequenceTimer >= float.Parse(SequenceArray[SequenceIndex].GetChildNodeByName("timer").Value))
+            if(SequenceTimer >= float.Parse(SequenceArray[SequenceIndex].GetChildNodeByName("timer").Value, CultureInfo.InvariantCulture))
             {	
                 UpdateSequence();
             }
@@ -321,7 +324,7 @@ public class COMBAT_TRIGGER_INFINITE : INTERACTABLE_OBJECT, ICombatSequencer
             need_to_activate_event = false;
             if (EventArray.Count > 0)
             {
-                if (EventTimer >= float.Parse(EventArray.Peek().GetChildNodeByName("timer").Value) || GetCurrentEnemyCount() == 0)
+                if (EventTimer >= float.Parse(EventArray.Peek().GetChildNodeByName("timer").Value, CultureInfo.InvariantCulture) || GetCurrentEnemyCount() == 0)
                 {
                     XML_NODE current_node = EventArray.Dequeue();
 

@@ -341,6 +341,50 @@ public class C_COMBAT : GAME_TEST
 	}
 
 	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void C1_EnteringARunningCombatAgainLeavesItRunning(bool arena)
+	{
+		Component combat;
+		if (arena)
+		{
+			PlayArena();
+			combat = ArenaCombat;
+		}
+		else
+		{
+			PlayNest();
+			Enter(NestCombat);
+			Run(1.1f);
+			combat = NestCombat;
+		}
+
+		Enter(combat);
+		Run(1.1f);
+
+		Assert.Single(Enemies());
+	}
+
+	[Fact]
+	public void C1_TheNestReadsItsDecimalTimersUnderACommaDecimalCulture()
+	{
+		PlayNest();
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+		try
+		{
+			Enter(NestCombat);
+			Run(2f);
+			Assert.True(Shown("Event_Gate"));
+			Assert.Empty(Engine.Exceptions);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Theory]
 	[InlineData(typeof(COMBAT_NORMAL_ENEMY))]
 	[InlineData(typeof(COMBAT_NAVMESH_ENEMY))]
 	public void C2_EnemyChasesThePlayerTakesAWordPerHitPointAndDies(Type kind)
@@ -369,6 +413,31 @@ public class C_COMBAT : GAME_TEST
 
 		Enter(Enemies()[0]);
 		Assert.True(Movement.ItIsDead);
+	}
+
+	// An ice hit that lands while the enemy gets its speed back from the knockback of the previous one.
+	[Fact]
+	public void C2_AnEnemyHitAgainWhileItGetsBackItsSpeedGetsItAllBack()
+	{
+		PlayNest();
+		COMBAT_ENEMY prefab = Prefab("crawl_B", typeof(COMBAT_NAVMESH_ENEMY), 3);
+		prefab.MagicType = MAGIC_TYPE.None;
+		prefab.IceEffect = BOOT.Node(prefab.gameObject, "fx_ice");
+		BOOT.Node(prefab.IceEffect, "fx_ice_strike", typeof(Animation));
+		Engine.RegisterResource("Effects/fx_prepare_ice", BOOT.Node(null, "fx_prepare_ice", typeof(ParticleSystem), typeof(EFFECT_SPELL)));
+		GAMEOBJECT_MANAGER.SkillManager.SetSkillLevel(LEVELABLE_ATTRIBUTE.Knockback, 1, true);
+		GAMEOBJECT_MANAGER.MagicManager.UnlockMagic(MAGIC_TYPE.Ice);
+		GAMEOBJECT_MANAGER.MagicManager.CurrentSelectedMagic = MAGIC_TYPE.Ice;
+		Enter(NestCombat);
+		Run(1.1f);
+		COMBAT_ENEMY enemy = Enemies()[0];
+
+		Type(enemy.GetCurrentText());
+		Run(2.2f);
+		Type(enemy.GetCurrentText());
+		Run(4f);
+
+		Assert.Equal(0.5f, enemy.GetComponent<NavMeshAgent>().speed);
 	}
 
 	[Theory]
