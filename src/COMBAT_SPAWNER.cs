@@ -92,7 +92,8 @@ public class COMBAT_SPAWNER : MonoBehaviour, IEnemySpawner
         if (!SpawnerModelHasAppeared)
         {
             SpawnerModelHasAppeared = true;
-            StartCoroutine(SpawnSpawner());
+            ApparitionTimer = 0f;
+            ApparitionCoroutine = StartCoroutine(SpawnSpawner());
         }
 
         CurrentSpawnCount++;
@@ -135,6 +136,7 @@ public class COMBAT_SPAWNER : MonoBehaviour, IEnemySpawner
         {
             SpawnerModelHasAppeared = false;
             ApparitionTimer = 0f;
+            StopCoroutine(ApparitionCoroutine);
             StartCoroutine(ResetSpawner());
             if (AnimationController != null)
             {
@@ -167,6 +169,8 @@ public class COMBAT_SPAWNER : MonoBehaviour, IEnemySpawner
     private static List<COMBAT_ENEMY> CollectiveEnemyArray;
 
     private Animator AnimationController;
+
+    private Coroutine ApparitionCoroutine;
 
     private float ApparitionTimer;
 
@@ -202,6 +206,14 @@ public class COMBAT_SPAWNER : MonoBehaviour, IEnemySpawner
         PlayerWillRespawn();
     } // COMBAT_SPAWNER_OnPlayerWillRespawn ()
 
+    private void OnDestroy()
+    {
+        if (GAMEOBJECT_MANAGER.Player != null)
+        {
+            GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerWillRespawn -= COMBAT_SPAWNER_OnPlayerWillRespawn;
+        } // if ()
+    } // OnDestroy ()
+
     private IEnumerator ResetSpawner()
     {
         while (ApparitionTimer <= ApparitionTime)
@@ -235,7 +247,7 @@ public class COMBAT_SPAWNER : MonoBehaviour, IEnemySpawner
             transform.localScale = new Vector3(scale, scale, scale);
             yield return null;
         } // while ()
-        transform.localScale = Vector3.one;
+        transform.localScale = Vector3.one * FullScale;
         yield return null;
     } // SpawnSpawner ()
 
