@@ -142,7 +142,7 @@ public class DIFFICULTY_MANAGER : MonoBehaviour, ISaveable
 		else
 		{
 			//First initialisation
-			CurrentDifficultyLevel = 0;
+			_CurrentDifficultyLevel = 0;
 		}		
 	}
 	
@@ -196,7 +196,7 @@ public class DIFFICULTY_MANAGER : MonoBehaviour, ISaveable
 		}
 		set
 		{
-			if (!GAMEOBJECT_MANAGER.GameController.GameIsInArenaMode)
+			if (!GAMEOBJECT_MANAGER.GameController.GameIsInArenaMode && GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().AdaptiveDifficultyEnabled)
 			{
 				_CurrentDifficultyLevel = value;
 				_CurrentDifficultyLevel = Mathf.Clamp(value, DifficultyMinimum, DifficultyMaximum);

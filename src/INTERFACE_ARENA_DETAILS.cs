@@ -105,11 +105,11 @@ public class INTERFACE_ARENA_DETAILS : INTERFACE_BASE
     {
         if (PersonalEntrySlot == -1)
         {
-            LowerBound = Mathf.Max(LowerBound - 10, 0);
+            LowerBound = Mathf.Max(LowerBound - 10, 1);
         }
         else
         {
-            LowerBound = Mathf.Max(LowerBound - 9, 0);
+            LowerBound = Mathf.Max(LowerBound - 9, 1);
         }
         UpdateInformations(CurrentArenaName, true);
     }

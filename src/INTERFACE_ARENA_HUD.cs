@@ -60,7 +60,7 @@ public class INTERFACE_ARENA_HUD : INTERFACE_BASE
         GAMEOBJECT_MANAGER.GameController.OnSceneLoaded += GameController_OnSceneLoaded;
         GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerWillRespawn += INTERFACE_HUD_OnPlayerWillRespawn;
 
-        PointsText.text = Mathf.RoundToInt(GAMEOBJECT_MANAGER.ScoreManager.InspirationPointGlobal) + "";
+        PointsText.text = Mathf.RoundToInt(GAMEOBJECT_MANAGER.ScoreManager.InspirationPointArena) + "";
     }
 
     void Update () 
