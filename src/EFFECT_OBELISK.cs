@@ -51,7 +51,7 @@ public class EFFECT_OBELISK : EFFECT_BASE {
 			DyingTimer+=Time.deltaTime;
 			if(DyingTimer>0.75f)
 			{
-				ChangeAlpha(Mathf.Lerp(1f,0f,DyingTimer-(0.75f/DyingTime)));
+				ChangeAlpha(Mathf.Lerp(1f,0f,(DyingTimer-0.75f)/DyingTime));
 			}
 		}
 	}
