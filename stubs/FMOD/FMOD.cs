@@ -1,4 +1,4 @@
-// Stand-in for the FMOD Studio Unity integration: inert events that keep what the scripts set (and refuse a parameter their path is not given), and the loaded banks (no audio output).
+// Stand-in for the FMOD Studio Unity integration: inert events that keep what the scripts set (and refuse a parameter not among those given for their path), and the loaded banks (no audio output).
 using System.Collections.Generic;
 using UnityEngine;
 using FMOD.Studio;
