@@ -369,19 +369,13 @@ public class C_COMBAT : GAME_TEST
 	public void C1_TheNestReadsItsDecimalTimersUnderACommaDecimalCulture()
 	{
 		PlayNest();
-		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
-		try
+		UnderCommaDecimalCulture(() =>
 		{
 			Enter(NestCombat);
 			Run(2f);
-			Assert.True(Shown("Event_Gate"));
-			Assert.Empty(Engine.Exceptions);
-		}
-		finally
-		{
-			System.Globalization.CultureInfo.CurrentCulture = culture;
-		}
+		});
+		Assert.True(Shown("Event_Gate"));
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Theory]

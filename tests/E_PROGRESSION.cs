@@ -2,7 +2,6 @@
 // fragments, completed dungeons and tutorial. Typed words go to a torch of the level; a won combat, an arena enemy's defeat
 // and a death in combat are raised through the static events the combat classes raise (combats are out of these jobs).
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -169,16 +168,7 @@ public class E_PROGRESSION : GAME_TEST
 	[Fact]
 	public void E2_SkillValuesLoadUnderACommaDecimalLocale()
 	{
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
-		try
-		{
-			Boot();
-		}
-		finally
-		{
-			CultureInfo.CurrentCulture = culture;
-		}
+		UnderCommaDecimalCulture(() => Boot());
 		Assert.Equal(1.25f, GAMEOBJECT_MANAGER.SkillManager.GetAgility());
 		Assert.Empty(Engine.Exceptions);
 	}

@@ -1,6 +1,7 @@
 // The tests' shared part: each test boots a fresh game on its own save folder through the host's boot, then plays it
 // frame by frame, typing and pressing keys as a player does.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -71,6 +72,21 @@ public abstract class GAME_TEST : IDisposable
 		Engine.Frame(BOOT.FrameTime);
 		Engine.Release(key);
 		Engine.Frame(BOOT.FrameTime);
+	}
+
+	// Plays a part of the game on a system whose decimal separator is a comma.
+	protected static void UnderCommaDecimalCulture(Action play)
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		try
+		{
+			play();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	protected static GameObject Find(string path)
