@@ -521,12 +521,12 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
         SkillLockLevelArray = new int[12];
         this.ParseSkillLevelInformationFile();
 
-        bool[] tmp = ES2.LoadArray<bool>(SaveFileName + "?tag=SkillIsLockedArray");
+        bool[] skill_is_locked_array = ES2.LoadArray<bool>(SaveFileName + "?tag=SkillIsLockedArray");
 
-        SkillLockLevelArray[(int)LEVELABLE_ATTRIBUTE.Fire] = tmp[(int)LEVELABLE_ATTRIBUTE.Fire] ? -1 : 0;
-        SkillLockLevelArray[(int)LEVELABLE_ATTRIBUTE.Ice] = tmp[(int)LEVELABLE_ATTRIBUTE.Ice] ? -1 : 0;
-        SkillLockLevelArray[(int)LEVELABLE_ATTRIBUTE.Lightning] = tmp[(int)LEVELABLE_ATTRIBUTE.Lightning] ? -1 : 0;
-        SkillLockLevelArray[(int)LEVELABLE_ATTRIBUTE.Wind] = tmp[(int)LEVELABLE_ATTRIBUTE.Wind] ? -1 : 0;
+        SkillLockLevelArray[(int)LEVELABLE_ATTRIBUTE.Fire] = skill_is_locked_array[(int)LEVELABLE_ATTRIBUTE.Fire] ? -1 : 0;
+        SkillLockLevelArray[(int)LEVELABLE_ATTRIBUTE.Ice] = skill_is_locked_array[(int)LEVELABLE_ATTRIBUTE.Ice] ? -1 : 0;
+        SkillLockLevelArray[(int)LEVELABLE_ATTRIBUTE.Lightning] = skill_is_locked_array[(int)LEVELABLE_ATTRIBUTE.Lightning] ? -1 : 0;
+        SkillLockLevelArray[(int)LEVELABLE_ATTRIBUTE.Wind] = skill_is_locked_array[(int)LEVELABLE_ATTRIBUTE.Wind] ? -1 : 0;
 
         Save();
     }
@@ -663,21 +663,21 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
     {
         TextAsset hero_information_file = Resources.Load<TextAsset>("TextAsset/" + GAMEOBJECT_MANAGER.GameController.HeroLevelInformationFile);
 
-        XML_NODE hero_information_file_parent_nodes = XML_PARSER.Parse(hero_information_file.text);
+        XML_NODE hero_information_root_node = XML_PARSER.Parse(hero_information_file.text);
 
-        XML_NODE parse_node = hero_information_file_parent_nodes.GetChildNodeByName("velocity");
+        XML_NODE velocity_parse_node = hero_information_root_node.GetChildNodeByName("velocity");
 
-        XML_NODE agility_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("agility");
-        XML_NODE intensity_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("intensity");
-        XML_NODE precision_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("precision");
-        XML_NODE fire_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("fire");
-        XML_NODE lightning_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("lightning");
-        XML_NODE ice_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("ice");
-        XML_NODE wind_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("wind");
-        XML_NODE knowledge_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("knowledge");
-        XML_NODE instinct_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("instinct");
-        XML_NODE knockback_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("knockback");
-        XML_NODE teleport_parse_node = hero_information_file_parent_nodes.GetChildNodeByName("teleport");
+        XML_NODE agility_parse_node = hero_information_root_node.GetChildNodeByName("agility");
+        XML_NODE intensity_parse_node = hero_information_root_node.GetChildNodeByName("intensity");
+        XML_NODE precision_parse_node = hero_information_root_node.GetChildNodeByName("precision");
+        XML_NODE fire_parse_node = hero_information_root_node.GetChildNodeByName("fire");
+        XML_NODE lightning_parse_node = hero_information_root_node.GetChildNodeByName("lightning");
+        XML_NODE ice_parse_node = hero_information_root_node.GetChildNodeByName("ice");
+        XML_NODE wind_parse_node = hero_information_root_node.GetChildNodeByName("wind");
+        XML_NODE knowledge_parse_node = hero_information_root_node.GetChildNodeByName("knowledge");
+        XML_NODE instinct_parse_node = hero_information_root_node.GetChildNodeByName("instinct");
+        XML_NODE knockback_parse_node = hero_information_root_node.GetChildNodeByName("knockback");
+        XML_NODE teleport_parse_node = hero_information_root_node.GetChildNodeByName("teleport");
 
 
         for (int i = 0; i < 12; i++)
@@ -685,7 +685,7 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
             SkillLevelArray[i] = 0;
         }
 
-        ParseSkillLevel<float>(ref VelocityLevelArray, (int)LEVELABLE_ATTRIBUTE.Velocity, parse_node);
+        ParseSkillLevel<float>(ref VelocityLevelArray, (int)LEVELABLE_ATTRIBUTE.Velocity, velocity_parse_node);
         ParseSkillLevel<float>(ref AgilityLevelArray, (int)LEVELABLE_ATTRIBUTE.Agility, agility_parse_node);
         ParseSkillLevel<float>(ref IntensityLevelArray, (int)LEVELABLE_ATTRIBUTE.Intensity, intensity_parse_node);
         ParseSkillLevel<float>(ref PrecisionLevelArray, (int)LEVELABLE_ATTRIBUTE.Precision, precision_parse_node);
