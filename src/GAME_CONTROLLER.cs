@@ -293,11 +293,11 @@ public class GAME_CONTROLLER : MonoBehaviour, ISaveable
     private void RemoveOldBackup()
     {
         DirectoryInfo BackupDir = new DirectoryInfo(Application.persistentDataPath);
-        DirectoryInfo[] backupFilesArray = BackupDir.GetDirectories();
-        Array.Sort(backupFilesArray, (a, b) => string.CompareOrdinal(a.Name, b.Name));
-        for (int i = 0; i < backupFilesArray.Length - 5; i++)
+        DirectoryInfo[] backupFolderArray = BackupDir.GetDirectories();
+        Array.Sort(backupFolderArray, (a, b) => string.CompareOrdinal(a.Name, b.Name));
+        for (int i = 0; i < backupFolderArray.Length - 5; i++)
         {
-            backupFilesArray[i].Delete(true);
+            backupFolderArray[i].Delete(true);
         }
     }
 

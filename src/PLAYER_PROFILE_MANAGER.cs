@@ -137,13 +137,13 @@ public class PLAYER_PROFILE_MANAGER : MonoBehaviour, ISaveable
     public void TryRecoverBackup()
     {
         DirectoryInfo BackupDir = new DirectoryInfo(Application.persistentDataPath);
-        DirectoryInfo[] backupFilesArray = BackupDir.GetDirectories();
-        System.Array.Sort(backupFilesArray, (a, b) => string.CompareOrdinal(a.Name, b.Name));
+        DirectoryInfo[] backupFolderArray = BackupDir.GetDirectories();
+        System.Array.Sort(backupFolderArray, (a, b) => string.CompareOrdinal(a.Name, b.Name));
         FileInfo[] filesArray;
 
-        if(backupFilesArray.Length > 0)
+        if(backupFolderArray.Length > 0)
         {
-            filesArray = backupFilesArray[backupFilesArray.Length - 1].GetFiles();
+            filesArray = backupFolderArray[backupFolderArray.Length - 1].GetFiles();
             for (int i = 0; i < filesArray.Length; i++)
             {
                 filesArray[i].CopyTo(Application.persistentDataPath + "/" + filesArray[i].Name, true);
