@@ -72,14 +72,14 @@ public class CONTROLS_CONTAINER : MonoBehaviour
 
 	}
 
-	public bool IsControlJustPressed(CONTROL_NAME control_side)
+	public bool IsControlJustPressed(CONTROL_NAME control)
 	{
 		if (ControlsAvailable == false)
 		{
 			return false;
 		}
 
-		List<KeyCode> control_array = ControlsArray[(int)control_side];
+		List<KeyCode> control_array = ControlsArray[(int)control];
 		foreach (KeyCode key in control_array)
 		{
 			if (Input.GetKeyDown(key) == true)
@@ -90,14 +90,14 @@ public class CONTROLS_CONTAINER : MonoBehaviour
 		return false;
 	}
 
-	public bool IsControlJustReleased(CONTROL_NAME control_side)
+	public bool IsControlJustReleased(CONTROL_NAME control)
 	{
 		if (ControlsAvailable == false)
 		{
 			return false;
 		}
 
-		List<KeyCode> control_array = ControlsArray[(int)control_side];
+		List<KeyCode> control_array = ControlsArray[(int)control];
 		foreach (KeyCode key in control_array)
 		{
 			if (Input.GetKeyUp(key) == true)
@@ -108,14 +108,14 @@ public class CONTROLS_CONTAINER : MonoBehaviour
 		return false;
 	}
 
-	public bool IsControlPressed(CONTROL_NAME control_side)
+	public bool IsControlPressed(CONTROL_NAME control)
 	{
 		if (ControlsAvailable == false)
 		{
 			return false;
 		}
 
-		List<KeyCode> control_array = ControlsArray[(int)control_side];
+		List<KeyCode> control_array = ControlsArray[(int)control];
 		foreach (KeyCode key in control_array)
 		{
 			if (Input.GetKey(key) == true)

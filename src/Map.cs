@@ -128,12 +128,12 @@ public class Map : MonoBehaviour, ISaveable
                 EventInstance.setVolume(GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().MusicVolume);
 
                 ParameterInstance current_parameter = default(ParameterInstance);
-                foreach (var value in ParameterValueArray)
+                foreach (var saved_parameter in ParameterValueArray)
                 {
-                    EventInstance.getParameter(value.Key, out current_parameter);
+                    EventInstance.getParameter(saved_parameter.Key, out current_parameter);
                     if (current_parameter != null)
                     {
-                        current_parameter.setValue(value.Value);
+                        current_parameter.setValue(saved_parameter.Value);
                     }
                 }
 

@@ -155,9 +155,9 @@ public class PLAYER_PROFILE_MANAGER : MonoBehaviour, ISaveable
         }
     }
 
-    public bool GetDungeonIsCompleted(COMPLETABLE_DUNGEON completed_dungeon)
+    public bool GetDungeonIsCompleted(COMPLETABLE_DUNGEON dungeon)
     {
-        return GetCurrentProfile().DungeonCompletionArray[(int)completed_dungeon];
+        return GetCurrentProfile().DungeonCompletionArray[(int)dungeon];
     }
 
     public bool GetTutorialIsComplete()
