@@ -24,7 +24,7 @@ public class DEBUG_CHEAT_HANDLER : MonoBehaviour
 
 	public void KillAllEnemies()
 	{
-		COMBAT_ENEMY[] all_enemies = FindObjectsOfType<COMBAT_ENEMY>() as COMBAT_ENEMY[];
+		COMBAT_ENEMY[] all_enemies = FindObjectsOfType<COMBAT_ENEMY>();
 
 		foreach (COMBAT_ENEMY enemy in all_enemies)
 		{

@@ -127,7 +127,7 @@ public class Map : MonoBehaviour, ISaveable
             {
                 EventInstance.setVolume(GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().MusicVolume);
 
-                ParameterInstance current_parameter = default(ParameterInstance);
+                ParameterInstance current_parameter;
                 foreach (var saved_parameter in ParameterValueArray)
                 {
                     EventInstance.getParameter(saved_parameter.Key, out current_parameter);

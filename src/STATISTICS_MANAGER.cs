@@ -311,7 +311,7 @@ public class STATISTICS_MANAGER : MonoBehaviour, ISaveable
             itr = itr.Next;
         }
 
-        return (sum / 5f) / ((count) / (float)60);
+        return (sum / 5f) / (count / 60f);
         /*
          5 used instead of original sum(calculating number of backspace not included!)/5 because we want to simulate WPM over time
          Imagine we start typing with 100 WPM for 10 second. We would get (100 * 10)/5 = 200 /1minutes! wrong! 20 words per minute!
