@@ -176,7 +176,7 @@ public static class BOOT
 		GameObject points = Node(skill, "AttributePointsBkg");
 		Text(points, "AttributePointsText", "skill_points");
 		Text(points, "AttributePointsValue", "0");
-		for (int i = 0; i < 12; i++)
+		for (int i = 0; i < (int)LEVELABLE_ATTRIBUTE.None; i++)
 		{
 			string name = SKILL_MANAGER.GetLevelableAttributeName((LEVELABLE_ATTRIBUTE)i);
 			INTERFACE_TEXT entry = Word(skill, name.ToLower());

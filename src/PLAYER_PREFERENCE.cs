@@ -12,7 +12,7 @@ public class PLAYER_PREFERENCE
         KeyboardLayout = GetDefaultKeyboardLayout();
 
         ItSwitchesBackToMoveModeAutomatically = true;
-        DungeonCompletionArray = new bool[8];
+        DungeonCompletionArray = new bool[(int)COMPLETABLE_DUNGEON.None];
         TutorialIsComplete = false;
         MusicVolume = 1f;
         VoiceVolume = 1f;

@@ -202,7 +202,7 @@ public class PLAYER_PROFILE_MANAGER : MonoBehaviour, ISaveable
         {
             files[i].Delete();
         }
-        GetCurrentProfile().DungeonCompletionArray = new bool[8];
+        GetCurrentProfile().DungeonCompletionArray = new bool[(int)COMPLETABLE_DUNGEON.None];
         GetCurrentProfile().TutorialIsComplete = false;
         Save();
         if (OnSaveProfileChanged != null)

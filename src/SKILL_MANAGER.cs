@@ -61,10 +61,10 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
 
     void Awake()
     {
-        SkillLevelArray = new int[12];
-        SkillLockLevelArray = new int[12];
+        SkillLevelArray = new int[(int)LEVELABLE_ATTRIBUTE.None];
+        SkillLockLevelArray = new int[(int)LEVELABLE_ATTRIBUTE.None];
 
-        SkillLevelLocaArray = new string[12][];
+        SkillLevelLocaArray = new string[(int)LEVELABLE_ATTRIBUTE.None][];
 
         ParseSkillLevelInformationFile();
 
@@ -84,8 +84,8 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
         {
             UnassignedSkillPointCount = 0;
 
-            SkillLevelArray = new int[12];
-            SkillLockLevelArray = new int[12];
+            SkillLevelArray = new int[(int)LEVELABLE_ATTRIBUTE.None];
+            SkillLockLevelArray = new int[(int)LEVELABLE_ATTRIBUTE.None];
             ParseSkillLevelInformationFile();
         }
     }
@@ -129,7 +129,7 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
             GAMEOBJECT_MANAGER.StatisticsManager.AddAchievement("all_speed_upgrades");
         }
 
-        for(int skill = 0; skill < 12; skill++)
+        for(int skill = 0; skill < (int)LEVELABLE_ATTRIBUTE.None; skill++)
         {
             if(GetSkillLevel((LEVELABLE_ATTRIBUTE)skill) < GetMaximumLevel((LEVELABLE_ATTRIBUTE)skill))
             {
@@ -517,8 +517,8 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
     {
         UnassignedSkillPointCount = GAMEOBJECT_MANAGER.GameController.GetHeroLevel() * 2;
 
-        SkillLevelArray = new int[12];
-        SkillLockLevelArray = new int[12];
+        SkillLevelArray = new int[(int)LEVELABLE_ATTRIBUTE.None];
+        SkillLockLevelArray = new int[(int)LEVELABLE_ATTRIBUTE.None];
         this.ParseSkillLevelInformationFile();
 
         bool[] skill_is_locked_array = ES2.LoadArray<bool>(SaveFileName + "?tag=SkillIsLockedArray");
@@ -549,10 +549,10 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
 
     public void ResetSkills()
     {
-        SkillLevelArray = new int[12];
-        SkillLockLevelArray = new int[12];
+        SkillLevelArray = new int[(int)LEVELABLE_ATTRIBUTE.None];
+        SkillLockLevelArray = new int[(int)LEVELABLE_ATTRIBUTE.None];
 
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < (int)LEVELABLE_ATTRIBUTE.None; i++)
         {
             SkillLevelArray[i] = 0;
             SkillLockLevelArray[i] = 0;
@@ -680,7 +680,7 @@ public class SKILL_MANAGER : MonoBehaviour, ISaveable
         XML_NODE teleport_parse_node = hero_information_root_node.GetChildNodeByName("teleport");
 
 
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < (int)LEVELABLE_ATTRIBUTE.None; i++)
         {
             SkillLevelArray[i] = 0;
         }
