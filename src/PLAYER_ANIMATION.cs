@@ -11,8 +11,6 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
     private EFFECT_SPELL SpawnedEffect;
     public float HalfTurnTime = 1f;
     public float LightIntensityComboInfluence = 0.5f;
-    public PLAYER_ANIMATION() {
-    }
     public bool CanChangeDirection() {
         return !ItIsDoingHalfTurn;
     }
@@ -102,11 +100,11 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
     }
     void Awake() {
         PlayerAnimator = transform.GetComponent<UnityEngine.Animator>();
-        GAMEOBJECT_MANAGER.TypingManager.OnWritingModeChanged += new TYPING_MANAGER.WritingModeChangedHandler(TypingManager_OnWritingModeChanged);
-        GAMEOBJECT_MANAGER.TypingManager.OnWordCompleted += new TYPING_MANAGER.WordCompletedHandler(TypingManager_OnWordCompleted);
-        GAMEOBJECT_MANAGER.TypingManager.OnWrittenWordChanged += new TYPING_MANAGER.WrittenWordChangedHandler(TypingManager_OnWrittenWordChanged);
-        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerDeath += new PLAYER_MOVEMENT.VoidHandler(PLAYER_ANIMATION_OnPlayerDeath);
-        GAMEOBJECT_MANAGER.ComboManager.OnComboChange += new SCORE_COMBO_MANAGER.ComboChangedHandler(ComboManager_OnComboChange);
+        GAMEOBJECT_MANAGER.TypingManager.OnWritingModeChanged += TypingManager_OnWritingModeChanged;
+        GAMEOBJECT_MANAGER.TypingManager.OnWordCompleted += TypingManager_OnWordCompleted;
+        GAMEOBJECT_MANAGER.TypingManager.OnWrittenWordChanged += TypingManager_OnWrittenWordChanged;
+        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerDeath += PLAYER_ANIMATION_OnPlayerDeath;
+        GAMEOBJECT_MANAGER.ComboManager.OnComboChange += ComboManager_OnComboChange;
         BoneTable = new System.Collections.Generic.Dictionary<string, UnityEngine.Transform>();
         BoneTable.Add("l_b_foot_bone", UnityEngine.GameObject.Find("l_b_foot_bone").transform);
         BoneTable.Add("r_b_foot_bone", UnityEngine.GameObject.Find("r_b_foot_bone").transform);
@@ -139,7 +137,7 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
         UnityEngine.GameObject paw_hit_effect = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_paw_hit"), BoneTable[bone_name].transform.position, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
         UnityEngine.Object.Destroy(paw_hit_effect, 1.5f);
         FMOD_StudioSystem.instance.PlayOneShot("event:/Sfx/Footsteps", BoneTable[bone_name].transform.position, GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().EffectVolume);
-        GAMEOBJECT_MANAGER.StatisticsManager.StepCount = GAMEOBJECT_MANAGER.StatisticsManager.StepCount + 1;
+        GAMEOBJECT_MANAGER.StatisticsManager.StepCount++;
         if (SteamManager.Initialized && GAMEOBJECT_MANAGER.GameController.StatsReceived) {
             Steamworks.SteamUserStats.SetStat("steps_taken", GAMEOBJECT_MANAGER.StatisticsManager.StepCount);
         }
@@ -186,9 +184,9 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
         if (it_can_write && GAMEOBJECT_MANAGER.SkillManager.HasInstinct() && PLAYER_INTEREST.PlayerInterestArray != null) {
             bool found_interest = false;
             int i = 0;
-            PLAYER_INTEREST.PlayerInterestArray.Sort(new System.Comparison<PLAYER_INTEREST>((PLAYER_INTEREST first, PLAYER_INTEREST second) => {
+            PLAYER_INTEREST.PlayerInterestArray.Sort((first, second) => {
                 return (int)(UnityEngine.Vector3.Distance(first.transform.position, transform.position) - UnityEngine.Vector3.Distance(second.transform.position, transform.position));
-            }));
+            });
             while (i < PLAYER_INTEREST.PlayerInterestArray.Count && !found_interest) {
                 if (PLAYER_INTEREST.PlayerInterestArray[i].RequiredDungeonCompletion != COMPLETABLE_DUNGEON.None && !GAMEOBJECT_MANAGER.ProfileManager.GetDungeonIsCompleted(PLAYER_INTEREST.PlayerInterestArray[i].RequiredDungeonCompletion)) {
                     i++;
@@ -301,7 +299,7 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
             }
         }
         if (ItIsDoingHalfTurn) {
-            HalfTurnTimer = HalfTurnTimer + UnityEngine.Time.deltaTime;
+            HalfTurnTimer += UnityEngine.Time.deltaTime;
             if (HalfTurnTimer >= HalfTurnTime) {
                 ItIsDoingHalfTurn = false;
             }

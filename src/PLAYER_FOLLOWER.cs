@@ -1,6 +1,4 @@
 public class PLAYER_FOLLOWER : UnityEngine.MonoBehaviour {
-    public PLAYER_FOLLOWER() {
-    }
     void Start() {
     }
     void Update() {

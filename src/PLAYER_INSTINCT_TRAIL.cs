@@ -7,8 +7,6 @@ public class PLAYER_INSTINCT_TRAIL : UnityEngine.MonoBehaviour {
     float CurrentLookAhead;
     private float LookAheadDelta = 0.01f;
     float TravelTimer;
-    public PLAYER_INSTINCT_TRAIL() {
-    }
     public void Activate(System.Collections.Generic.List<UnityEngine.Vector3> control_points) {
         if (control_points.Count < 5) {
             UnityEngine.Vector3 last_point = control_points[control_points.Count - 1];

@@ -2,8 +2,6 @@ public class PLAYER_INTEREST : UnityEngine.MonoBehaviour {
     public static System.Collections.Generic.List<PLAYER_INTEREST> PlayerInterestArray;
     internal bool ItIsActive;
     public COMPLETABLE_DUNGEON RequiredDungeonCompletion = COMPLETABLE_DUNGEON.None;
-    public PLAYER_INTEREST() {
-    }
     void Awake() {
         if (PlayerInterestArray == null) {
             PlayerInterestArray = new System.Collections.Generic.List<PLAYER_INTEREST>();

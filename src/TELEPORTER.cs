@@ -37,10 +37,10 @@ public class TELEPORTER : INTERACTABLE_OBJECT {
         RewardLock = GetComponent<REWARD_LOCK>();
 
         if (RewardLock != null) {
-            RewardLock.OnUnlock += new REWARD_LOCK.OnUnlockEventHandler(RewardLock_OnUnlock);
+            RewardLock.OnUnlock += RewardLock_OnUnlock;
         }
 
-        OnCurrentModeChanged += new CurrentModeChangedHandler(TELEPORTER_OnCurrentModeChanged);
+        OnCurrentModeChanged += TELEPORTER_OnCurrentModeChanged;
 
         ParticleSystem[] all_particle_system = GetComponentsInChildren<ParticleSystem>();
 
