@@ -40,12 +40,11 @@ public class DictionaryList : MonoBehaviour {
 			}
 			else
 			{
-				List<string> copy_category2 = DictionaryCopyArray[category];
 				foreach(string word in BaseDictionaryArray[category])
 				{
-					copy_category2.Add(word);
+					copy_category.Add(word);
 				}
-				if (copy_category2.Count > 0)
+				if (copy_category.Count > 0)
 				{
 					ret = GetRandomizedWord(category);
 				}

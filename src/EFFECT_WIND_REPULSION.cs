@@ -47,7 +47,7 @@ public class EFFECT_WIND_REPULSION : MonoBehaviour
 		if (SteamManager.Initialized)
 		{
 			if (GAMEOBJECT_MANAGER.GameController.StatsReceived)
-				Steamworks.SteamUserStats.SetStat("enemies_pushed", (int)GAMEOBJECT_MANAGER.StatisticsManager.EnemyPushedCount);
+				Steamworks.SteamUserStats.SetStat("enemies_pushed", GAMEOBJECT_MANAGER.StatisticsManager.EnemyPushedCount);
 		}
 	}
 	

@@ -257,8 +257,7 @@ public class MAGIC_MANAGER : MonoBehaviour, ISaveable
     public string GetRandomizedSymbolsWord(MAGIC_TYPE magic_type, int word_size)
     {
         string word = string.Empty;
-        List<char> letter_set = new List<char>();
-        letter_set = MagicSubstituteLetters[magic_type];
+        List<char> letter_set = MagicSubstituteLetters[magic_type];
 
         for (int i = 0; i < word_size; i++)
         {

@@ -206,7 +206,7 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
                             instinct_trail_object.SetActive(true);
                             instinct_trail_object.transform.SetParent(GAMEOBJECT_MANAGER.RootObject.transform);
                             instinct_trail_object.transform.position = transform.position;
-                            instinct_trail_object.transform.localRotation = UnityEngine.Quaternion.Euler((float)UnityEngine.Random.Range(0, 360), 0f, 0f);
+                            instinct_trail_object.transform.localRotation = UnityEngine.Quaternion.Euler(UnityEngine.Random.Range(0, 360), 0f, 0f);
                             points_list.Add(transform.position);
                             points_list.AddRange(path.corners);
                             points_list.Add(PLAYER_INTEREST.PlayerInterestArray[i].transform.position);

@@ -301,7 +301,7 @@ public class PLAYER_MOVEMENT : MonoBehaviour {
 	{
 		MovementLockCount = 0;
 
-		NavAgent = GetComponent<NavMeshAgent>() as NavMeshAgent;
+		NavAgent = GetComponent<NavMeshAgent>();
 		NavAgent.autoRepath = false;
 		NavAgent.updatePosition = true;
 		NavAgent.updateRotation = false;

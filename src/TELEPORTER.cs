@@ -177,7 +177,7 @@ public class TELEPORTER : INTERACTABLE_OBJECT {
                     if (TeleportTimer >= TeleportTimeToPort) {
                         GAMEOBJECT_MANAGER.Player.SetActive(true);
 
-                        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().TeleportPlayer(new Vector3(TeleporterExit.transform.position.x, TeleporterExit.transform.position.y, TeleporterExit.transform.position.z), ExitOnTeleporter);
+                        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().TeleportPlayer(TeleporterExit.transform.position, ExitOnTeleporter);
 
                         SetMode(INTERACTION_MODE.Inactive, false);
 
