@@ -37,10 +37,10 @@ public class EFFECT_WIND_REPULSION : MonoBehaviour
 		COMBAT_ENEMY enemy = other.gameObject.GetComponent<COMBAT_ENEMY>();
 		if (enemy != null)
 		{
-			Vector3 _Direction = StartingPosition - enemy.transform.position;
-			_Direction.Normalize();
+			Vector3 hit_direction = StartingPosition - enemy.transform.position;
+			hit_direction.Normalize();
 			
-			enemy.KnockBackAfterWind(_Direction, KnockbackDuration, KnockbackStrengh);
+			enemy.KnockBackAfterWind(hit_direction, KnockbackDuration, KnockbackStrengh);
 			GAMEOBJECT_MANAGER.StatisticsManager.EnemyPushedCount++;
 		}
 

@@ -243,11 +243,11 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
         }
         if (current_typing.Length > 0 && SpawnedEffect == null) {
             FMOD.Studio.ATTRIBUTES_3D distance_attributes = new FMOD.Studio.ATTRIBUTES_3D();
-            UnityEngine.GameObject preparingPrefab;
+            UnityEngine.GameObject preparing_effect;
             if (current_target == null || current_target.ItMustReceiveHit) {
-                preparingPrefab = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_prepare_" + GAMEOBJECT_MANAGER.MagicManager.GetMagicName(MAGIC_TYPE.None))) as UnityEngine.GameObject;
+                preparing_effect = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_prepare_" + GAMEOBJECT_MANAGER.MagicManager.GetMagicName(MAGIC_TYPE.None))) as UnityEngine.GameObject;
             } else {
-                preparingPrefab = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_prepare_none")) as UnityEngine.GameObject;
+                preparing_effect = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_prepare_none")) as UnityEngine.GameObject;
             }
             if (PreparingSound != null) {
                 distance_attributes.position.x = transform.position.x;
@@ -257,7 +257,7 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
                 PreparingSound.setVolume(GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().EffectVolume);
                 PreparingSound.start();
             }
-            SpawnedEffect = preparingPrefab.GetComponent<EFFECT_SPELL>();
+            SpawnedEffect = preparing_effect.GetComponent<EFFECT_SPELL>();
             SpawnedEffect.transform.parent = transform.parent;
             SpawnedEffect.transform.localPosition = new UnityEngine.Vector3(0.16f, 0.8f, 0.14f);
             UnityEngine.Light effect_light = SpawnedEffect.GetComponentInChildren<UnityEngine.Light>();

@@ -575,16 +575,14 @@ public class PLAYER_MOVEMENT : MonoBehaviour {
 		if (ItIsMoving) {
 			if (Vector3.Angle(PreviousDirection, NextDirection) <= 180f + TurnInPlaceAngle
 			&&  Vector3.Angle(PreviousDirection, NextDirection) >= 180f - TurnInPlaceAngle) {
-				bool left_or_right = false;
-
-				left_or_right = NextDirection == Vector3.forward
+				bool it_turns_left = NextDirection == Vector3.forward
 				|| NextDirection == Vector3.left
 				|| NextDirection == Vector3.Normalize(Vector3.left + Vector3.forward)
 				|| NextDirection == Vector3.Normalize(Vector3.forward + Vector3.right);
 
 				PreviousDirection = NextDirection;
 				Iswaiting = true;
-				PlayerAnimation.TriggerHalfTurn(left_or_right);
+				PlayerAnimation.TriggerHalfTurn(it_turns_left);
 			}
 			else {
 				PreviousDirection = Vector3.RotateTowards(PreviousDirection, NextDirection, 2000 * (1f / 100f) * Time.deltaTime, 2000 * (1f / 100f) * Time.deltaTime);

@@ -238,20 +238,20 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
                 PreviousLength = _CurrentTyping.Length;
             }
 
-            string current_word = _CurrentTyping;
+            string previous_typing = _CurrentTyping;
             _CurrentTyping = value;
 
-            if (current_word == null || _CurrentTyping == null)
+            if (previous_typing == null || _CurrentTyping == null)
             {
                 return;
             }
 
-            if (_CurrentTyping != current_word)
+            if (_CurrentTyping != previous_typing)
             {
                 FMOD_StudioSystem.instance.PlayOneShot("event:/Sfx/Typing/TypingLetter", GAMEOBJECT_MANAGER.Player.transform.position,
                     GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().EffectVolume);
 
-                if (OnWrittenWordChanged != null && _CurrentTyping != current_word)
+                if (OnWrittenWordChanged != null && _CurrentTyping != previous_typing)
                 {
                     OnWrittenWordChanged.Invoke(_CurrentTyping, PreviousLength, CurrentTextObject);
                 }
@@ -291,7 +291,7 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
 
     private void CheckCurrentWord(ref string new_typing)
     {
-        int words_typed = 0;
+        int matching_word_count = 0;
         ItHasMatchingWorldText = false;
 
         foreach (var trigger in ActiveTextArray)
@@ -304,7 +304,7 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
             if (CheckText(ref new_typing, trigger))
             {
                 ItHasMatchingWorldText = true;
-                words_typed++;
+                matching_word_count++;
             }
 
             if (new_typing.Length == 0)
@@ -322,14 +322,14 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
 
             if (CheckText(ref new_typing, InterfaceTextArray[i]))
             {
-                words_typed++;
+                matching_word_count++;
             }
         }
 
         RemoveAll(ref ActiveTextArray, TextToRemove);
         RemoveAll(ref WorldTextArray, TextToRemove);
 
-        if (new_typing.Length != 0 && words_typed == 0)
+        if (new_typing.Length != 0 && matching_word_count == 0)
         {
             new_typing = new_typing.Substring(0, new_typing.Length - 1);
         }
@@ -368,9 +368,9 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
     {
         bool trigger_has_been_updated = false;
 
-        var word = trigger.UpdateText(text_to_check.Replace(" ", string.Empty), text_to_check.Replace(" ", string.Empty).Length);
+        var completion = trigger.UpdateText(text_to_check.Replace(" ", string.Empty), text_to_check.Replace(" ", string.Empty).Length);
 
-        switch (word)
+        switch (completion)
         {
             case INTERACTABLE_TEXT.TEXT_COMPLETION.Complete:
             case INTERACTABLE_TEXT.TEXT_COMPLETION.NextWord:
@@ -390,7 +390,7 @@ public class TYPING_MANAGER : MonoBehaviour, ISaveable
                 CurrentTextObject = null;
                 PotentialSwitchArray.Clear();
 
-                if (word == INTERACTABLE_TEXT.TEXT_COMPLETION.Complete)
+                if (completion == INTERACTABLE_TEXT.TEXT_COMPLETION.Complete)
                 {
                     RemoveActiveText(trigger);
                 }
