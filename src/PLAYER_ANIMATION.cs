@@ -11,8 +11,6 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
     private EFFECT_SPELL SpawnedEffect;
     public float HalfTurnTime = 1f;
     public float LightIntensityComboInfluence = 0.5f;
-    public PLAYER_ANIMATION() {
-    }
     public bool CanChangeDirection() {
         return !ItIsDoingHalfTurn;
     }
@@ -102,11 +100,11 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
     }
     void Awake() {
         PlayerAnimator = transform.GetComponent<UnityEngine.Animator>();
-        GAMEOBJECT_MANAGER.TypingManager.OnWritingModeChanged += new TYPING_MANAGER.WritingModeChangedHandler(TypingManager_OnWritingModeChanged);
-        GAMEOBJECT_MANAGER.TypingManager.OnWordCompleted += new TYPING_MANAGER.WordCompletedHandler(TypingManager_OnWordCompleted);
-        GAMEOBJECT_MANAGER.TypingManager.OnWrittenWordChanged += new TYPING_MANAGER.WrittenWordChangedHandler(TypingManager_OnWrittenWordChanged);
-        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerDeath += new PLAYER_MOVEMENT.VoidHandler(PLAYER_ANIMATION_OnPlayerDeath);
-        GAMEOBJECT_MANAGER.ComboManager.OnComboChange += new SCORE_COMBO_MANAGER.ComboChangedHandler(ComboManager_OnComboChange);
+        GAMEOBJECT_MANAGER.TypingManager.OnWritingModeChanged += TypingManager_OnWritingModeChanged;
+        GAMEOBJECT_MANAGER.TypingManager.OnWordCompleted += TypingManager_OnWordCompleted;
+        GAMEOBJECT_MANAGER.TypingManager.OnWrittenWordChanged += TypingManager_OnWrittenWordChanged;
+        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerDeath += PLAYER_ANIMATION_OnPlayerDeath;
+        GAMEOBJECT_MANAGER.ComboManager.OnComboChange += ComboManager_OnComboChange;
         BoneTable = new System.Collections.Generic.Dictionary<string, UnityEngine.Transform>();
         BoneTable.Add("l_b_foot_bone", UnityEngine.GameObject.Find("l_b_foot_bone").transform);
         BoneTable.Add("r_b_foot_bone", UnityEngine.GameObject.Find("r_b_foot_bone").transform);
@@ -139,7 +137,7 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
         UnityEngine.GameObject paw_hit_effect = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_paw_hit"), BoneTable[bone_name].transform.position, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
         UnityEngine.Object.Destroy(paw_hit_effect, 1.5f);
         FMOD_StudioSystem.instance.PlayOneShot("event:/Sfx/Footsteps", BoneTable[bone_name].transform.position, GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().EffectVolume);
-        GAMEOBJECT_MANAGER.StatisticsManager.StepCount = GAMEOBJECT_MANAGER.StatisticsManager.StepCount + 1;
+        GAMEOBJECT_MANAGER.StatisticsManager.StepCount++;
         if (SteamManager.Initialized && GAMEOBJECT_MANAGER.GameController.StatsReceived) {
             Steamworks.SteamUserStats.SetStat("steps_taken", GAMEOBJECT_MANAGER.StatisticsManager.StepCount);
         }
@@ -186,9 +184,9 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
         if (it_can_write && GAMEOBJECT_MANAGER.SkillManager.HasInstinct() && PLAYER_INTEREST.PlayerInterestArray != null) {
             bool found_interest = false;
             int i = 0;
-            PLAYER_INTEREST.PlayerInterestArray.Sort(new System.Comparison<PLAYER_INTEREST>((PLAYER_INTEREST first, PLAYER_INTEREST second) => {
+            PLAYER_INTEREST.PlayerInterestArray.Sort((first, second) => {
                 return (int)(UnityEngine.Vector3.Distance(first.transform.position, transform.position) - UnityEngine.Vector3.Distance(second.transform.position, transform.position));
-            }));
+            });
             while (i < PLAYER_INTEREST.PlayerInterestArray.Count && !found_interest) {
                 if (PLAYER_INTEREST.PlayerInterestArray[i].RequiredDungeonCompletion != COMPLETABLE_DUNGEON.None && !GAMEOBJECT_MANAGER.ProfileManager.GetDungeonIsCompleted(PLAYER_INTEREST.PlayerInterestArray[i].RequiredDungeonCompletion)) {
                     i++;
@@ -208,7 +206,7 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
                             instinct_trail_object.SetActive(true);
                             instinct_trail_object.transform.SetParent(GAMEOBJECT_MANAGER.RootObject.transform);
                             instinct_trail_object.transform.position = transform.position;
-                            instinct_trail_object.transform.localRotation = UnityEngine.Quaternion.Euler((float)UnityEngine.Random.Range(0, 360), 0f, 0f);
+                            instinct_trail_object.transform.localRotation = UnityEngine.Quaternion.Euler(UnityEngine.Random.Range(0, 360), 0f, 0f);
                             points_list.Add(transform.position);
                             points_list.AddRange(path.corners);
                             points_list.Add(PLAYER_INTEREST.PlayerInterestArray[i].transform.position);
@@ -245,11 +243,11 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
         }
         if (current_typing.Length > 0 && SpawnedEffect == null) {
             FMOD.Studio.ATTRIBUTES_3D distance_attributes = new FMOD.Studio.ATTRIBUTES_3D();
-            UnityEngine.GameObject preparingPrefab;
+            UnityEngine.GameObject preparing_effect;
             if (current_target == null || current_target.ItMustReceiveHit) {
-                preparingPrefab = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_prepare_" + GAMEOBJECT_MANAGER.MagicManager.GetMagicName(MAGIC_TYPE.None))) as UnityEngine.GameObject;
+                preparing_effect = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_prepare_" + GAMEOBJECT_MANAGER.MagicManager.GetMagicName(MAGIC_TYPE.None))) as UnityEngine.GameObject;
             } else {
-                preparingPrefab = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_prepare_none")) as UnityEngine.GameObject;
+                preparing_effect = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effects/fx_prepare_none")) as UnityEngine.GameObject;
             }
             if (PreparingSound != null) {
                 distance_attributes.position.x = transform.position.x;
@@ -259,7 +257,7 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
                 PreparingSound.setVolume(GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().EffectVolume);
                 PreparingSound.start();
             }
-            SpawnedEffect = preparingPrefab.GetComponent<EFFECT_SPELL>();
+            SpawnedEffect = preparing_effect.GetComponent<EFFECT_SPELL>();
             SpawnedEffect.transform.parent = transform.parent;
             SpawnedEffect.transform.localPosition = new UnityEngine.Vector3(0.16f, 0.8f, 0.14f);
             UnityEngine.Light effect_light = SpawnedEffect.GetComponentInChildren<UnityEngine.Light>();
@@ -301,7 +299,7 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
             }
         }
         if (ItIsDoingHalfTurn) {
-            HalfTurnTimer = HalfTurnTimer + UnityEngine.Time.deltaTime;
+            HalfTurnTimer += UnityEngine.Time.deltaTime;
             if (HalfTurnTimer >= HalfTurnTime) {
                 ItIsDoingHalfTurn = false;
             }
@@ -314,104 +312,5 @@ public class PLAYER_ANIMATION : UnityEngine.MonoBehaviour {
             SlidingSound.set3DAttributes(distance_attributes);
             SlidingSound.setVolume(GAMEOBJECT_MANAGER.ProfileManager.GetCurrentProfile().EffectVolume);
         }
-    }
-}
-public class PLAYER_FOLLOWER : UnityEngine.MonoBehaviour {
-    public PLAYER_FOLLOWER() {
-    }
-    void Start() {
-    }
-    void Update() {
-    }
-    void LateUpdate() {
-        transform.position = GAMEOBJECT_MANAGER.Player.transform.position;
-    }
-}
-public class PLAYER_INSTINCT_TRAIL : UnityEngine.MonoBehaviour {
-    public float Speed = 5f;
-    public float SplineDistortion = 1.5f;
-    public float TimeToWait = 2f;
-    System.Collections.Generic.List<UnityEngine.Vector3> ControlPointArray;
-    int CurrentControlPoint;
-    float CurrentLookAhead;
-    private float LookAheadDelta = 0.01f;
-    float TravelTimer;
-    public PLAYER_INSTINCT_TRAIL() {
-    }
-    public void Activate(System.Collections.Generic.List<UnityEngine.Vector3> control_points) {
-        if (control_points.Count < 5) {
-            UnityEngine.Vector3 last_point = control_points[control_points.Count - 1];
-            UnityEngine.Vector3 first_point = control_points[0];
-            UnityEngine.Vector3 travel_vector = last_point - first_point;
-            ControlPointArray = new System.Collections.Generic.List<UnityEngine.Vector3>(5);
-            ControlPointArray.Add(first_point + UnityEngine.Random.insideUnitSphere * SplineDistortion + new UnityEngine.Vector3(0f, 1f + SplineDistortion / 2f, 0f));
-            ControlPointArray.Add(first_point);
-            ControlPointArray.Add(first_point + travel_vector + UnityEngine.Random.insideUnitSphere * SplineDistortion + new UnityEngine.Vector3(0f, 1f + SplineDistortion / 2f, 0f));
-            ControlPointArray.Add(last_point);
-            ControlPointArray.Add(last_point + UnityEngine.Random.insideUnitSphere * SplineDistortion + new UnityEngine.Vector3(0f, 1f + SplineDistortion / 2f, 0f));
-        } else {
-            ControlPointArray = new System.Collections.Generic.List<UnityEngine.Vector3>(control_points.Count);
-            for (int j = 0; j < control_points.Count; j++) {
-                ControlPointArray.Add(control_points[j] + UnityEngine.Random.insideUnitSphere * SplineDistortion + new UnityEngine.Vector3(0f, 1f + SplineDistortion / 2f, 0f));
-            }
-            ControlPointArray.Add(control_points[control_points.Count - 1]);
-            ControlPointArray.Add(control_points[control_points.Count - 1] + UnityEngine.Random.insideUnitSphere * SplineDistortion + new UnityEngine.Vector3(0f, 1f + SplineDistortion / 2f, 0f));
-        }
-    }
-    UnityEngine.Vector3 CatmulRomInterpolation(UnityEngine.Vector3 point0, UnityEngine.Vector3 point1, UnityEngine.Vector3 point2, UnityEngine.Vector3 point3, float percentage) {
-        UnityEngine.Vector3 partial_result0 = 0.5f * (2f * point1);
-        UnityEngine.Vector3 partial_result1 = 0.5f * (point2 - point0);
-        UnityEngine.Vector3 partial_result2 = 0.5f * (2f * point0 - 5f * point1 + 4f * point2 - point3);
-        UnityEngine.Vector3 partial_result3 = 0.5f * (-point0 + 3f * point1 - 3f * point2 + point3);
-        UnityEngine.Vector3 interpolation_result = partial_result0 + partial_result1 * percentage + partial_result2 * percentage * percentage + partial_result3 * percentage * percentage * percentage;
-        return interpolation_result;
-    }
-    void Update() {
-        if (GAMEOBJECT_MANAGER.GameController != null && GAMEOBJECT_MANAGER.GameController.GameIsPaused) {
-            return;
-        }
-        if (CurrentLookAhead < 1f) {
-            UpdateCurrentPosition();
-        } else if (TravelTimer >= TimeToWait) {
-            TravelTimer += UnityEngine.Time.deltaTime;
-        }
-    }
-    void UpdateCurrentPosition() {
-        float segment;
-        float total_distance = UnityEngine.Time.deltaTime * Speed;
-        while (total_distance > 0f) {
-            CurrentLookAhead += LookAheadDelta;
-            CurrentLookAhead = UnityEngine.Mathf.Min(CurrentLookAhead, 1f);
-            segment = CurrentLookAhead * (ControlPointArray.Count - 4);
-            CurrentControlPoint = 1 + UnityEngine.Mathf.FloorToInt(segment);
-            UnityEngine.Vector3 target_position = CatmulRomInterpolation(ControlPointArray[CurrentControlPoint - 1], ControlPointArray[CurrentControlPoint], ControlPointArray[CurrentControlPoint + 1], ControlPointArray[CurrentControlPoint + 2], segment - (CurrentControlPoint - 1));
-            float distance_to_target = UnityEngine.Vector3.Distance(target_position, transform.position);
-            float partial_distance = UnityEngine.Mathf.Min(distance_to_target, total_distance);
-            if (partial_distance > 0f) {
-                UnityEngine.Vector3 direction = (target_position - transform.position) / distance_to_target;
-                transform.position += direction * partial_distance;
-                total_distance -= partial_distance;
-            }
-            if (CurrentLookAhead >= 1f) {
-                break;
-            }
-        }
-    }
-}
-public class PLAYER_INTEREST : UnityEngine.MonoBehaviour {
-    public static System.Collections.Generic.List<PLAYER_INTEREST> PlayerInterestArray;
-    internal bool ItIsActive;
-    public COMPLETABLE_DUNGEON RequiredDungeonCompletion = COMPLETABLE_DUNGEON.None;
-    public PLAYER_INTEREST() {
-    }
-    void Awake() {
-        if (PlayerInterestArray == null) {
-            PlayerInterestArray = new System.Collections.Generic.List<PLAYER_INTEREST>();
-        }
-        PlayerInterestArray.Add(this);
-        ItIsActive = true;
-    }
-    void OnDestroy() {
-        PlayerInterestArray.Remove(this);
     }
 }
