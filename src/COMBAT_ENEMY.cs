@@ -261,7 +261,7 @@ public class COMBAT_ENEMY : INTERACTABLE_WORLD_TEXT
         {
             Vector3 milestone = source + direction * (distance / (vertex_count - 1)) * i;
 
-            line_renderer.SetPosition(i, milestone + GetPointOnNormalCircle(source, destination, Random.Range(0f, 3.1415927f), 0.66f));
+            line_renderer.SetPosition(i, milestone + GetPointOnNormalCircle(source, destination, Random.Range(0f, Mathf.PI), 0.66f));
         } // for ()
 
         line_renderer.SetPosition(vertex_count - 1, destination);

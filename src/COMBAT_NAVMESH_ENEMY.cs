@@ -26,7 +26,7 @@ public class COMBAT_NAVMESH_ENEMY : COMBAT_ENEMY
         
         // Get real enemy position on navigation mesh
         NavMeshHit hitInformation;
-        NavMesh.SamplePosition(transform.position, out hitInformation, 50f, -1);
+        NavMesh.SamplePosition(transform.position, out hitInformation, 50f, NavMesh.AllAreas);
         Vector3 navMeshPosition;
 
         if (hitInformation.hit)
