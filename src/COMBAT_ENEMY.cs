@@ -474,7 +474,7 @@ public class COMBAT_ENEMY : INTERACTABLE_WORLD_TEXT
     protected override void StartLightningEffect(int jump_count, System.Guid effect_guid)
     {
         COMBAT_ENEMY closest_enemy = null;
-        float magnitude = float.MaxValue;
+        float closest_distance = float.MaxValue;
         COMBAT_ENEMY[] enemy_array = FindObjectsOfType<COMBAT_ENEMY>();
 
         PreviousGuid = effect_guid;
@@ -494,16 +494,16 @@ public class COMBAT_ENEMY : INTERACTABLE_WORLD_TEXT
                 if (enemy.MagicType == MAGIC_TYPE.None || enemy.MagicType == MAGIC_TYPE.Lightning)
                 {
                     float distance = Vector3.Distance(transform.position, enemy.transform.position);
-                    if (enemy != this && distance < magnitude && (enemy.WordArray.Count - (enemy.WordIndex+1)) >= 0)
+                    if (enemy != this && distance < closest_distance && (enemy.WordArray.Count - (enemy.WordIndex+1)) >= 0)
                     {
-                        magnitude = distance;
+                        closest_distance = distance;
                         closest_enemy = enemy;
                     } // if ()
                 } // if ()
             } // if ()
         } // foreach ()
 
-        if (closest_enemy != null && magnitude < GAMEOBJECT_MANAGER.SkillManager.LightningRange)
+        if (closest_enemy != null && closest_distance < GAMEOBJECT_MANAGER.SkillManager.LightningRange)
         {
             closest_enemy.StartCoroutine(closest_enemy.LightningEffectDelayer(ModelBounds.center, jump_count, effect_guid, LightningDelay));
         } // if ()

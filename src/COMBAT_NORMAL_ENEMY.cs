@@ -32,7 +32,7 @@ public class COMBAT_NORMAL_ENEMY : COMBAT_ENEMY
         Vector3 direction = GetTarget() - transform.position;
         Vector3 advance = direction.normalized * Speed * Time.deltaTime;
         bool Inside = (MovementLimit == null) ? true : MovementLimit.bounds.Contains(transform.position + advance);
-        bool EnemyIsPlayer = Vector3.Distance(GetTarget(), transform.position) < 1f;
+        bool EnemyReachedTarget = Vector3.Distance(GetTarget(), transform.position) < 1f;
 
         if (GAMEOBJECT_MANAGER.GameController != null && GAMEOBJECT_MANAGER.GameController.GameIsPaused)
         {
@@ -74,7 +74,7 @@ public class COMBAT_NORMAL_ENEMY : COMBAT_ENEMY
         direction.Normalize();
         transform.LookAt(GetTarget());
 
-        if (Inside && !EnemyIsPlayer)
+        if (Inside && !EnemyReachedTarget)
         {
             transform.position += advance;
             EnemyAnimator.SetFloat("running_speed", advance.magnitude / Time.deltaTime);

@@ -178,9 +178,9 @@ public class COMBAT_TRIGGER_INFINITE : INTERACTABLE_OBJECT, ICombatSequencer
 
     private void LoadSequenceArray()
     {
-        List<TextAsset> value;
-        value = CombatSequencePerDifficultyArray[CurrentCombatDifficulty];
-        CurrentCombatInformationFile = value[UnityEngine.Random.Range(0, value.Count)];
+        List<TextAsset> combat_file_array;
+        combat_file_array = CombatSequencePerDifficultyArray[CurrentCombatDifficulty];
+        CurrentCombatInformationFile = combat_file_array[UnityEngine.Random.Range(0, combat_file_array.Count)];
         RootNode = XML_PARSER.Parse(CurrentCombatInformationFile.text);
 
         if(RootNode == null){
