@@ -32,7 +32,7 @@ public class INTERFACE_ARENA_HUD : INTERFACE_BASE
         }
     }
 
-    void INTERFACE_HUD_OnPlayerWillRespawn()
+    void INTERFACE_ARENA_HUD_OnPlayerWillRespawn()
     {
         PointsText.text = "0";
         HighScorePointsText.text = Mathf.RoundToInt(GAMEOBJECT_MANAGER.ScoreManager.InspirationPointArenaHighScore) + "";
@@ -58,7 +58,7 @@ public class INTERFACE_ARENA_HUD : INTERFACE_BASE
         GAMEOBJECT_MANAGER.ScoreManager.OnArenaPointChange += ScoreManager_OnArenaPointChange;
         GAMEOBJECT_MANAGER.GameController.OnGameStart += GameController_OnGameStart;
         GAMEOBJECT_MANAGER.GameController.OnSceneLoaded += GameController_OnSceneLoaded;
-        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerWillRespawn += INTERFACE_HUD_OnPlayerWillRespawn;
+        GAMEOBJECT_MANAGER.Player.GetComponent<PLAYER_MOVEMENT>().OnPlayerWillRespawn += INTERFACE_ARENA_HUD_OnPlayerWillRespawn;
 
         PointsText.text = Mathf.RoundToInt(GAMEOBJECT_MANAGER.ScoreManager.InspirationPointArena) + "";
     }
