@@ -314,7 +314,7 @@ public class INTERFACE_ARENA_DETAILS : INTERFACE_BASE
         CSteamID steam_id = new CSteamID(pCallback.m_ulSteamID);
         if (MissingPersonaArray.TryGetValue(pCallback.m_ulSteamID, out entry_index))
         {
-            UpdateNameAndAvatar(entry_index, new CSteamID(pCallback.m_ulSteamID));
+            UpdateNameAndAvatar(entry_index, steam_id);
         }
     }
 
