@@ -251,16 +251,16 @@ public class TILE_APPEARING_ANIMATOR : MonoBehaviour
                         const float object_appear_duration = 1;
                         const float object_color_duration = 2;
 
-                        float appear_ratio2 = PhaseTimer / object_appear_duration;
-                        float color_ratio2 = PhaseTimer / object_color_duration;
+                        float object_appear_ratio = PhaseTimer / object_appear_duration;
+                        float object_color_ratio = PhaseTimer / object_color_duration;
 
-                        if(appear_ratio2 > 0.5)
+                        if(object_appear_ratio > 0.5)
                         {
-                                appear_ratio2 = 0.5f;
+                                object_appear_ratio = 0.5f;
                         }
-                        if(color_ratio2 > 1)
+                        if(object_color_ratio > 1)
                         {
-                                color_ratio2 = 1;
+                                object_color_ratio = 1;
                         }
 
                         if(DecorObjectArray != null)
@@ -271,13 +271,13 @@ public class TILE_APPEARING_ANIMATOR : MonoBehaviour
 
                                         foreach(var renderer in decoration_renderers)
                                         {
-                                                renderer.material.SetFloat("_Solidity", color_ratio2);
+                                                renderer.material.SetFloat("_Solidity", object_color_ratio);
                                         }
                                 }
                         }
                         if(!GAMEOBJECT_MANAGER.TileManagerLayer.KeepTilesWhite){
                                 if(TileMaterial != null) {
-                                    TileMaterial.SetFloat("_Solidity", 0.5f + appear_ratio2);
+                                    TileMaterial.SetFloat("_Solidity", 0.5f + object_appear_ratio);
                                 }
                         }
 
@@ -287,8 +287,8 @@ public class TILE_APPEARING_ANIMATOR : MonoBehaviour
                         }
                         break;
                 case PHASE.Finishing:
-                        Transform grandparent = TileTransform.parent;
-                        Transform grandgrandparent = TileTransform.parent.parent;
+                        Transform tile_parent = TileTransform.parent;
+                        Transform tile_grandparent = TileTransform.parent.parent;
 
                         if(ChildParticleSystem != null)
                         {
@@ -296,8 +296,8 @@ public class TILE_APPEARING_ANIMATOR : MonoBehaviour
                         }
 
                         TileTransform.SetParent(TileTransform.parent.parent.parent);
-                        Destroy(grandgrandparent.gameObject);
-                        Destroy(grandparent.gameObject);
+                        Destroy(tile_grandparent.gameObject);
+                        Destroy(tile_parent.gameObject);
                         Destroy(Tile);
                         TileTransform.localScale = Vector3.one;
 
