@@ -302,7 +302,7 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
             List<INTERACTABLE_APPEARING_ANIMATOR> animator_for_layer = new List<INTERACTABLE_APPEARING_ANIMATOR>();
             string[] split_string = individual_parent.name.Split('_');
 
-            int value = -1;
+            int layer_index = -1;
             GameObject parent_layer = new GameObject();
             if (split_string.Length < 2)
             {
@@ -310,7 +310,7 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
                 return;
             }
 
-            if (split_string[1] != "Start" && !int.TryParse(split_string[1], out value))
+            if (split_string[1] != "Start" && !int.TryParse(split_string[1], out layer_index))
             {
                 Debug.LogError("One or more object under CONTENT/Items doesn't follow the pattern Zone_[number]");
             }
@@ -346,14 +346,14 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
 
                         if (!SkipStartReveal)
                         {
-                            if (value < 0 || UncoveredLayerArray.Contains(value))
+                            if (layer_index < 0 || UncoveredLayerArray.Contains(layer_index))
                             {
                                 interactable_object.ItIsRevealed = true;
                             }
                         }
                     }
 
-                    if (value < 0 || UncoveredLayerArray.Contains(value))
+                    if (layer_index < 0 || UncoveredLayerArray.Contains(layer_index))
                     {
                         continue;
                     }
@@ -377,9 +377,9 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
                 } while (individual_parent.childCount > 0 && count > individual_parent.childCount);
             }
 
-            if (value >= 0)
+            if (layer_index >= 0)
             {
-                SpecialObjectArray.Add(value, animator_for_layer);
+                SpecialObjectArray.Add(layer_index, animator_for_layer);
             }
         }
     }
@@ -477,15 +477,15 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
         ParseOtherInteractable();
         ReactivateSavedInteractable();
         MapIsLoaded = true;
-        foreach (int INDEX in UncoveredLayerArray)
+        foreach (int layer_index in UncoveredLayerArray)
         {
-            if (SpecialObjectArray.ContainsKey(INDEX))
+            if (SpecialObjectArray.ContainsKey(layer_index))
             {
-                foreach (INTERACTABLE_APPEARING_ANIMATOR animator in SpecialObjectArray[INDEX])
+                foreach (INTERACTABLE_APPEARING_ANIMATOR animator in SpecialObjectArray[layer_index])
                 {
                     animator.BeginTransition();
                 }
-                Tile.Remove(INDEX);
+                Tile.Remove(layer_index);
             }
         }
     }
