@@ -381,13 +381,13 @@ public class tileLoader : MonoBehaviour
 
                 //Record the position of the tile so the map can be reconstructed
 
-                FenvatiaTileMap tilke_temp = new FenvatiaTileMap ();
+                FenvatiaTileMap placed_tile = new FenvatiaTileMap ();
 
                 int index_map = (tileZ * mapWidth) + tileX; 
-                tilke_temp.Index_map = index_map;
-                tilke_temp.Tile_ID = ta.gid - 1; 
+                placed_tile.Index_map = index_map;
+                placed_tile.Tile_ID = ta.gid - 1; 
 
-                TileMap.Add (tilke_temp);
+                TileMap.Add (placed_tile);
 
                 tileObject = placeLevelTile(ta);
 
@@ -396,7 +396,7 @@ public class tileLoader : MonoBehaviour
                     CHILDREN_MAP child_comp = new CHILDREN_MAP ();
                     child_comp.IdentifiantLayer = 0;
                     child_comp.OwnGameObject = tileObject;
-                    child_comp.IndexMap = tileZ * mapWidth + tileX;
+                    child_comp.IndexMap = index_map;
                     child_comp.IdentifierTileset = ta.id;
                     Children.Add (child_comp);
                 } else {
