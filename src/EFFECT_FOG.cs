@@ -10,15 +10,15 @@ public class EFFECT_FOG : EFFECT_BASE
 		Vector3 Direction = transform.position - GAMEOBJECT_MANAGER.Player.transform.position;
 		Direction.Normalize();
 		FogParticleSystem.enableEmission = false;
-		ParticleSystem.Particle[] m_Particles = new ParticleSystem.Particle[FogParticleSystem.maxParticles];
-		int InitialNumber = FogParticleSystem.GetParticles(m_Particles);
+		ParticleSystem.Particle[] Particles = new ParticleSystem.Particle[FogParticleSystem.maxParticles];
+		int InitialNumber = FogParticleSystem.GetParticles(Particles);
 				
 		for (int i = 0; i < InitialNumber; i++)
 		{
-			m_Particles[i].velocity += Direction * DispertionForce;
+			Particles[i].velocity += Direction * DispertionForce;
 		}
 				
-		FogParticleSystem.SetParticles(m_Particles, InitialNumber);
+		FogParticleSystem.SetParticles(Particles, InitialNumber);
 	}
 
 	private void Awake()

@@ -32,11 +32,11 @@ public class LAYER_HUB : MonoBehaviour {
             DicoOfTile.Add(childs.IndexMap, new TILE_DESCRIPTION(childs.IndexMap, childs.IdentifierTileset));
         }
 
-        foreach (int keys in TileArray.Keys) {
+        foreach (int key in TileArray.Keys) {
             
             Dictionary<int, TILE_DESCRIPTION> DicoOfTileAux = null;
 
-            DicoOfTileAux = TileArray[keys];
+            DicoOfTileAux = TileArray[key];
 
             foreach (GameObject map in MapArray) {
                 foreach (CHILDREN_MAP childs in map.GetComponent<tileLoader>().Children) {
@@ -72,8 +72,8 @@ public class LAYER_HUB : MonoBehaviour {
 
             TileOrganizer.TileKeyArray.Add(pair.Key);
 
-            foreach (KeyValuePair<int, TILE_DESCRIPTION> pair2 in pair.Value) {
-                TileOrganizer.TileValueArray.Add(pair2.Value);
+            foreach (KeyValuePair<int, TILE_DESCRIPTION> tile_pair in pair.Value) {
+                TileOrganizer.TileValueArray.Add(tile_pair.Value);
                 ++ValueAmount;
             }
 
