@@ -77,9 +77,9 @@ public class tileVariant : MonoBehaviour
         variants = newVariants.ToArray();
 
         List<standIn> newStandIns = new List<standIn> ();
-        foreach (standIn v in standInChildren) {
-            if (v != null)
-                newStandIns.Add(v);
+        foreach (standIn stand in standInChildren) {
+            if (stand != null)
+                newStandIns.Add(stand);
         }
         standInChildren = newStandIns.ToArray();
 
@@ -114,8 +114,8 @@ public class tileVariant : MonoBehaviour
         if (s == null)
             return false;
 
-        foreach (standIn v in standInChildren) {
-            if (v != null && v.gameObject == g)
+        foreach (standIn stand in standInChildren) {
+            if (stand != null && stand.gameObject == g)
                 return false;
         }
 
