@@ -208,7 +208,7 @@ public class TILE_ORGANIZER : MonoBehaviour, ISaveable
     /// <summary>
     /// Reveal gaps in the layer
     /// </summary>
-    /// <param name="layer_value">Value of the layer</param>
+    /// <param name="layer_index">Value of the layer</param>
     public void RevealTilesLayer(int layer_index, float reveal_speed)
     {
         StartCoroutine(RevealLayer(layer_index, reveal_speed));
