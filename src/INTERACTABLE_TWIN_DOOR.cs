@@ -43,7 +43,7 @@ public class INTERACTABLE_TWIN_DOOR : INTERACTABLE_WORLD_TEXT
         NavObstacle = transform.parent.FindChild("central_obstacle").GetComponent<UnityEngine.NavMeshObstacle>();
 
         DictionaryList.OnDictionaryLoaded += DictionaryList_OnDictionaryLoaded;
-        this.OnCurrentModeChanged += INTERACTABLE_TORCH_OnCurrentModeChanged;
+        this.OnCurrentModeChanged += INTERACTABLE_TWIN_DOOR_OnCurrentModeChanged;
     }
 
     protected override void DictionaryList_OnDictionaryLoaded()
@@ -133,7 +133,7 @@ public class INTERACTABLE_TWIN_DOOR : INTERACTABLE_WORLD_TEXT
         }
     }
 
-    private void INTERACTABLE_TORCH_OnCurrentModeChanged(INTERACTABLE_OBJECT.INTERACTION_MODE new_mode,INTERACTABLE_OBJECT.INTERACTION_MODE previous_mode)
+    private void INTERACTABLE_TWIN_DOOR_OnCurrentModeChanged(INTERACTABLE_OBJECT.INTERACTION_MODE new_mode,INTERACTABLE_OBJECT.INTERACTION_MODE previous_mode)
     {
         switch(new_mode)
         {
