@@ -35,15 +35,15 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 				continue;
 			}
 
-			Transform the_word_transform = WordObjectArray[i].transform;
+			Transform word_transform = WordObjectArray[i].transform;
 			TextMeshPro the_world_object = WordObjectArray[i] as TextMeshPro;
 
 			WordObjectArray[i].GetComponent<UnityEngine.Renderer>().enabled = it_renders_letters;
 
 			if (GAMEOBJECT_MANAGER.MainCamera)
 			{
-				the_word_transform.LookAt(
-					the_word_transform.position + GAMEOBJECT_MANAGER.MainCamera.transform.rotation * Vector3.forward,
+				word_transform.LookAt(
+					word_transform.position + GAMEOBJECT_MANAGER.MainCamera.transform.rotation * Vector3.forward,
 					GAMEOBJECT_MANAGER.MainCamera.transform.rotation * Vector3.up);
 			}
 
@@ -162,7 +162,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 
 	protected Vector3 GetTextPosition(WORD_DESCRIPTION word_description, int word_index, Vector3 previous_position, Vector3 previous_half_extent, out Vector3 half_extent)
 	{
-		Vector3 debug_half_halfExtent = Vector3.zero;
+		Vector3 half_extent_sum = Vector3.zero;
 		Vector3 position = Vector3.zero;
 		TextMeshPro tmp_word = word_description.text_object as TextMeshPro;
 
@@ -182,7 +182,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 		}
 		else
 		{
-			debug_half_halfExtent = half_extent + previous_half_extent;
+			half_extent_sum = half_extent + previous_half_extent;
 			wordSpacing = WordSpacing;
 			position = previous_position;
 		}
@@ -206,7 +206,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 				{
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Linear:
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Letter:
-						return position + new Vector3(0, wordSpacing + debug_half_halfExtent.y, 0) * direction;
+						return position + new Vector3(0, wordSpacing + half_extent_sum.y, 0) * direction;
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Circular:
 						float alpha = (Mathf.PI * 2) / (WordPreviewCount * 2);
 						return position + new Vector3(wordSpacing * Mathf.Cos(alpha * word_index) * direction, -wordSpacing * Mathf.Sin(alpha * word_index) * direction);
@@ -220,7 +220,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 				{
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Linear:
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Letter:
-						return position - new Vector3(0, wordSpacing + debug_half_halfExtent.y, 0) * direction;
+						return position - new Vector3(0, wordSpacing + half_extent_sum.y, 0) * direction;
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Circular:
 						float alpha = (Mathf.PI * 2) / (WordPreviewCount * 2);
 						return position + new Vector3(wordSpacing * Mathf.Cos(alpha * word_index) * direction, -wordSpacing * Mathf.Sin(alpha * word_index) * direction);
@@ -234,7 +234,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 				{
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Linear:
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Letter:
-						return position - new Vector3(wordSpacing + debug_half_halfExtent.x, 0, wordSpacing + debug_half_halfExtent.x) * direction;
+						return position - new Vector3(wordSpacing + half_extent_sum.x, 0, wordSpacing + half_extent_sum.x) * direction;
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Circular:
 						float alpha = (Mathf.PI * 2) / (WordPreviewCount * 2);
 						return position + new Vector3(wordSpacing * Mathf.Cos(alpha * word_index) * direction, 0, -wordSpacing * Mathf.Sin(alpha * word_index) * direction);
@@ -248,7 +248,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 				{
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Linear:
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Letter:
-						return position + new Vector3(wordSpacing + debug_half_halfExtent.x, 0, wordSpacing + debug_half_halfExtent.x) * direction;
+						return position + new Vector3(wordSpacing + half_extent_sum.x, 0, wordSpacing + half_extent_sum.x) * direction;
 					case INTERACTABLE_TEXT.TEXT_EFFECT.Circular:
 						float alpha = (Mathf.PI * 2) / (WordPreviewCount * 2);
 						return position + new Vector3(wordSpacing * Mathf.Cos(alpha * word_index) * direction, 0, -wordSpacing * Mathf.Sin(alpha * word_index) * direction);
@@ -362,8 +362,8 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 
 	protected override void ResetWords()
 	{
-		Vector3 debug_half_extent = new Vector3();
-		Vector3 debug_previous_position = new Vector3();
+		Vector3 previous_half_extent = new Vector3();
+		Vector3 previous_position = new Vector3();
 
 		if (OnWordReset != null)
 		{
@@ -375,14 +375,14 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 			TextMeshPro tmp = WordObjectArray[i] as TextMeshPro;
 
 			Vector3 word_half_extent;
-			WORD_DESCRIPTION word_description = ComputeWordSetup(WordObjectArray[i], i, debug_previous_position, debug_half_extent, out word_half_extent);
+			WORD_DESCRIPTION word_description = ComputeWordSetup(WordObjectArray[i], i, previous_position, previous_half_extent, out word_half_extent);
 
 			tmp.gameObject.SetActive(true);
 			tmp.fontMaterial.SetColor("_OutlineColor", Color.black);
 			ApplyWordSetup(ref tmp, word_description);
 
-			debug_half_extent = word_half_extent;
-			debug_previous_position = word_description.position;
+			previous_half_extent = word_half_extent;
+			previous_position = word_description.position;
 		}
 	}
 
@@ -577,8 +577,8 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 
 	protected override void UseNextWord()
 	{
-		Vector3 debug_half_extent = new Vector3();
-		Vector3 debug_previous_position = new Vector3();
+		Vector3 previous_half_extent = new Vector3();
+		Vector3 previous_position = new Vector3();
 
 		NextWordTimer = 0;
 
@@ -589,19 +589,19 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 
 		if (ItIsARibbon)
 		{
-			debug_previous_position = WordObjectArray[WordObjectIndex].transform.position;
-			debug_half_extent = (WordObjectArray[WordObjectIndex] as TextMeshPro).bounds.extents;
+			previous_position = WordObjectArray[WordObjectIndex].transform.position;
+			previous_half_extent = (WordObjectArray[WordObjectIndex] as TextMeshPro).bounds.extents;
 
 			for (int i = WordObjectIndex; i >= 0; --i)
 			{
 				int true_index = i - WordObjectIndex - 1;
 				Vector3 word_half_extent;
-				WORD_DESCRIPTION word_description = ComputeWordSetup(WordObjectArray[i], true_index, debug_previous_position, debug_half_extent, out word_half_extent);
+				WORD_DESCRIPTION word_description = ComputeWordSetup(WordObjectArray[i], true_index, previous_position, previous_half_extent, out word_half_extent);
 
 				StartCoroutine(MoveWord(word_description));
 
-				debug_half_extent = word_half_extent;
-				debug_previous_position = word_description.position;
+				previous_half_extent = word_half_extent;
+				previous_position = word_description.position;
 			}
 		}
 		else
@@ -611,19 +611,19 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 
 		++WordObjectIndex;
 
-		debug_half_extent = Vector3.zero;
-		debug_previous_position = Vector3.zero;
+		previous_half_extent = Vector3.zero;
+		previous_position = Vector3.zero;
 
 		for (int i = WordObjectIndex; i < WordObjectArray.Count; ++i)
 		{
 			int true_index = i - WordObjectIndex;
 			Vector3 word_half_extent;
-			WORD_DESCRIPTION word_description = ComputeWordSetup(WordObjectArray[i], true_index, debug_previous_position, debug_half_extent, out word_half_extent);
+			WORD_DESCRIPTION word_description = ComputeWordSetup(WordObjectArray[i], true_index, previous_position, previous_half_extent, out word_half_extent);
 
 			StartCoroutine(MoveWord(word_description));
 
-			debug_half_extent = word_half_extent;
-			debug_previous_position = word_description.position;
+			previous_half_extent = word_half_extent;
+			previous_position = word_description.position;
 		}
 
 		if (GAMEOBJECT_MANAGER.TypingManager.IsWriting() && ItIsRevealed)
