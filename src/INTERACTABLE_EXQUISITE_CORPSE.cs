@@ -105,7 +105,7 @@ public class INTERACTABLE_EXQUISITE_CORPSE : INTERACTABLE_WORLD_TEXT
 	{
 		int word_index = 0;
 		int optional_use_count = 1;
-		int linker_use_count = (int)(WordCount / 8) - 1;
+		int linker_use_count = WordCount / 8 - 1;
 		
 		Sentence = new List<string>(WordCount);
 		

@@ -146,7 +146,7 @@ public class INTERACTABLE_EXTINGUISHABLE_TORCH : INTERACTABLE_WORLD_TEXT
 
                 // If we have an object to spawn load it and set position
                 if (ObjectToSpawnFullName != string.Empty) {
-                    SpawnedObject = Instantiate(Resources.Load<GameObject>(ObjectToSpawnFullName)) as GameObject;
+                    SpawnedObject = Instantiate(Resources.Load<GameObject>(ObjectToSpawnFullName));
                     SpawnedObject.transform.position = transform.position + ObjectToSpawnPositionOffset;
                 }
 

@@ -112,12 +112,12 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
 
     private void Start() 
     {
-        WaterRenderer = GetComponent<Renderer>() as Renderer;
+        WaterRenderer = GetComponent<Renderer>();
 
-        MeshRendererMaterial = gameObject.GetComponent<MeshRenderer>() as MeshRenderer;
+        MeshRendererMaterial = gameObject.GetComponent<MeshRenderer>();
         TimerLife = 0;
 
-        FXChildren = GetComponentsInChildren<ParticleSystem>() as ParticleSystem[];
+        FXChildren = GetComponentsInChildren<ParticleSystem>();
 
         CurrentPhase = PHASE.Waiting;
     }
@@ -207,8 +207,8 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
 
                 transform.position -= new Vector3(0, 0.02f, 0);
 
-                FXChildren = freezing_fx.GetComponentsInChildren<ParticleSystem>() as ParticleSystem[];
-                MeshRendererMaterial = freezing_fx.GetComponent<MeshRenderer>() as MeshRenderer;
+                FXChildren = freezing_fx.GetComponentsInChildren<ParticleSystem>();
+                MeshRendererMaterial = freezing_fx.GetComponent<MeshRenderer>();
 
                 TimeChanging = 0;
 

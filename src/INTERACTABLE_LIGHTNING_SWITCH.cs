@@ -74,7 +74,7 @@ public class INTERACTABLE_LIGHTNING_SWITCH : INTERACTABLE_WORLD_TEXT
     /// </summary>
     protected override void Awake() 
     {
-        INTERACTABLE_LIGHTNING_SWITCH[] all_switches = FindObjectsOfType<INTERACTABLE_LIGHTNING_SWITCH>() as INTERACTABLE_LIGHTNING_SWITCH[];
+        INTERACTABLE_LIGHTNING_SWITCH[] all_switches = FindObjectsOfType<INTERACTABLE_LIGHTNING_SWITCH>();
 
         base.Awake();
 

@@ -479,8 +479,8 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 			particle_prefab = Resources.Load("Effects/piou4") as GameObject;
 		}
 
-		particle = GameObject.Instantiate(particle_prefab) as GameObject;
-		particle_2 = GameObject.Instantiate(particle_prefab) as GameObject;
+		particle = GameObject.Instantiate(particle_prefab);
+		particle_2 = GameObject.Instantiate(particle_prefab);
 
 		particle.transform.parent = current_word_object.transform;
 		particle_2.transform.parent = current_word_object.transform;
@@ -499,8 +499,8 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 		particle.transform.parent = transform;
 		particle_2.transform.parent = transform;
 
-		particle.GetComponent<ParticleSystem>().Emit(Mathf.RoundToInt(emission_count));
-		particle_2.GetComponent<ParticleSystem>().Emit(Mathf.RoundToInt(emission_count));
+		particle.GetComponent<ParticleSystem>().Emit(emission_count);
+		particle_2.GetComponent<ParticleSystem>().Emit(emission_count);
 
 		GameObject.Destroy(particle, 2);
 		GameObject.Destroy(particle_2, 2);
@@ -649,7 +649,7 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 
 	private float GetPointsPerLetter()
 	{
-		float points = (int)((float)PointsOnDeath * 0.5f);
+		float points = (int)(PointsOnDeath * 0.5f);
 		int letter_count = 0;
 
 		foreach (string word in WordArray)
