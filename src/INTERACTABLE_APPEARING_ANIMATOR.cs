@@ -100,8 +100,7 @@ public class INTERACTABLE_APPEARING_ANIMATOR : MonoBehaviour {
                     CurrentPhase = PHASE.Displaying;
                     
                     foreach (Renderer renderer in renderer_list) {
-                        Renderer local_renderer = renderer;
-                        if(local_renderer.GetComponent<TextMeshPro>() == null) {
+                        if(renderer.GetComponent<TextMeshPro>() == null) {
                             renderer.enabled = true;
                         }
                     }

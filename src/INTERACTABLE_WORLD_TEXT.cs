@@ -36,7 +36,6 @@ public abstract class INTERACTABLE_WORLD_TEXT : INTERACTABLE_TEXT
 			}
 
 			Transform word_transform = WordObjectArray[i].transform;
-			TextMeshPro the_world_object = WordObjectArray[i] as TextMeshPro;
 
 			WordObjectArray[i].GetComponent<UnityEngine.Renderer>().enabled = it_renders_letters;
 
