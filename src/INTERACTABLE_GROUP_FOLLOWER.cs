@@ -23,7 +23,7 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
 
     private MAGIC_TYPE MagicType;
 
-    private MeshRenderer MeshRendererMaterial;
+    private MeshRenderer ChangingMeshRenderer;
 
     private Quaternion OriginalRotation;
 
@@ -101,11 +101,11 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
                 water = 1 - (TimeChanging * 2);
                 water = Mathf.Max(0, water);
 
-                MeshRendererMaterial.material.SetFloat(VariableChanging, 1 - TimeChanging);  
+                ChangingMeshRenderer.material.SetFloat(VariableChanging, 1 - TimeChanging);  
                 WaterRenderer.material.SetFloat("_animationmult", water);
                 break;
             default:
-                MeshRendererMaterial.material.SetFloat(VariableChanging, TimeChanging * 2);
+                ChangingMeshRenderer.material.SetFloat(VariableChanging, TimeChanging * 2);
                 break;
         }
     }
@@ -114,7 +114,7 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
     {
         WaterRenderer = GetComponent<Renderer>();
 
-        MeshRendererMaterial = gameObject.GetComponent<MeshRenderer>();
+        ChangingMeshRenderer = gameObject.GetComponent<MeshRenderer>();
         TimerLife = 0;
 
         FXChildren = GetComponentsInChildren<ParticleSystem>();
@@ -171,7 +171,7 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
 
                     Material material = Resources.Load("freezing_mat_end", typeof(Material)) as Material;
 
-                    MeshRendererMaterial.material = material;
+                    ChangingMeshRenderer.material = material;
                 }
 
                 SetMode(INTERACTION_MODE.Dead, false);
@@ -208,7 +208,7 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
                 transform.position -= new Vector3(0, 0.02f, 0);
 
                 FXChildren = freezing_fx.GetComponentsInChildren<ParticleSystem>();
-                MeshRendererMaterial = freezing_fx.GetComponent<MeshRenderer>();
+                ChangingMeshRenderer = freezing_fx.GetComponent<MeshRenderer>();
 
                 TimeChanging = 0;
 

@@ -164,12 +164,12 @@ public class INTERACTABLE_LIGHTNING_SWITCH : INTERACTABLE_WORLD_TEXT
     {
         // Only switches with the same type are included in the list
 
-        bool flip_symbol = !ItIsUp;
+        bool it_is_now_up = !ItIsUp;
 
         foreach (INTERACTABLE_LIGHTNING_SWITCH switch_instance in SameKindSwitchArray) {
             switch_instance.Symbol.transform.Rotate(new Vector3(180f,0f,0f));
 
-            switch_instance.ItIsUp = flip_symbol;
+            switch_instance.ItIsUp = it_is_now_up;
         }
     }
 

@@ -32,10 +32,10 @@ public class INTERACTABLE_TWIN_DOOR : INTERACTABLE_WORLD_TEXT
         // Find the twin door in the parent
         foreach (Transform child in transform.parent)
         {
-            INTERACTABLE_TWIN_DOOR t = child.GetComponent<INTERACTABLE_TWIN_DOOR>();
-            if (t != null && t != this)
+            INTERACTABLE_TWIN_DOOR door = child.GetComponent<INTERACTABLE_TWIN_DOOR>();
+            if (door != null && door != this)
             {
-                Twin = t;
+                Twin = door;
             }
         }
 
@@ -65,9 +65,9 @@ public class INTERACTABLE_TWIN_DOOR : INTERACTABLE_WORLD_TEXT
             if (word == "NO_WORD")
                 Debug.Log("Could not find a word for " + DictionaryCategory);
 
-            string[] twin = word.Split(new[] { "||" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] twin_words = word.Split(new[] { "||" }, StringSplitOptions.RemoveEmptyEntries);
 
-            if (twin.Length != 2)
+            if (twin_words.Length != 2)
             {
                 Debug.LogWarning("Twin word does not come in pair in category " + DictionaryCategory + " - returns " + word);
                 WordArray.Add(word);
@@ -75,8 +75,8 @@ public class INTERACTABLE_TWIN_DOOR : INTERACTABLE_WORLD_TEXT
             }
             else
             {
-                WordArray.Add(twin[0]);
-                Twin.WordArray.Add(twin[1]);
+                WordArray.Add(twin_words[0]);
+                Twin.WordArray.Add(twin_words[1]);
             }
         }
     }
