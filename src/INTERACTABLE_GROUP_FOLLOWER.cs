@@ -23,7 +23,7 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
 
     private MAGIC_TYPE MagicType;
 
-    private MeshRenderer MeshRendererMaterial;
+    private MeshRenderer ChangingMeshRenderer;
 
     private Quaternion OriginalRotation;
 
@@ -101,23 +101,23 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
                 water = 1 - (TimeChanging * 2);
                 water = Mathf.Max(0, water);
 
-                MeshRendererMaterial.material.SetFloat(VariableChanging, 1 - TimeChanging);  
+                ChangingMeshRenderer.material.SetFloat(VariableChanging, 1 - TimeChanging);  
                 WaterRenderer.material.SetFloat("_animationmult", water);
                 break;
             default:
-                MeshRendererMaterial.material.SetFloat(VariableChanging, TimeChanging * 2);
+                ChangingMeshRenderer.material.SetFloat(VariableChanging, TimeChanging * 2);
                 break;
         }
     }
 
     private void Start() 
     {
-        WaterRenderer = GetComponent<Renderer>() as Renderer;
+        WaterRenderer = GetComponent<Renderer>();
 
-        MeshRendererMaterial = gameObject.GetComponent<MeshRenderer>() as MeshRenderer;
+        ChangingMeshRenderer = gameObject.GetComponent<MeshRenderer>();
         TimerLife = 0;
 
-        FXChildren = GetComponentsInChildren<ParticleSystem>() as ParticleSystem[];
+        FXChildren = GetComponentsInChildren<ParticleSystem>();
 
         CurrentPhase = PHASE.Waiting;
     }
@@ -171,7 +171,7 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
 
                     Material material = Resources.Load("freezing_mat_end", typeof(Material)) as Material;
 
-                    MeshRendererMaterial.material = material;
+                    ChangingMeshRenderer.material = material;
                 }
 
                 SetMode(INTERACTION_MODE.Dead, false);
@@ -207,8 +207,8 @@ public class INTERACTABLE_GROUP_FOLLOWER : INTERACTABLE_OBJECT
 
                 transform.position -= new Vector3(0, 0.02f, 0);
 
-                FXChildren = freezing_fx.GetComponentsInChildren<ParticleSystem>() as ParticleSystem[];
-                MeshRendererMaterial = freezing_fx.GetComponent<MeshRenderer>() as MeshRenderer;
+                FXChildren = freezing_fx.GetComponentsInChildren<ParticleSystem>();
+                ChangingMeshRenderer = freezing_fx.GetComponent<MeshRenderer>();
 
                 TimeChanging = 0;
 
