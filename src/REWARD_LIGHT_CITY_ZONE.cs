@@ -78,45 +78,45 @@ public class REWARD_LIGHT_CITY_ZONE : REWARD
 		}
 	}
     
-	private void FillArray( GameObject parent, Dictionary<int, List<Light>> array_to_fill, Dictionary<int, List<LightShadows>> other_array_to_fill)
+	private void FillArray( GameObject parent, Dictionary<int, List<Light>> array_to_fill, Dictionary<int, List<LightShadows>> shadow_array_to_fill)
 	{
 		foreach (Transform sub_transform in parent.transform)
 		{
             int open_par = sub_transform.name.IndexOf('(', 0);
             
             int stage_number;
-            List<Light> list;
-            List<LightShadows> list2;
+            List<Light> light_list;
+            List<LightShadows> shadow_list;
 
             stage_number = int.Parse(sub_transform.name[open_par+1].ToString());
 
-            if (array_to_fill.TryGetValue(stage_number, out list)
-            && other_array_to_fill.TryGetValue(stage_number, out list2))
+            if (array_to_fill.TryGetValue(stage_number, out light_list)
+            && shadow_array_to_fill.TryGetValue(stage_number, out shadow_list))
             {
                 foreach (Transform light_transform in sub_transform)
                 {
                     if (light_transform.GetComponent<Light>() != null)
                     {
-                        list.Add(light_transform.GetComponent<Light>());
-                        list2.Add(light_transform.GetComponent<Light>().shadows);
+                        light_list.Add(light_transform.GetComponent<Light>());
+                        shadow_list.Add(light_transform.GetComponent<Light>().shadows);
                     }
                 }
             }
             else
             {
-                list = new List<Light>();
-                list2 = new List<LightShadows>();
+                light_list = new List<Light>();
+                shadow_list = new List<LightShadows>();
 
                 foreach (Transform light_transform in sub_transform)
                 {
                     if (light_transform.GetComponent<Light>() != null)
                     {
-                        list.Add(light_transform.GetComponent<Light>());
-                        list2.Add(light_transform.GetComponent<Light>().shadows);
+                        light_list.Add(light_transform.GetComponent<Light>());
+                        shadow_list.Add(light_transform.GetComponent<Light>().shadows);
                     }
                 }
-                array_to_fill.Add(stage_number, list);
-                other_array_to_fill.Add(stage_number, list2);
+                array_to_fill.Add(stage_number, light_list);
+                shadow_array_to_fill.Add(stage_number, shadow_list);
             }
 		}
 	}
