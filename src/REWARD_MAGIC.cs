@@ -10,7 +10,7 @@ public class REWARD_MAGIC : REWARD
 	public float SecondaryTimeToWait = 1.15f;
 	
 	GameObject MagicSourceEffect;
-	GameObject MagicSourceEffect2;
+	GameObject MagicSourceDeathEffect;
 	GameObject MagicSourceModel;
 	GameObject MagicSourceGroundModel;
 	
@@ -44,7 +44,7 @@ public class REWARD_MAGIC : REWARD
 				
 				if(!FirstStepDone)
 				{
-					MagicSourceEffect2.SetActive(true);
+					MagicSourceDeathEffect.SetActive(true);
 					transform.parent.Find("a_magic_source").gameObject.SetActive(false);
 					FirstStepDone = true;
 				}
@@ -68,8 +68,8 @@ public class REWARD_MAGIC : REWARD
 		ItIsActive = false;
 		MagicSourceEffect = transform.parent.Find("fx_GetMagicSource").gameObject;
 		MagicSourceEffect.SetActive(false);
-		MagicSourceEffect2 = transform.parent.Find("fx_corruption_death").gameObject;
-		MagicSourceEffect2.SetActive(false);
+		MagicSourceDeathEffect = transform.parent.Find("fx_corruption_death").gameObject;
+		MagicSourceDeathEffect.SetActive(false);
 		MagicSourceModel = transform.parent.Find("a_magic_source").gameObject;
 		MagicSourceGroundModel = transform.parent.gameObject;
 		
