@@ -134,13 +134,13 @@ public class REWARD_FLOWER_GROWER : REWARD
 			if (is_flower)
 			{
 				object_parent = new GameObject("flower_parent");
-				spawned_object = (GameObject)Instantiate(FlowerArray[Random.Range(0, FlowerArray.Length)]);
+				spawned_object = Instantiate(FlowerArray[Random.Range(0, FlowerArray.Length)]);
 				local_rotation = Quaternion.identity;
 			}
 			else
 			{
 				object_parent = new GameObject("grass_parent");
-				spawned_object = (GameObject)Instantiate(GrassArray[Random.Range(0, GrassArray.Length)]);
+				spawned_object = Instantiate(GrassArray[Random.Range(0, GrassArray.Length)]);
 				local_rotation = Quaternion.Euler(new Vector3(-90.0f, 0.0f, 0.0f));
 			}
 			
