@@ -18,11 +18,11 @@ public class REWARD_PREFAB : REWARD
 //-----------------------------------------------------------------------------
 	protected override void ActivateAfterDelay(bool it_is_after_reload)
 	{
-		Object obj = Resources.Load(PrefabPath + PrefabName);
+		Object prefab = Resources.Load(PrefabPath + PrefabName);
 		
-		if(obj != null)
+		if(prefab != null)
 		{
-			SpawnedPrefab = (GameObject) Instantiate(obj, PrefabPosition, Quaternion.Euler(PrefabRotation));
+			SpawnedPrefab = (GameObject) Instantiate(prefab, PrefabPosition, Quaternion.Euler(PrefabRotation));
 			SpawnedPrefab.transform.SetParent(transform.parent);
 			SpawnedPrefab.GetComponentInChildren<INTERACTABLE_OBJECT>().ObjectSpawnerIdentifier = SpawnerIdentifier;
 		}
