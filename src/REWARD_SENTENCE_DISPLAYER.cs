@@ -72,8 +72,7 @@ public class REWARD_SENTENCE_DISPLAYER : REWARD
 		switch(ApparitionType)
 		{
 			case SENTENCE_MODIFICATION_TYPE.PerCharacter:
-				float timer_to_apply = TimeToAppear / TextToUse.text.Length;
-				CharacterApparitionTimer = timer_to_apply;
+				CharacterApparitionTimer = TimeToAppear / TextToUse.text.Length;
 				TextToUse.maxVisibleCharacters = 0;
 				TextToUse.color = OriginalTextColor;
 				
