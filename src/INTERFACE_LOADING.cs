@@ -24,9 +24,9 @@ public class INTERFACE_LOADING : INTERFACE_BASE
 		GAMEOBJECT_MANAGER.GameController.OnGameStart += GameController_OnGameStart;
 		ForwardTransition = transform.Find("LoadingTransitionScreen/LoadingPreScreen").GetComponent<EFFECT_TRANSITION>();
 		BackwardTransition = transform.Find("LoadingTransitionScreen/LoadingPostScreen").GetComponent<EFFECT_TRANSITION>();
-		MainLoadingScreen = transform.Find(("MainLoadingScreen")).gameObject;
-		FirstImageCover = transform.Find(("FirstImageCover")).gameObject;
-		DungeonNameText = transform.Find(("MainLoadingScreen/DungeonName")).GetComponent<INTERFACE_NON_TYPEABLE_TEXT>();
+		MainLoadingScreen = transform.Find("MainLoadingScreen").gameObject;
+		FirstImageCover = transform.Find("FirstImageCover").gameObject;
+		DungeonNameText = transform.Find("MainLoadingScreen/DungeonName").GetComponent<INTERFACE_NON_TYPEABLE_TEXT>();
 		FirstImageCover.SetActive(true);
 
 		ForwardTransition.OnFinishedPlaying += ForwardTransition_OnFinishedPlaying;
