@@ -69,7 +69,7 @@ public class INTERFACE_OPTION_GAMEPLAY : INTERFACE_BASE
 
     public void OnDifficultyRightButtonPressed()
     {
-        if (DifficultyIndex < 2)
+        if (DifficultyIndex < (int)DIFFICULTY_PRESET.Hard)
         {
             DifficultyIndex++;
         }
