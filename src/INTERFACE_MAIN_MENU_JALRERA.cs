@@ -56,13 +56,13 @@ public class INTERFACE_MAIN_MENU_JALRERA : INTERFACE_BASE
         base.Awake();
         this.OptionInterface = this.transform.parent.FindChild("OptionsCanvas").GetComponent<INTERFACE_BASE>();
         this.ProfileManager = GameObject.FindGameObjectWithTag("ProfileManager").GetComponent<PLAYER_PROFILE_MANAGER>();
-        base.OnToggle += INTERFACE_MAIN_MENU_OnToggle;
+        base.OnToggle += INTERFACE_MAIN_MENU_JALRERA_OnToggle;
         foreach (Transform child in this.transform.parent) {
             child.gameObject.SetActive(true);
         }
     }
 
-    private void INTERFACE_MAIN_MENU_OnToggle() {
+    private void INTERFACE_MAIN_MENU_JALRERA_OnToggle() {
         if (ItIsActive == true) {
             this.CurrentInterface = null;
         }

@@ -10,7 +10,7 @@ public class INTERFACE_TEXT_TELEPORTER : INTERACTABLE_UI_TEXT
     {
         base.Awake();
 
-        OnCurrentModeChanged += INTERFACE_TEXT_OnCurrentModeChanged;
+        OnCurrentModeChanged += INTERFACE_TEXT_TELEPORTER_OnCurrentModeChanged;
     }
 
 	protected override void Start () 
@@ -31,7 +31,7 @@ public class INTERFACE_TEXT_TELEPORTER : INTERACTABLE_UI_TEXT
         // Don't do a thing!
     }
 
-    void INTERFACE_TEXT_OnCurrentModeChanged(INTERACTABLE_OBJECT.INTERACTION_MODE new_mode, INTERACTABLE_OBJECT.INTERACTION_MODE previous_mode)
+    void INTERFACE_TEXT_TELEPORTER_OnCurrentModeChanged(INTERACTABLE_OBJECT.INTERACTION_MODE new_mode, INTERACTABLE_OBJECT.INTERACTION_MODE previous_mode)
     {
         if(new_mode == INTERACTABLE_OBJECT.INTERACTION_MODE.Changing)
         {
