@@ -140,11 +140,11 @@ public class INTERFACE_PAUSE_SKILL : INTERFACE_BASE
 
                 for(int j = 0; j < 9; j++)
                 {
-                    Transform find = tr.Find(name + "_Container" + j);
+                    Transform container = tr.Find(name + "_Container" + j);
 
-                    if(find != null)
+                    if(container != null)
                     {
-                        GameObject pip = find.gameObject;
+                        GameObject pip = container.gameObject;
                         pips.Add(pip);
                     }
                 }
