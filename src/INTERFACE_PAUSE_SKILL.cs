@@ -78,7 +78,7 @@ public class INTERFACE_PAUSE_SKILL : INTERFACE_BASE
         SkillPointsText = transform.FindChild("AttributePointsBkg/AttributePointsText").GetComponent<TMPro.TextMeshProUGUI>();
         SkillPointsValueText = transform.FindChild("AttributePointsBkg/AttributePointsValue").GetComponent<TMPro.TextMeshProUGUI>();
         SkillPipArray = new Dictionary<LEVELABLE_ATTRIBUTE, List<GameObject>>();
-        SkillContainerArray = new GameObject[12];
+        SkillContainerArray = new GameObject[(int)LEVELABLE_ATTRIBUTE.None];
         SkillTextArray = new Dictionary<LEVELABLE_ATTRIBUTE, INTERACTABLE_UI_TEXT>();
         DescriptionTextArray = new Dictionary<LEVELABLE_ATTRIBUTE, INTERFACE_NON_TYPEABLE_TEXT>();
 	}
@@ -125,7 +125,7 @@ public class INTERFACE_PAUSE_SKILL : INTERFACE_BASE
     {
         // Find the pips for each attribute, storing them on the skill pip array
         SkillPipArray.Clear();
-        for(int i = 0; i < 12; i++)
+        for(int i = 0; i < (int)LEVELABLE_ATTRIBUTE.None; i++)
         {
              LEVELABLE_ATTRIBUTE attrib = (LEVELABLE_ATTRIBUTE)i;
              string name = SKILL_MANAGER.GetLevelableAttributeName(attrib);
