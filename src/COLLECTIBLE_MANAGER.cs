@@ -78,11 +78,12 @@ public class COLLECTIBLE_MANAGER : MonoBehaviour, ISaveable
 		}
 
 		//Only add the trophy if the max wasn't already reached
-		if (GetUnlockedCollectibleCount(scene_name) < CollectibleCountPerSceneArray[lower_case_scene_name])
+		int unlocked_count = GetUnlockedCollectibleCount(scene_name);
+		if (unlocked_count < CollectibleCountPerSceneArray[lower_case_scene_name])
 		{
 			ItHasNewUnlock = true;
 
-			CollectibleUnlockedPerSceneArray[lower_case_scene_name] = GetUnlockedCollectibleCount(scene_name) + 1;
+			CollectibleUnlockedPerSceneArray[lower_case_scene_name] = unlocked_count + 1;
 
 			//Save scene data
 			Save();
